@@ -1,8 +1,6 @@
 using System;
-using SyteTia.util;
 using System.Threading;
 using MccDaq;
-using SyteTia.DataModel;
 
 namespace SyteTia
 {

@@ -92,7 +92,7 @@ namespace SyteTia
             this.dataMutex = new Mutex(false);
 
             // Allocate Windows Buffer Memory for acquisition data
-            this.acqDataMemoryHandle = MccDaq.MccService.WinBufAllocEx(MAX_ACQ_CHANS);
+            this.acqDataMemoryHandle = MccDaq.MccService.WinBufAllocEx(NB_CHANNELS);
             // Six states: four digital inputs followed by the two digital outputs read back.
             this.digLogState = new MccDaq.DigitalLogicState[6];
 
@@ -128,7 +128,7 @@ namespace SyteTia
                 try
                 {
                     // loading all channels with one acquisition
-                    throwOnError(this.DaqBoard.AInScan(0, MAX_ACQ_CHANS - 1, MAX_ACQ_CHANS, ref AcquisitionSpeed, BOARDRANGE, this.acqDataMemoryHandle, ScanOptions.Background));
+                    throwOnError(this.DaqBoard.AInScan(0, NB_CHANNELS - 1, NB_CHANNELS, ref AcquisitionSpeed, BOARDRANGE, this.acqDataMemoryHandle, ScanOptions.Background));
                     // load new digital states
                     // digital inputs
                     for (int i = 0; i < 4; i++)
@@ -174,12 +174,12 @@ namespace SyteTia
                 if (this.rawDatas != null) dataMutex.WaitOne(); // making sure that we've released the mutex only if us or other
 
                 // acquire the entire array
-                this.rawDatas = new UInt16[MAX_ACQ_CHANS];
+                this.rawDatas = new UInt16[NB_CHANNELS];
                 MccDaq.MccService.WinBufToArray(
                     this.acqDataMemoryHandle,       // memory handle
                     this.rawDatas,                  // destination array
                     0,                              // index of the first element in memory to copy 
-                    MAX_ACQ_CHANS                   // number of array elements to copy
+                    NB_CHANNELS                   // number of array elements to copy
                 );
 
                 // fire the event handler
@@ -257,9 +257,9 @@ namespace SyteTia
             if (!this.processRunning || this.lastFlag != MineNoFlagEnum.NO_ERROR) return;
 
             // set outputs
-            if (voltOutputs.Length == MAX_OUT_CHANS)
+            if (voltOutputs.Length == NB_OUTPUTS)
             {
-                for (int i = 0; i < MAX_OUT_CHANS; i++)
+                for (int i = 0; i < NB_OUTPUTS; i++)
                 {
                     // A negative value leaves that channel unchanged, which lets callers update
                     // one output only; arrays of the wrong length are ignored entirely.
