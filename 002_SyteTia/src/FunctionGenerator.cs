@@ -110,6 +110,13 @@ namespace SyteTia
     /// </summary>
     public class generatorSettings
     {
+        /// <summary>
+        /// XmlSerializer needs a parameterless constructor to send the settings over the wire.
+        /// </summary>
+        public generatorSettings() : this(GeneratedFunctionMode.NONE, 0, 0, 0)
+        {
+        }
+
         public generatorSettings(GeneratedFunctionMode mode, float amplitude, float offset, float period)
         {
             this.mode = mode;

@@ -95,6 +95,23 @@ namespace BelnoNex.MineNoServiceRef {
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         BAD_BOARD_NUMBER = 6,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        COMM_DROP_ERROR = 7,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        COM_ERROR = 8,
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="DigitalOutputEnum", Namespace="http://tempuri.org/")]
+    public enum DigitalOutputEnum : int {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        DO0 = 0,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        DO1 = 1,
     }
     
     [System.CodeDom.Compiler.GeneratedCode("System.ServiceModel", "4.0.0.0")]
