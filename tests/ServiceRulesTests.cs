@@ -205,5 +205,60 @@ namespace Tests
 
             Assert.Throws<InvalidOperationException>(() => ProcessControlFunction.stringToPCF("c0+c1"));
         }
+
+        [Fact]
+        public void RestartReplacesTheRunningModule()
+        {
+            service.setIOType(ModuleType.BASIC_SIMULATOR);
+            service.setAcqChannel(3, "%", 0, 100, 0);
+            Assert.Equal(100, service.restartAcquisition());
+            // One module steps every 100 ms: about ten samples a second, not twice as many.
+            service.getData();
+            int samples = 0;
+            for (int i = 0; i < 4; i++)
+            {
+                Thread.Sleep(250);
+                samples += service.getData().Datas[3].DataValue.Count;
+            }
+            Assert.InRange(samples, 5, 13);
+        }
+
+        [Fact]
+        public void TotalizersSumTheGeneratorAndPidElements()
+        {
+            service.setAcqChannel(0, "%", 0, 100, 0);
+            service.setFunctionGenerator(generatorSettings.GeneratedFunctionMode.STEP, 10, 0, 1);
+            SetManualOutput("0.5");
+            Thread.Sleep(300);
+            service.setTotalizer(0, "g", 1000);
+            service.setTotalizer(1, "p04", 1000);
+            DateTime start = DateTime.Now;
+            List<float> generator = new List<float>(), output = new List<float>();
+            while (DateTime.Now < start.AddSeconds(1))
+            {
+                Thread.Sleep(50);
+                Acquisition data = service.getData();
+                if (data.TotalizerDatas.Count < 2) continue;
+                generator.AddRange(data.TotalizerDatas[0].ToArray());
+                output.AddRange(data.TotalizerDatas[1].ToArray());
+            }
+            double seconds = (DateTime.Now - start).TotalSeconds;
+            Assert.InRange(generator.Last(), 10 * (seconds - 0.3), 10 * (seconds + 0.1));
+            Assert.InRange(output.Last(), 0.5 * (seconds - 0.3), 0.5 * (seconds + 0.1));
+        }
+
+        [Fact]
+        public void FunctionsSubtractAndTakeRoots()
+        {
+            service.setAcqChannel(0, "%", 0, 100, 0);
+            service.setAcqChannel(3, "%", 0, 100, 0);
+            SetManualOutput("0.36");
+            service.setFunction(0, "(c0-c3)");
+            service.setFunction(1, "(√c0)");
+            Thread.Sleep(600);
+            Acquisition data = service.getData();
+            Assert.Equal(-14f, data.FunctionDatas[0].Last(), 3);
+            Assert.Equal(6f, data.FunctionDatas[1].Last(), 3);
+        }
     }
 }

@@ -195,6 +195,8 @@ namespace SyteTia
             {
                 return chosenType == ModuleType.NONE ? 0 : startAcquisition(chosenType);
             }
+            ioModule.dataReady -= new DataReadyEventHandler(manageData);
+            ioModule.stopProcess();
             switch (chosenType)
             {
                 case ModuleType.BASIC_SIMULATOR:
@@ -900,7 +902,7 @@ namespace SyteTia
             for (int i = 0; i < totalizers.Count(); i++)
             {
                 float totaCurrentValue = totalizers[i].CurrentValue;
-                int index = Convert.ToInt32(totalizers[i].ProcessID[1].ToString());
+                int index = totalizers[i].ProcessID.Length > 1 ? Convert.ToInt32(totalizers[i].ProcessID[1].ToString()) : 0;
                 switch(totalizers[i].ProcessID[0])
                 {
                     case 'c':
@@ -924,7 +926,7 @@ namespace SyteTia
                     case 'p':
                         if (pidDatas[index] != null)
                         {
-                            totaCurrentValue = totalizers[i].totalize(pidDatas[index].getCurrentData((PIDData.ElementIDEnum)totalizers[i].ProcessID[2]));
+                            totaCurrentValue = totalizers[i].totalize(pidDatas[index].getCurrentData((PIDData.ElementIDEnum)Convert.ToInt32(totalizers[i].ProcessID[2].ToString())));
                         }
                     break;
                     default:

@@ -50,10 +50,9 @@ namespace SyteTia
         private const String CONSTANTVALUE = "CONSTANT";
 
         /// <summary>
-        /// Minus appears as '_' because '-' may be a negative sign; Split uses this set to separate
-        /// operands.
+        /// Split uses this set to separate operands; minus is '-' as binaryOperator.MINUS.
         /// </summary>
-        private static char[] ALL_OPERATOR = { '+', '_', 'x', '/', 'L', 'H', '√' }; //LOW, HIGH, ROOT
+        private static char[] ALL_OPERATOR = { '+', '-', 'x', '/', 'L', 'H', '√' }; //LOW, HIGH, ROOT
         /// <summary>
         /// Parsing uses a fixed culture so '.' is always the decimal separator regardless of
         /// machine settings.
@@ -96,8 +95,7 @@ namespace SyteTia
                 }
                 else if (vs.Count() == 2 && vs[0] == "")
                 {
-                    // Removing both operand texts leaves only the operator character.
-                    textFunc = textFunc.Replace(vs[0],"");
+                    // Removing the operand text leaves only the operator character.
                     textFunc = textFunc.Replace(vs[1], "");
                     return new ProcessControlFunction(stringToUnaryFunc(textFunc), new ProcessControlFunction(vs[1]));
                 }

@@ -32,12 +32,12 @@ namespace BelnoNex
             Response.AppendHeader("Expires", "0");
             object objWatcher = typeof(System.Web.HttpRuntime).GetProperty(
             "FileChangesMonitor",
-            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public).GetValue(null, null);
-            object objDirMonSubdirs = objWatcher.GetType().GetField(
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public)?.GetValue(null, null);
+            object objDirMonSubdirs = objWatcher?.GetType().GetField(
                 "_dirMonSubdirs",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Instance).GetValue(
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Instance)?.GetValue(
                 objWatcher);
-            objDirMonSubdirs.GetType().GetMethod(
+            objDirMonSubdirs?.GetType().GetMethod(
                 "StopMonitoring",
                 System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(
                 objDirMonSubdirs, new object[] { });
@@ -416,6 +416,23 @@ namespace BelnoNex
         [System.Web.Services.WebMethod]
         public static Object loadFromServer(string filename)
         {
+            string path = ServerPath + "\\load\\" + filename + ".MineNo";
+            try
+            {
+                if (!IsPathInFolder(path, ServerPath + "\\load"))
+                {
+                    throw new Exception("Invalid file name.");
+                }
+                if (preloadFile(File.ReadAllText(path), filename + ".MineNo") == 0)
+                {
+                    return new object[] { false, loadFileExeption.Message };
+                }
+            }
+            catch (Exception e)
+            {
+                loadFileExeption = e;
+                return new object[] { false, e.Message };
+            }
             return new object[] { true };
         }
         [System.Web.Services.WebMethod]
