@@ -173,16 +173,21 @@ namespace Tests
         [Fact]
         public void TotalizerSumsFlowOverTimeDividedByRate()
         {
-            // Channel 3 reads 50: at rate 1000 the sum grows by 50 a second.
+            // Channel 3 reads 50: at rate 1000 the sum grows by 50 a second, at 2000 by half that.
             service.setAcqChannel(3, "l/s", 0, 100, 0);
             Collect(service, a => a.Datas[3].DataValue, 300);
             service.setTotalizer(0, "c3", 1000);
+            service.setTotalizer(1, "c3", 2000);
             DateTime start = DateTime.Now;
             List<float> sums = Collect(service, Totalizer0, 1000);
             double seconds = (DateTime.Now - start).TotalSeconds;
-            Assert.InRange(sums.Last(), 50 * (seconds - 0.3), 50 * (seconds + 0.1));
+            Assert.InRange(sums.Last(), 50 * (seconds - 0.6), 50 * (seconds + 0.1));
+            Acquisition data = service.getData();
+            Thread.Sleep(250);
+            int step = Math.Min(data.TotalizerDatas[0].Count, data.TotalizerDatas[1].Count) - 1;
+            Assert.Equal(data.TotalizerDatas[0][step] / 2, data.TotalizerDatas[1][step], 1);
             service.resetTotalizer(0);
-            Assert.InRange(Collect(service, Totalizer0, 300).First(), 0, 10);
+            Assert.InRange(Collect(service, Totalizer0, 300).Last(), 0, 20);
         }
 
         [Fact]

@@ -37,6 +37,7 @@ namespace Tests
             start.EnvironmentVariables["FASTCGI_PORT"] = (port < 65000 ? port + 500 : port - 500).ToString();
             start.EnvironmentVariables["NO_BUILD"] = "1";
             start.EnvironmentVariables["RUN_DIR"] = RunDir;
+            start.EnvironmentVariables.Remove("SYSFS_USB_DEVICES");
             process = Process.Start(start);
             DateTime end = DateTime.Now.AddSeconds(90);
             while (true)

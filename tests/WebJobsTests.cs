@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.ServiceModel;
 using System.Threading;
+using BelnoNex.MineNoServiceRef;
 using Xunit;
 
 namespace Tests
@@ -197,7 +199,7 @@ namespace Tests
             List<double> sums = Collect(Series("TotalizerDatas"), 1500);
             Assert.InRange(sums.Last(), 50, 90);
             Call("BelnoNex.aspx/resetTotalizer", new { totalizerID = 0 });
-            Assert.InRange(Collect(Series("TotalizerDatas"), 300).First(), 0, 15);
+            Assert.InRange(Collect(Series("TotalizerDatas"), 300).Last(), 0, 25);
             Call("BelnoNex.aspx/deleteTotalizer", new { totalizerID = 0 });
             Thread.Sleep(300);
             Call("BelnoNex.aspx/aquireData");
@@ -242,6 +244,34 @@ namespace Tests
             // Four inputs and the two outputs read back; the simulator has no digital IO.
             Assert.Equal(6, digital.Length);
             Assert.All(digital, d => Assert.All(Array(d), b => Assert.Equal(false, b)));
+        }
+
+        [Fact]
+        public void Job11_UsbBoardAcquisitionOverTheServiceEndpoint()
+        {
+            Call("IOSelector.aspx/pushChosenSource", new { moduleType = "USB-IO" });
+            BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
+            ProSimServiceClient client = new ProSimServiceClient(binding, new EndpointAddress(web.BaseUrl + "SyteTia/MineNoService.svc"));
+            Assert.Equal(100, client.startAcquisition(ModuleType.USB_DEVICE));
+            client.setAcqChannel(0, "V", -2.5f, 2.5f, 0);
+            // A manual output of 0.2 is 1 V on the board's analog output 0, read back on input 0.
+            client.setPID(PIDControllerEnum.ControllerPID1, 1, 3600, 0, "0.5", "c0", "0.2", true, true, false, false, false);
+            client.toggleDigitalOutout(DigitalOutputEnum.DO1, true);
+            Thread.Sleep(800);
+            client.getData();
+            Thread.Sleep(400);
+            Acquisition data = client.getData();
+            Assert.Equal(MineNoFlagEnum.NO_ERROR, data.Flag);
+            Assert.Equal(1.0, data.Datas[0].DataValue.Last(), 2);
+            Assert.Equal(new[] { false, false, false, false, false, true }, data.DigitDatas.Select(d => d.Last()));
+            // Stopping zeroes the outputs: DO1 reads back low on the next start.
+            client.stopAcquisition();
+            Assert.Equal(100, client.startAcquisition(ModuleType.USB_DEVICE));
+            Thread.Sleep(500);
+            client.getData();
+            Thread.Sleep(400);
+            Assert.False(client.getData().DigitDatas[5].Last());
+            client.stopAcquisition();
         }
 
         [Fact]

@@ -97,20 +97,22 @@ namespace MccDaq
 
         private static readonly Dictionary<int, Board> boards = new Dictionary<int, Board>();
         private readonly int boardNum;
+        private readonly bool installed;
 
         public MccBoard(int boardNum)
         {
             this.boardNum = boardNum;
+            installed = IsInstalled(boardNum);
         }
 
         private Board GetBoard()
         {
+            if (!installed) return null;
             lock (boards)
             {
                 Board board;
                 if (!boards.TryGetValue(boardNum, out board))
                 {
-                    if (!IsInstalled(boardNum)) return null;
                     board = new Board();
                     boards[boardNum] = board;
                 }
