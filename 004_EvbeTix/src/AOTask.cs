@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 using System.CodeDom;
 using System.Threading;
 
@@ -43,7 +43,7 @@ namespace EvbeTix
             {
                 this.SetTiming(SampleMode.ContinuousSamples, 4096, 1000.0, ClockSource.OnboardClock);
 
-                if (this.m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
+                if (this.m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors)
                 {
                     UInt32 PointsWritten;
                     double[,] dataArray = new double[1, 4096];
@@ -60,7 +60,7 @@ namespace EvbeTix
 
                     // Errors from the priming write, Start or Stop are cleared so that the later
                     // setup steps are not blocked by them.
-                    this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoErrors;
+                    this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors;
                 }
             }
         }
@@ -79,7 +79,7 @@ namespace EvbeTix
         /// </summary>
         public virtual int CreateChannels(string DevChanStr, AnalogMeasurementType MeasurementType, double MinVal, double MaxVal)
         {
-            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoErrors;
+            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 
             int board_num;
             this.m_errorInfo.ErrorCode = this.GetDevNum(DevChanStr, out board_num);
@@ -95,12 +95,12 @@ namespace EvbeTix
 
             if (this.m_taskController != null && !this.IsDeviceSupported(this.m_taskController.DeviceType))
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.DeviceNotSupported;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.DeviceNotSupported;
             }
 
             if (this.m_started)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.AlreadyStarted;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.AlreadyStarted;
             }
 
             if (this.m_errorInfo.ErrorCode != 0)
@@ -113,12 +113,12 @@ namespace EvbeTix
 
             this.m_errorInfo.ErrorCode = this.ExpandChannels(DevChanStr, ref unsortedChanStrList, ref sortedChanStrList);
 
-            if (this.m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
+            if (this.m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors)
             {
                 foreach (string chanStr in sortedChanStrList)
                 {
                     ChannelInfo chanInfo = new ChannelInfo();
-                    chanInfo.Type = ResourceType.AoChannel;
+                    chanInfo.Type = GalsarenDaq.ResourceType.AoChannel;
                     chanInfo.DeviceID = board_num;
                     chanInfo.Channel = -1;
                     chanInfo.ExtendedAioInfo.MeasurementType = MeasurementType;
@@ -134,19 +134,19 @@ namespace EvbeTix
                     switch (this.m_taskController.ErrorCode)
                     {
                         case (int)ULStat.DUPCHAN:
-                            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.DuplicateChannels;
+                            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.DuplicateChannels;
                             this.m_errorInfo.ExtErrInfo.StrErr[0] = chanStr;
                             break;
 
                         case (int)ULStat.BADCHANTYPE:
-                            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.ChannelTypeMismatch;
+                            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.ChannelTypeMismatch;
                             this.m_errorInfo.ExtErrInfo.StrErr[0] = chanStr;
                             break;
 
                         // For a rejected measurement type, StrErr[2] names the other type: Current
                         // gives "Voltage", anything else gives "Current".
                         case (int)CoreStatError.CORESTAT_BADMEASUREMENTTYPE:
-                            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.BadAnalogMeasurementType;
+                            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.BadAnalogMeasurementType;
                             this.m_errorInfo.ExtErrInfo.StrErr[0] = chanStr;
                             this.m_errorInfo.ExtErrInfo.StrErr[1] = MeasurementType.ToString();
                             if (MeasurementType == AnalogMeasurementType.Current)
@@ -170,7 +170,7 @@ namespace EvbeTix
                     }
                 }
 
-                if (this.m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
+                if (this.m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors)
                 {
                     this.m_taskController.ProcessChannels();
                 }
@@ -182,18 +182,18 @@ namespace EvbeTix
         [System.CLSCompliant(false)] 
         public virtual int WriteNChanNSamp2DF64(double Timeout, bool AutoStart, double[,] Data, out UInt32 SamplesPerChannelWritten)
         {
-            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoErrors;
+            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors;
             SamplesPerChannelWritten = 0;
             bool clkOverrun = false;
 
             if (this.m_taskController == null || this.m_taskController.ChannelInfoList.Count < 1)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoChanAdded;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoChanAdded;
                 return this.m_errorInfo.ErrorCode;
             }
             if (Data == null)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoData;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoData;
                 return this.m_errorInfo.ErrorCode;
             }
 
@@ -216,7 +216,7 @@ namespace EvbeTix
 
             if (this.m_taskController.ChannelInfoList.Count != NChan)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.DataSizeMismatch;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.DataSizeMismatch;
                 this.m_errorInfo.ExtErrInfo.StrErr[0] = this.m_taskController.ChannelInfoList.Count.ToString();
                 this.m_errorInfo.ExtErrInfo.StrErr[1] = NChan.ToString();
                 return this.m_errorInfo.ErrorCode;
@@ -224,7 +224,7 @@ namespace EvbeTix
 
             if (Timeout < -1.0 || Timeout > MAX_TIMEOUT)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.BadTimeout;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.BadTimeout;
                 return this.m_errorInfo.ErrorCode;
             }
 
@@ -236,7 +236,7 @@ namespace EvbeTix
             {
                 if (AutoStart == false)
                 {
-                    this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.CanNotSetTiming;
+                    this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.CanNotSetTiming;
                 }
                 else
                 {
@@ -301,7 +301,7 @@ namespace EvbeTix
                 // data can be queued.
                 if (this.m_sampleMode == SampleMode.FiniteSamples && this.m_samplePerChannel < 1)
                 {
-                    this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.SampPerChanInvalid;
+                    this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.SampPerChanInvalid;
                     return this.m_errorInfo.ErrorCode;
                 }
                 else
@@ -316,19 +316,19 @@ namespace EvbeTix
                     // precedence over the generic translation.
                     if (clkOverrun)
                     {
-                        this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.BufferOverrun;
+                        this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.BufferOverrun;
                     }
                     else if (this.m_taskController.ErrorCode == (int)MccDaq.ErrorInfo.ErrorCode.SampleTriggerNotReceived)
                     {
-                        this.m_errorInfo.ErrorCode = (int) ErrorInfo.ErrorCode.SampleTriggerNotReceived;
+                        this.m_errorInfo.ErrorCode = (int) EvbeTix.ErrorInfo.ErrorCode.SampleTriggerNotReceived;
                     }
                     else if (this.m_taskController.ErrorCode == (int)MccDaq.ErrorInfo.ErrorCode.ScanRateNotSupported)
                     {
-                        this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.ScanRateNotSupported;
+                        this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.ScanRateNotSupported;
                     }
                     else if (this.m_taskController.ErrorCode == (int)MccDaq.ErrorInfo.ErrorCode.InspficientWriteBufferData)
                     {
-                        m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.InspficientWriteBufferData;
+                        m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.InspficientWriteBufferData;
                         // The error text reports the number of samples supplied against the
                         // minimum the device needs for the first write.
                         m_errorInfo.ExtErrInfo.StrErr[0] = Data.GetLength(1).ToString();
@@ -347,7 +347,7 @@ namespace EvbeTix
                             // Start replaces that error.
                             int ret = this.Start();
 
-                            if (ret != (int)ErrorInfo.ErrorCode.NoErrors)
+                            if (ret != (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors)
                             {
                                 this.m_errorInfo.ErrorCode = ret;
                                 return this.m_errorInfo.ErrorCode;
@@ -356,7 +356,7 @@ namespace EvbeTix
                         else
                         {
                             // If AutoStart is true and the task is already started, report that the task has already been started.
-                            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.AlreadyStarted;
+                            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.AlreadyStarted;
                         }
                     }
                 }
@@ -365,7 +365,7 @@ namespace EvbeTix
             // A timeout overrides any earlier error, including AlreadyStarted.
             if (timeout)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.TimeOut;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.TimeOut;
             }
 
             return this.m_errorInfo.ErrorCode;

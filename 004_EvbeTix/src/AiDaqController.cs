@@ -21,7 +21,7 @@ namespace EvbeTix
         protected object updateStatusLock = new object();
 
         public AiDaqController(Int32 deviceID )
-        : base( deviceID, MccDaq.FunctionType.Ai )
+        : base( deviceID, GalsarenDaq.FunctionType.Ai )
         {
             if ( this.ErrorCode == (Int32)ErrorInfo.ErrorCode.NoErrors ) {
                 
@@ -331,7 +331,7 @@ namespace EvbeTix
                 // Digital edge trigger.
                 if( this.m_basicTrigger.Type == BasicTriggerType.DigitalEdge ) {
 
-                    if( this.m_basicTrigger.Edge == DigitalEdge.Rising ) {
+                    if( this.m_basicTrigger.Edge == TriggerEdge.Rising ) {
                         chanType = (Int32) ErrorInfo.Action.TrigRising;
                     }
                     else {
@@ -424,7 +424,7 @@ namespace EvbeTix
 
                 // Above or below an analog level.
                 else if ( this.m_gatedTrigger.Type == GatedTriggerType.AnalogLevel ) {
-                    if (this.m_gatedTrigger.Position == GatedTriggerPosition.Above) {
+                    if (this.m_gatedTrigger.Position == Position.GateAbove) {
                         chanType = (Int32)ErrorInfo.Action.GateAbove;
 
                         // Calculate trigger positions for device
@@ -454,7 +454,7 @@ namespace EvbeTix
 
                 else if ( this.m_gatedTrigger.Type == GatedTriggerType.AnalogWindow ) {
 
-                    if ( this.m_gatedTrigger.When == GatedTriggerWhen.WithinWindow ) {
+                    if ( this.m_gatedTrigger.When == TriggerWhen.InsideWindow ) {
                         chanType = (Int32)ErrorInfo.Action.TrigWinIn;
                     }
                     else {
@@ -535,7 +535,7 @@ namespace EvbeTix
                                 Int32 number = 0;
                                 // A nonzero GetSignal result, together with device support, lets
                                 // the trigger source channel be used directly.
-                                if ( 0 != ulSynchronizer.GetSignal( this.deviceID, MccDaq.Direction.SignalIn, MccDaq.Signal.StartTrig, 0, ref type, ref number )
+                                if ( 0 != ulSynchronizer.GetSignal( this.deviceID, GalsarenDaq.Direction.SignalIn, GalsarenDaq.Signal.StartTrig, 0, ref type, ref number )
                                     && DaqDevInfoApi.Instance.SupportsTriggerChannelWithoutAuxSignalRouting( this.deviceType ) ) {  // Does not require routing context.
 
                                     triggerChannel = trigSource;
@@ -563,7 +563,7 @@ namespace EvbeTix
 
         if ( this.IsExternalTrigger() ) {
             for ( Int32 i = 0; i < resourceInfos.Length; ++i ) {
-                if ( resourceInfos[i].deviceID == this.deviceID && resourceInfos[i].type == MccDaq.ResourceType.TrigRange
+                if ( resourceInfos[i].deviceID == this.deviceID && resourceInfos[i].type == GalsarenDaq.ResourceType.TrigRange
                     && resourceInfos[i].mask == (Int32) BoardInfo.DiscriminatorMask.Analog ) {  
                     upperLimitVoltage = resourceInfos[i].upperLimit;
                     lowerLimitVoltage = resourceInfos[i].lowerLimit;
@@ -655,7 +655,7 @@ namespace EvbeTix
         if ( !CheckChannelList() ) return;
 
         Boolean useHiResRate = false;
-        MccDaq.Status currentStatus = MccDaq.Status.Idle;
+        GalsarenDaq.Status currentStatus = GalsarenDaq.Status.Idle;
 
         base.Start( ref scanRate, numberOfScans );
 
@@ -736,7 +736,7 @@ namespace EvbeTix
             }
 
 
-            this.options = MccDaq.Options.Background;
+            this.options = GalsarenDaq.Options.Background;
           
             // Calculate the total buffer size required.
             if( this.preTriggerCount > 0 ) {
@@ -758,7 +758,7 @@ namespace EvbeTix
             }
             else {	// Continuous scan.
                 // Continuous scans wrap around the buffer.
-                this.options |= MccDaq.Options.Continuous | MccDaq.Options.Wrap;
+                this.options |= GalsarenDaq.Options.Continuous;
 
                 // At the slowest scan rates, allow enough resource
                 // to read 10 seconds worth of data without wrapping.
@@ -832,19 +832,19 @@ namespace EvbeTix
                 // Do not use the ExtTrigger option when retrigger, gate or pretrig is set, 
                 // it will cause the data to overflow.
                 if ( this.preTriggerCount == 0 ) {
-                    this.options |= MccDaq.Options.ExtTrigger;
+                    this.options |= GalsarenDaq.Options.ExtTrigger;
                     if ( this.m_burstIO ) {
-                        this.options |= MccDaq.Options.BurstIO;
+                        this.options |= GalsarenDaq.Options.BurstIO;
                     }   
                 }
             }
 
             else if ( this.m_burstIO ) {
-                this.options |= MccDaq.Options.BurstIO;
+                this.options |= GalsarenDaq.Options.BurstIO;
             }
 
             if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
 
                 // Release exclusive task access.
                 this.ReleaseTaskMutex( this.taskMutex );
@@ -864,30 +864,30 @@ namespace EvbeTix
             }
 
             if ( burstMode && this.functionInfo.burstSupport ) { // burst mode
-                this.options |= MccDaq.Options.BurstMode;
+                this.options |= GalsarenDaq.Options.BurstMode;
             }
 
             if ( this.externalClock ) {
-                this.options |= MccDaq.Options.ExtClock;
+                this.options |= GalsarenDaq.Options.ExtClock;
             }
 
             if ( this.m_scaleData ) {
-                this.options |= MccDaq.Options.ScaleData;
+                this.options |= GalsarenDaq.Options.ScaleData;
             }
 
             if ( useHiResRate ) {
-                this.options |= MccDaq.Options.HiResRate;
+                this.options |= GalsarenDaq.Options.HiResRate;
                 // The high-resolution rate is passed in thousandths. For example, 12.5 Hz becomes
                 // 12500.
                 this.daqScanRate = (Int32) (scanRate*1000);
             }
 
             if ( this.m_shuntCal ) {
-                this.options |= MccDaq.Options.ShuntCal;
+                this.options |= GalsarenDaq.Options.ShuntCal;
             }
             
             if ( this.m_offsetNull ) {
-                this.options |= MccDaq.Options.OffsetNull;
+                this.options |= GalsarenDaq.Options.OffsetNull;
             }
 
             if( this.preTriggerCount > 0 ) {
@@ -940,7 +940,7 @@ namespace EvbeTix
             }
 
             if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
 
                 // Stop pacer.
                 this.ulSynchronizer.StopBackground( this.deviceID, this.functionType );
@@ -1060,7 +1060,7 @@ namespace EvbeTix
         {
             if (this.TaskRunning == true) {
 
-                MccDaq.Status currentStatus = MccDaq.Status.Idle;
+                GalsarenDaq.Status currentStatus = GalsarenDaq.Status.Idle;
 
                 // TaskRunning is cleared first so the software loop threads leave their loops.
                 this.TaskRunning = false;
@@ -1069,7 +1069,7 @@ namespace EvbeTix
 
                 // Looping while still running causes setting the watchEvent,
                 // before this loops exits, causes dialogs to pop-up.
-                this.Status = MccDaq.Status.Running;
+                this.Status = GalsarenDaq.Status.Running;
 
                 // Wait for status to = idle before continuing in special case of stopping cb funcs
                 // because no status thread is used in these cases.
@@ -1086,13 +1086,13 @@ namespace EvbeTix
                     }
 
                     // This polls until the driver leaves Running.
-                    while ( this.Status == MccDaq.Status.Running ) {
+                    while ( this.Status == GalsarenDaq.Status.Running ) {
 
                         // If using cb style calls, the cb will not go back to idle until after initial trig time out.
                         if ( IsDeadDeviceErrorCode( error ) ) {
                             // A dead-device error is treated as idle, otherwise the loop would
                             // never end.
-                            currentStatus = MccDaq.Status.Idle;
+                            currentStatus = GalsarenDaq.Status.Idle;
                         }
                         else if ( this.synchronizeULCalls ) {
                             this.ulSynchronizer.GetStatus( this.deviceID, ref currentStatus, 
@@ -1108,11 +1108,11 @@ namespace EvbeTix
 
                     // A failed stop call reports Error even after the device went idle.
                     if ( error != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                     }
                 }
                 else {
-                    this.Status = MccDaq.Status.Idle;
+                    this.Status = GalsarenDaq.Status.Idle;
                 } 
             }
 
@@ -1137,7 +1137,7 @@ namespace EvbeTix
 
             if ( !CheckChannelList() ) return;
         
-            MccDaq.Status currentStatus;
+            GalsarenDaq.Status currentStatus;
             Boolean resumeWatch = false;
 
             // Check for scan completion, to keep this method very fast
@@ -1147,7 +1147,7 @@ namespace EvbeTix
 
             // The task is running or has a trigger scan pending.
             if ( this.functionInfo.pacerSupport && !this.pacerOverride ) {
-                currentStatus = MccDaq.Status.Idle;
+                currentStatus = GalsarenDaq.Status.Idle;
 
 
                 // NOTE:
@@ -1226,7 +1226,7 @@ namespace EvbeTix
                 }
 
                 // Update non-continuous
-                else if ( ( this.options & MccDaq.Options.Continuous) == 0 ) {
+                else if ( ( this.options & GalsarenDaq.Options.Continuous) == 0 ) {
 
                     // Needed when using external trigger.
                     if ( this.preTriggerCount > 0 && this.currentCount > this.m_requestedTotalCountForPretrig ) {
@@ -1290,7 +1290,7 @@ namespace EvbeTix
                 }         
 
                 if ( ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                 }
 
                 if ( resumeWatch ) {
@@ -1305,14 +1305,14 @@ namespace EvbeTix
                 // at the correct time.
                 if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
 
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                 }
                 else {
                     if ( this.TaskRunning ){
-                        this.Status = MccDaq.Status.Running;
+                        this.Status = GalsarenDaq.Status.Running;
                     }
                     else {
-                        this.Status = MccDaq.Status.Idle;
+                        this.Status = GalsarenDaq.Status.Idle;
                     }
                 }
             }
@@ -1338,7 +1338,7 @@ namespace EvbeTix
                     this.UpdateStatus();
 
                     // Wait for scan complete or error.
-                    while (this.Status == MccDaq.Status.Running) {
+                    while (this.Status == GalsarenDaq.Status.Running) {
                         try {
                             this.UpdateStatus();
                             Thread.Sleep( 1 );
@@ -1565,7 +1565,7 @@ namespace EvbeTix
                     this.UpdateStatus();
 
                     // Wait for scan complete or error.
-                    while (this.Status == MccDaq.Status.Running) {
+                    while (this.Status == GalsarenDaq.Status.Running) {
                         try {
                             this.UpdateStatus();
                             Thread.Sleep( 1 );
@@ -1706,7 +1706,7 @@ namespace EvbeTix
 
 
                     // Wait for scan complete or error.
-                    while (this.Status == MccDaq.Status.Running) {
+                    while (this.Status == GalsarenDaq.Status.Running) {
                         try {
                             this.UpdateStatus();
                             Thread.Sleep( 1 );
@@ -1869,7 +1869,7 @@ namespace EvbeTix
 
 
                 
-    private unsafe Single GetAiValue( MccDaq.ChannelInfo channelInfo )
+    private unsafe Single GetAiValue( GalsarenDaq.ChannelInfo channelInfo )
     {
         Int64 sampleData = 0;
         Single dataValue = 0.0f;
@@ -1885,12 +1885,12 @@ namespace EvbeTix
 
             Int32 scanRate = 50;
             this.ErrorCode = this.ulSynchronizer.AiScan( this.deviceID, channelInfo.Channel, channelInfo.Channel, 2, ref scanRate, 
-                    channelInfo.Scale, this.memory.Handle, MccDaq.Options.ScaleData );
+                    channelInfo.Scale, this.memory.Handle, GalsarenDaq.Options.ScaleData );
             if ( this.ErrorCode == (Int32)ErrorInfo.ErrorCode.NotHardwarePacedPeriod ) {
                 // The scan is retried at 1 Hz when the device rejects 50 Hz as not hardware-paced.
                 scanRate = 1;
                 this.ErrorCode = this.ulSynchronizer.AiScan( this.deviceID, channelInfo.Channel, channelInfo.Channel, 2, ref scanRate,
-                    channelInfo.Scale, this.memory.Handle, MccDaq.Options.ScaleData );
+                    channelInfo.Scale, this.memory.Handle, GalsarenDaq.Options.ScaleData );
             }
             if ( this.ErrorCode == (Int32) ErrorInfo.ErrorCode.BadChannelCount ) {
                 this.ErrorCode = (Int32) ErrorInfo.ErrorCode.OptionNotSupported;
@@ -1909,16 +1909,16 @@ namespace EvbeTix
             // Request a temperature measurement.
             if ( channelInfo.ExtendedAioInfo.MeasurementType == AnalogMeasurementType.Temperature ) {
                 this.ErrorCode = ulSynchronizer.Tin( this.deviceID, channelInfo.Channel, channelInfo.Scale,
-                                     out dataValue, MccDaq.TinOptions.Filter );
+                                     out dataValue, GalsarenDaq.TinOptions.Filter );
                 // Tin already returns degrees, so no scaling is applied below.
                 temperature = true;
             }
             else {
-                this.ErrorCode = ulSynchronizer.AIn32( this.deviceID, channelInfo.Channel, channelInfo.Scale, out sampleData, MccDaq.Options.Default );
+                this.ErrorCode = ulSynchronizer.AIn32( this.deviceID, channelInfo.Channel, channelInfo.Scale, out sampleData, GalsarenDaq.Options.Default );
             }
         }
         else if ( this.functionInfo.winBufAllocSize == 32 ) {
-            this.ErrorCode = ulSynchronizer.AIn32( this.deviceID, channelInfo.Channel, channelInfo.Scale, out sampleData, MccDaq.Options.Default );
+            this.ErrorCode = ulSynchronizer.AIn32( this.deviceID, channelInfo.Channel, channelInfo.Scale, out sampleData, GalsarenDaq.Options.Default );
         }
         else {
             this.ErrorCode = ulSynchronizer.AIn( this.deviceID, channelInfo.Channel,  channelInfo.Scale, out sampleData );
@@ -1958,11 +1958,11 @@ namespace EvbeTix
             }
 
             if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
-                this.Status    = MccDaq.Status.Error;
+                this.Status    = GalsarenDaq.Status.Error;
                 break;
             }
 
-            this.Status    = MccDaq.Status.Running;
+            this.Status    = GalsarenDaq.Status.Running;
 
             m_swPacedDataMutex.ReleaseMutex();
             // This sleeps half the scan period between passes.
@@ -2007,11 +2007,11 @@ namespace EvbeTix
                 m_swPacedDataMutex.ReleaseMutex();
 
                 if ( ErrorCode != (Int32)ErrorInfo.ErrorCode.NoErrors ) {
-                    this.Status    = MccDaq.Status.Error;
+                    this.Status    = GalsarenDaq.Status.Error;
                     break;
                 }
 
-                this.Status    = MccDaq.Status.Running;
+                this.Status    = GalsarenDaq.Status.Running;
 
                 ++this.ScanCount;
 
@@ -2073,7 +2073,7 @@ namespace EvbeTix
 
         // Can't scan while a task is running.
         if ( this.TaskRunning ) {
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             this.ErrorCode = (Int32) ErrorInfo.ErrorCode.UnAllocatedMemory;
             return;
         }
@@ -2105,7 +2105,7 @@ namespace EvbeTix
             // Check for errors.
             if ( ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors )	{
                 this.ScanCount = 0;
-                this.Status    = MccDaq.Status.Error;
+                this.Status    = GalsarenDaq.Status.Error;
                 this.ReleaseTaskMutex( this.taskMutex );
                 return;
             }
@@ -2117,7 +2117,7 @@ namespace EvbeTix
                 this.scanIndex = 0;
             }
             this.ScanCount = 1;			
-            this.Status    = MccDaq.Status.Idle;
+            this.Status    = GalsarenDaq.Status.Idle;
 
             
             long timerCount = m_SingleIoStopWatch.ElapsedTicks;
@@ -2144,7 +2144,7 @@ namespace EvbeTix
 
     
 
-    public override void AddChannel( MccDaq.ChannelInfo channelInfo )
+    public override void AddChannel( GalsarenDaq.ChannelInfo channelInfo )
     {
 
 
@@ -2155,44 +2155,44 @@ namespace EvbeTix
         base.AddChannel( channelInfo );
 
         // Check for some possible errors.
-        if ( !this.FunctionSupported( MccDaq.SupportMask.AiSupport ) ) {
+        if ( !this.FunctionSupported( GalsarenDaq.SupportMask.AiSupport ) ) {
             this.ErrorCode = (Int32) ErrorInfo.ErrorCode.FunctionNotSupported;
-            this.Status    = MccDaq.Status.Error;
+            this.Status    = GalsarenDaq.Status.Error;
             return;
         }
 
         if ( !this.IsValidDevice( channelInfo.DeviceID ) ) {
             this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BadDevNum;
-            this.Status    = MccDaq.Status.Error;
+            this.Status    = GalsarenDaq.Status.Error;
             return ; 
         }
 
-        if ( !MccDaq.DeviceDetected( this.deviceID, false ) ) {
+        if ( !GalsarenDaq.DeviceDetected( this.deviceID, false ) ) {
             this.ErrorCode = (Int32) ErrorInfo.ErrorCode.NotDaqDevice;
-            this.Status    = MccDaq.Status.Error;
+            this.Status    = GalsarenDaq.Status.Error;
             return; 
         }
 
-        if ( channelInfo.Type != MccDaq.ResourceType.AiChannel ) {
+        if ( channelInfo.Type != GalsarenDaq.ResourceType.AiChannel ) {
             this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BoardIsNotAnalog;
-            this.Status    = MccDaq.Status.Error;
+            this.Status    = GalsarenDaq.Status.Error;
             return; 
         }
 
         if ( !this.ValidateChannel( channelInfo ) ) {
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
         }
 
         if ( !MeasurementTypeSupported( channelInfo ) ) {
             this.ErrorCode = (Int32) ErrorInfo.ErrorCode.NotSupported;
-            this.Status    = MccDaq.Status.Error;
+            this.Status    = GalsarenDaq.Status.Error;
             return; 
         }
 
         // Handle temperature measurement.
         Int32 scale = 0;
-        MccDaq.ResourceInfo resourceInfo;
+        GalsarenDaq.ResourceInfo resourceInfo;
 
         // Temperature channels take the scale chosen by IsAiControllerTempChannel instead of one
         // matched from the requested limits.
@@ -2214,7 +2214,7 @@ namespace EvbeTix
       
         // An error set while the range was looked up stops the add here.
         if ( ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
         }
 
@@ -2231,7 +2231,7 @@ namespace EvbeTix
             for ( Int32 chan = 0; chan < this.ChannelInfoList.Count; ++chan ) {
                 if ( this.ChannelInfoList[chan].Channel == channelInfo.Channel ) {
                     this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BadChannel;
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                     return;
                 }
             }
@@ -2245,7 +2245,7 @@ namespace EvbeTix
                     // one added.
                     if ( lastChannelNum+1 != channelInfo.Channel ) {
                         this.ErrorCode = (Int32) ErrorInfo.ErrorCode.ChannelsNotContiguous;
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                         return;
                     }
                 }
@@ -2266,7 +2266,7 @@ namespace EvbeTix
                     Int32 lastChannelNum = this.ChannelInfoList[this.ChannelInfoList.Count-1].Channel;
                     if ( lastChannelNum+1 != channelInfo.Channel ) {
                         this.ErrorCode = (Int32) ErrorInfo.ErrorCode.ChannelsNotContiguous;
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                         return;
                     }
                 }
@@ -2280,18 +2280,18 @@ namespace EvbeTix
             for ( Int32 chan = 0; chan < this.ChannelInfoList.Count; ++chan ) {
                 if ( this.ChannelInfoList[chan].Channel == channelInfo.Channel )	{
                     this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BadChannel;
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                     return;
                 }
                 // Without a queue, every channel must request the same range.
                 if( this.ChannelInfoList[chan].ExtendedAioInfo.RequestedUpperLimit != channelInfo.ExtendedAioInfo.RequestedUpperLimit ) {
                     this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BadDataRange;
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                     return;
                 }
                 if( this.ChannelInfoList[chan].ExtendedAioInfo.RequestedLowerLimit != channelInfo.ExtendedAioInfo.RequestedLowerLimit ) {
                     this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BadDataRange;
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                     return;
                 }
             }
@@ -2299,7 +2299,7 @@ namespace EvbeTix
             if ( this.channelInfoList.Count > 0	&& 
                 (channelInfo.Channel - this.channelInfoList[this.channelInfoList.Count-1].Channel) != 1 ) {
                 this.ErrorCode = (Int32) ErrorInfo.ErrorCode.BadAChan;
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
                 return;
             }
             channelInfo.DataIndex = this.channelInfoList.Count;
@@ -2310,7 +2310,7 @@ namespace EvbeTix
         }
     }
 
-        protected override Boolean ValidateChannelType( MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo )
+        protected override Boolean ValidateChannelType( GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo )
         {
             String resourceName  = channelInfo.Name;
             

@@ -21,7 +21,7 @@ namespace EvbeTix
         /// Constructor that allows you to specify which board to associate with this instance of the class.  
         /// </summary>
         /// <param name="deviceID">the device index number to associate with this instance of this class</param>
-        public AoDaqController(int deviceID) : base(deviceID, MccDaq.FunctionType.Ao)
+        public AoDaqController(int deviceID) : base(deviceID, GalsarenDaq.FunctionType.Ao)
         {
             if (ErrorCode == 0)
             {
@@ -133,7 +133,7 @@ namespace EvbeTix
                 if (currentFloatValue < channelInfo.ExtendedAioInfo.RequestedLowerLimit
                     || currentFloatValue > channelInfo.ExtendedAioInfo.RequestedUpperLimit)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ErrorCode = 3119;
                     m_overrangeData = currentFloatValue;
                     m_overrangeChannel = i;
@@ -182,7 +182,7 @@ namespace EvbeTix
             // ErrorCode holds only the result of the last AOut, so an error on an earlier channel
             // can be overwritten by a later success.
             if (ErrorCode != 0)
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
             else
             {
                 // One single-point write counts as one sample per channel and one scan.
@@ -228,7 +228,7 @@ namespace EvbeTix
                 if (currentDoubleValue < channelInfo.ExtendedAioInfo.RequestedLowerLimit
                     || currentDoubleValue > channelInfo.ExtendedAioInfo.RequestedUpperLimit)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ErrorCode = 3119;
                     m_overrangeData = currentDoubleValue;
                     m_overrangeChannel = i;
@@ -272,7 +272,7 @@ namespace EvbeTix
             m_SingleIoStopWatch.Stop();
 
             if (ErrorCode != 0)
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
             else
             {
                 TotalSamplesPerChannelReceivedByDevice++;
@@ -297,7 +297,7 @@ namespace EvbeTix
             if (!CheckChannelList())
                 return;
 
-            MccDaq.Status status = MccDaq.Status.Idle;
+            GalsarenDaq.Status status = GalsarenDaq.Status.Idle;
             Boolean hiresRate = false;
 
             currentCount = 0;
@@ -350,7 +350,7 @@ namespace EvbeTix
                 // SetNextScanData.
                 if (memory.Handle == System.IntPtr.Zero || m_outputBufferEmpty)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ErrorCode = 3114;
                     ReleaseTaskMutex(taskMutex);
                     return;
@@ -363,9 +363,9 @@ namespace EvbeTix
                     WriteToBufferOnRestart(m_startBuffer);
                 }
 
-                options = MccDaq.Options.Background;
+                options = GalsarenDaq.Options.Background;
                 if (numberOfScans == 0)
-                    options |= MccDaq.Options.Continuous;
+                    options |= GalsarenDaq.Options.Continuous;
 
                 if (IOtechDesigned && !nonStreamedIO)
                 {
@@ -394,37 +394,37 @@ namespace EvbeTix
 
                 m_numberOfRequestedSamples = numberOfScans;
 
-                if (m_triggerMode == TriggerMode.Basic && m_basicTrigger.Type != BasicTriggerType.Software) //trigger is used for analog out
+                if (m_triggerMode == TriggerMode.Basic && m_basicTrigger.Type != BasicTriggerType.None) //trigger is used for analog out
                 {
                     ErrorCode = SetTrigger();
-                    options = options | MccDaq.Options.ExtTrigger;
+                    options = options | GalsarenDaq.Options.ExtTrigger;
                 }
                 else if (m_triggerMode == TriggerMode.Gated && m_gatedTrigger.Type != GatedTriggerType.None)
                 {
                     ErrorCode = SetTrigger();
-                    options = options | MccDaq.Options.ExtTrigger;
+                    options = options | GalsarenDaq.Options.ExtTrigger;
                 }
 
                 if (externalClock)
-                    options = options | MccDaq.Options.ExtClock;
+                    options = options | GalsarenDaq.Options.ExtClock;
 
                 if (functionInfo.simultSupport)
                 {
-                    options = options | MccDaq.Options.Simultaneous;
+                    options = options | GalsarenDaq.Options.Simultaneous;
                 }
 
                 if (adcClock)
-                    options = options | MccDaq.Options.AdcClock;
+                    options = options | GalsarenDaq.Options.AdcClock;
 
                 if (AdcClockTrig)
-                    options = options | MccDaq.Options.AdcClockTrig;
+                    options = options | GalsarenDaq.Options.AdcClockTrig;
 
                 if (nonStreamedIO)
-                    options = options | MccDaq.Options.NonStreamedIO;
+                    options = options | GalsarenDaq.Options.NonStreamedIO;
 
                 if (hiresRate)
                 {
-                    options = options | MccDaq.Options.HiResRate;
+                    options = options | GalsarenDaq.Options.HiResRate;
                     // Hi-res mode passes the rate in thousandths. For example, 12.5 Hz is sent as
                     // 12500 and is divided back after AoScan returns.
                     daqScanRate = (int)(1000 * scanRate);
@@ -462,7 +462,7 @@ namespace EvbeTix
                         ErrorCode = 3012;
                     if (ErrorCode == 22)
                         ErrorCode = 3134;
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ulSynchronizer.StopBackground(deviceID, functionType);
                     ReleaseTaskMutex(taskMutex);
                     return;
@@ -475,7 +475,7 @@ namespace EvbeTix
 
                 if (ErrorCode != 0)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ulSynchronizer.StopBackground(deviceID, functionType);
                     ReleaseTaskMutex(taskMutex);
                     return;
@@ -525,7 +525,7 @@ namespace EvbeTix
                 // Start.
                 if (alphaBuffer == null)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ErrorCode = 1273;
                     ReleaseTaskMutex(taskMutex);
                     return;
@@ -585,7 +585,7 @@ namespace EvbeTix
                                 if (currentFloatValue < channelInfo.ExtendedAioInfo.RequestedLowerLimit ||
                                     currentFloatValue > channelInfo.ExtendedAioInfo.RequestedUpperLimit)
                                 {
-                                    Status = MccDaq.Status.Error;
+                                    Status = GalsarenDaq.Status.Error;
                                     ErrorCode = 3119;
                                     m_overrangeData = currentFloatValue;
                                     m_overrangeChannel = j;
@@ -607,11 +607,11 @@ namespace EvbeTix
 
                             if (ErrorCode != 0)
                             {
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 break;
                             }
 
-                            Status = MccDaq.Status.Running;
+                            Status = GalsarenDaq.Status.Running;
                             ScanStarted = true;
 
                             if (ErrorCode == 0)
@@ -690,7 +690,7 @@ namespace EvbeTix
                                 if (currentFloatValue < channelInfo.ExtendedAioInfo.RequestedLowerLimit ||
                                     currentFloatValue > channelInfo.ExtendedAioInfo.RequestedUpperLimit)
                                 {
-                                    Status = MccDaq.Status.Error;
+                                    Status = GalsarenDaq.Status.Error;
                                     ErrorCode = 3119;
                                     m_overrangeData = currentFloatValue;
                                     m_overrangeChannel = j;
@@ -741,11 +741,11 @@ namespace EvbeTix
 
                             if (ErrorCode != 0)
                             {
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 break;
                             }
 
-                            Status = MccDaq.Status.Running;
+                            Status = GalsarenDaq.Status.Running;
                             ScanStarted = true;
 
                             if (ErrorCode == 0)
@@ -795,7 +795,7 @@ namespace EvbeTix
                 return;
 
             Boolean autostatus;
-            MccDaq.Status tmpStatus;
+            GalsarenDaq.Status tmpStatus;
             if (functionInfo.pacerSupport && !pacerOverride && RealTimeOutput)
             {
                 autostatus = AutoStatus;
@@ -807,7 +807,7 @@ namespace EvbeTix
                     errorCodeMutex.WaitOne();
                 }
 
-                tmpStatus = MccDaq.Status.Idle;
+                tmpStatus = GalsarenDaq.Status.Idle;
                 if (ErrorCode == 0)
                 {
                     ErrorCode = ulSynchronizer.GetStatus(deviceID, ref tmpStatus, ref currentCount, ref currentIndex, functionType);
@@ -835,7 +835,7 @@ namespace EvbeTix
                 }
 
                 if (ErrorCode != 0)
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
 
                 base.UpdateStatus();
 
@@ -848,7 +848,7 @@ namespace EvbeTix
             else
             {
                 if (ErrorCode != 0)
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
 
                 base.UpdateStatus();
             }
@@ -1110,9 +1110,9 @@ namespace EvbeTix
             bool scanDataTotalCountIncreased = false;
 
             // A new write clears any earlier error state.
-            if (Status == MccDaq.Status.Error)
+            if (Status == GalsarenDaq.Status.Error)
             {
-                Status = MccDaq.Status.Idle;
+                Status = GalsarenDaq.Status.Idle;
                 ErrorCode = 0;
             }
 
@@ -1327,7 +1327,7 @@ namespace EvbeTix
             // TaskRunning must be false before the joins, because every worker loop polls it.
             // Joining first would block forever.
             TaskRunning = false;
-            MccDaq.Status tmpStatus = MccDaq.Status.Idle;
+            GalsarenDaq.Status tmpStatus = GalsarenDaq.Status.Idle;
 
             m_overwritingOldScanData = false;
             base.Stop();
@@ -1369,7 +1369,7 @@ namespace EvbeTix
 
             // Forced to Running so the poll loop below runs at least once, until the UL reports
             // the scan is no longer running.
-            Status = MccDaq.Status.Running;
+            Status = GalsarenDaq.Status.Running;
 
             if (functionInfo.pacerSupport && !pacerOverride)
             {
@@ -1379,10 +1379,10 @@ namespace EvbeTix
                     // A finite scan still running at Stop is reported as error 3115, stopped
                     // before completion.
                     this.UpdateStatus();
-                    if (Status == MccDaq.Status.Running)
+                    if (Status == GalsarenDaq.Status.Running)
                     {
                         ErrorCode = 3115;
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                     }
                 }
 
@@ -1393,10 +1393,10 @@ namespace EvbeTix
 
                 // The loop ends only when the UL status leaves Running. The errorCode here stays
                 // 0, so the dead-device branch never runs.
-                while (Status == MccDaq.Status.Running)
+                while (Status == GalsarenDaq.Status.Running)
                 {
                     if (IsDeadDeviceErrorCode(errorCode))
-                        tmpStatus = MccDaq.Status.Idle;
+                        tmpStatus = GalsarenDaq.Status.Idle;
                     else
                     {
                         if (synchronizeULCalls)
@@ -1408,7 +1408,7 @@ namespace EvbeTix
                 }
             }
             else
-                Status = MccDaq.Status.Idle;
+                Status = GalsarenDaq.Status.Idle;
 
             ReleaseTaskMutex(taskMutex);
         }
@@ -1422,51 +1422,51 @@ namespace EvbeTix
         /// Validates a new channel and adds it. Any failure sets ErrorCode and Status to Error
         /// without adding the channel.
         /// </summary>
-        public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+        public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
         {
             ErrorCode = 0;
 
             base.AddChannel(channelInfo);
 
-            Status = MccDaq.Status.Idle;
+            Status = GalsarenDaq.Status.Idle;
 
-            if (!FunctionSupported(MccDaq.SupportMask.AoSupport))
+            if (!FunctionSupported(GalsarenDaq.SupportMask.AoSupport))
             {
                 ErrorCode = 3008;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!IsValidDevice(channelInfo.DeviceID))
             {
                 ErrorCode = 3013;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (!MccDaq.DeviceDetected(deviceID, false))
+            if (!GalsarenDaq.DeviceDetected(deviceID, false))
             {
                 ErrorCode = 3000;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (channelInfo.Type != MccDaq.ResourceType.AoChannel)
+            if (channelInfo.Type != GalsarenDaq.ResourceType.AoChannel)
             {
                 ErrorCode = 3007; 
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
             if (!ValidateChannel(channelInfo))
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!MeasurementTypeSupported(channelInfo))
             {
                 ErrorCode = 3009;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
@@ -1477,7 +1477,7 @@ namespace EvbeTix
                 if (channelInfoList[i].Channel == channelInfo.Channel)
                 {
                     ErrorCode = 3002; 
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     return;
                 }
                 // Unless the device ignores ranges, every channel must request the same range as
@@ -1487,13 +1487,13 @@ namespace EvbeTix
                     if (channelInfoList[i].ExtendedAioInfo.RequestedUpperLimit != channelInfo.ExtendedAioInfo.RequestedUpperLimit)
                     {
                         ErrorCode = 3005; 
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                         return;
                     }
                     if (channelInfoList[i].ExtendedAioInfo.RequestedLowerLimit != channelInfo.ExtendedAioInfo.RequestedLowerLimit)
                     {
                         ErrorCode = 3005; 
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                         return;
                     }
                 }
@@ -1506,19 +1506,19 @@ namespace EvbeTix
                 if (channelInfo.Channel - channelInfoList[channelInfoList.Count - 1].Channel != 1)
                 {
                     ErrorCode = 3004; 
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     return;
                 }
             }
 
-            MccDaq.ResourceInfo info = GetRangeInfoFromLimits(channelInfo.ExtendedAioInfo.RequestedUpperLimit, channelInfo.ExtendedAioInfo.RequestedLowerLimit, channelInfo.ExtendedAioInfo.MeasurementType);
+            GalsarenDaq.ResourceInfo info = GetRangeInfoFromLimits(channelInfo.ExtendedAioInfo.RequestedUpperLimit, channelInfo.ExtendedAioInfo.RequestedLowerLimit, channelInfo.ExtendedAioInfo.MeasurementType);
             channelInfo.Scale = info.code;
             channelInfo.LowerLimit = info.lowerLimit;
             channelInfo.UpperLimit = info.upperLimit;
 
             if (ErrorCode != 0)
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
@@ -1537,7 +1537,7 @@ namespace EvbeTix
             {
                 if (m_basicTrigger.Type == BasicTriggerType.DigitalEdge)
                 {
-                    if (m_basicTrigger.Edge == DigitalEdge.Falling)
+                    if (m_basicTrigger.Edge == TriggerEdge.Falling)
                         type = 12;
                     else
                         type = 13;
@@ -1567,7 +1567,7 @@ namespace EvbeTix
                     //Set the digital event source as the 16 bit port in the current device.
                     CbwApi.Instance.SetConfig(2, deviceID, 0, 345, m_basicTrigger.TriggerChannel);
                     //Port to be used for pattern trigger should be set as input.
-                    ulSynchronizer.DConfigPort(deviceID, m_basicTrigger.TriggerChannel, MccDaq.Direction.SignalIn);
+                    ulSynchronizer.DConfigPort(deviceID, m_basicTrigger.TriggerChannel, GalsarenDaq.Direction.SignalIn);
                     return ulSynchronizer.SetTrigger(deviceID, type, (ushort)m_basicTrigger.PortMask, (ushort)m_basicTrigger.Pattern);
                 }
                 
@@ -1578,7 +1578,7 @@ namespace EvbeTix
         }
 
         [Obfuscation(Exclude= false, Feature= "default", StripAfterObfuscation= false)]
-        protected override Boolean ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+        protected override Boolean ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
         {
             string name = channelInfo.Name;
             try
@@ -1620,7 +1620,7 @@ namespace EvbeTix
                     this.totalCount = this.totalCount * 2;
             }
 
-            if (FunctionType == MccDaq.FunctionType.Do && digitalWidth == PortWidth.ThirtyTwoBits)
+            if (FunctionType == GalsarenDaq.FunctionType.Do && digitalWidth == PortWidth.ThirtyTwoBits)
                 this.totalCount = this.totalCount * 2;
 
             memory.Allocate(totalCount);

@@ -55,7 +55,7 @@ namespace EvbeTix
 			CounterMeasurement CounterMeasurement
 			)
 		{
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 
 			// Select the type of clocking to use for the entire task now. We can't
 			// mix implicit and other timing types during the task.
@@ -73,7 +73,7 @@ namespace EvbeTix
             int devNum;
 			m_errorInfo.ErrorCode = GetDevNum(DevChanStr, out devNum);
 
-			if (m_errorInfo.ErrorCode != ErrorInfo.ErrorCode.NoErrors)
+			if (m_errorInfo.ErrorCode != EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 			{
 				return m_errorInfo.ErrorCode;
 			} // end of if (m_errorInfo.ErrorCode != ErrorInfo.ErrorCode.NoErrors)
@@ -82,7 +82,7 @@ namespace EvbeTix
 			if (m_taskController == null)
 			{
 				m_errorInfo.ErrorCode = CreateIOController(devNum, IOTaskType.CounterInput);// Uses device type method.
-				if (m_errorInfo.ErrorCode != ErrorInfo.ErrorCode.NoErrors)
+				if (m_errorInfo.ErrorCode != EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 				{
 					return m_errorInfo.ErrorCode;
 				} // end of if (m_errorInfo.ErrorCode != ErrorInfo.ErrorCode.NoErrors)
@@ -105,10 +105,10 @@ namespace EvbeTix
 
             if (m_started)
             {
-                m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.TaskIsStarted;
+                m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.TaskIsStarted;
             } // end of if (m_started)
 
-			if (m_errorInfo.ErrorCode != ErrorInfo.ErrorCode.NoErrors)
+			if (m_errorInfo.ErrorCode != EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 			{
 				return m_errorInfo.ErrorCode;
 			} // end of if (m_errorInfo.ErrorCode != ErrorInfo.ErrorCode.NoErrors)
@@ -131,17 +131,17 @@ namespace EvbeTix
 
 				if (chanNum < m_taskController.FirstCounterIndex)
 				{
-					m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterChanNumber;
+					m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterChanNumber;
 					// Only the last offending channel's name is kept in the error text. The check
 					// runs over every channel in the list.
 					m_errorInfo.ExtErrInfo.StrErr[0] = "Ci" + chanNum.ToString(); ;
 				}
 			} // end of foreach(string chanStr in deviceChannelList)
 
-			if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors)
+			if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 			{
 
-				if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors)
+				if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 				{
 					foreach(string chanStr in deviceChannelList)
 					{
@@ -155,7 +155,7 @@ namespace EvbeTix
 						if (relativeChannel < 0 ||
 							relativeChannel >= m_taskController.FunctionInfo.numberOfChannels)
 						{
-							m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterChanNumber;
+							m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterChanNumber;
 							m_errorInfo.ExtErrInfo.StrErr[0] = "Ci" + channelNum.ToString();;
     						break;
 						} // end of if 
@@ -174,7 +174,7 @@ namespace EvbeTix
                         channelOrderArray[relativeChannel] = channelOrder++;
 					} // End of foreach
 
-					if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors)
+					if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 					{
                         // We start with the lowest channel and work to the top bit, adding dummy channels
                         // where no channel was selected
@@ -199,8 +199,8 @@ namespace EvbeTix
                             // No matter what happens, either this channel is a selected channel or it is a
                             // filler channel, and the dataIndex value is set at this point.
                             int dataIndex = 0;
-                            MccDaq.ChannelInfo prevChannelInfo = PreviouslyAddedChannel(channelNum);
-                            MccDaq.ChannelInfo channelInfo = null;
+                            GalsarenDaq.ChannelInfo prevChannelInfo = PreviouslyAddedChannel(channelNum);
+                            GalsarenDaq.ChannelInfo channelInfo = null;
 
                             if (prevChannelInfo != null)
                             {
@@ -217,8 +217,8 @@ namespace EvbeTix
                             } // end of if (prevChannelInfo != null)
                             else
                             {
-                                channelInfo = new MccDaq.ChannelInfo();
-                                channelInfo.Type = MccDaq.ResourceType.CiChannel;
+                                channelInfo = new GalsarenDaq.ChannelInfo();
+                                channelInfo.Type = GalsarenDaq.ResourceType.CiChannel;
                                 channelInfo.DeviceID = devNum;
                                 channelInfo.Channel = channelNum;
                                 channelInfo.Name = "Ci" + channelNum.ToString();
@@ -307,13 +307,13 @@ namespace EvbeTix
                             {
                                 case 3006:
                                 {
-                                    m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterChanNumber;
+                                    m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterChanNumber;
                                     m_errorInfo.ExtErrInfo.StrErr[0] = "Ci" + channelNum.ToString();
                                     break;
                                 } // end of case
                                 case 3007:
                                 {
-                                    m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterChansExceed;
+                                    m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterChansExceed;
                                     m_errorInfo.ExtErrInfo.StrErr[0] = "Ci" + channelNum.ToString();
                                     break;
                                 } // end of case
@@ -341,13 +341,13 @@ namespace EvbeTix
 
                 // Runs only after every channel has been added, so the check sees the combined set
                 // of measurement types on the controller.
-                if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors && !((CiDaqController) m_taskController).ValidateCounterMeasurementTypes())
+                if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors && !((CiDaqController) m_taskController).ValidateCounterMeasurementTypes())
                 {
-                    m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.ChannelMeasurementTypeInvalid;
+                    m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.ChannelMeasurementTypeInvalid;
                 } // end of if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors &&
                     // !((CiDaqController) m_taskController).ValidateCounterMeasurementTypes())
 
-                if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors)
+                if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors)
 				{
 					// Channels are processed only when every step has succeeded. ActiveChannels is
 					// updated only in that case.
@@ -393,7 +393,7 @@ namespace EvbeTix
 
             CiDaqController ciTaskController = m_taskController as CiDaqController;
 
-            foreach (MccDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
+            foreach (GalsarenDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
             {
                 // Check for a device feature to do measurements on its own, and if it doesn't
                 // have one, throw an error.
@@ -404,18 +404,18 @@ namespace EvbeTix
                         channelInfo.ExtendedCiInfo.MeasurementType == CounterMeasurement.PulseWidth ||
                         channelInfo.ExtendedCiInfo.MeasurementType == CounterMeasurement.Timing)
                     {
-                        m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.UnsupportedTiming;
+                        m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.UnsupportedTiming;
                     } // end of if (channelInfo.ExtendedCiInfo.MeasurementType == CounterMeasurement.Frequency ||
                     // channelInfo.ExtendedCiInfo.MeasurementType == CounterMeasurement.Period ||
                     // channelInfo.ExtendedCiInfo.MeasurementType == CounterMeasurement.PulseWidth)
                 } // end of if (((CiDaqController) m_taskController).CanDoInternalHardwareMeasurements == false)
             } // end of foreach (MccDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
 
-            if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors)
+            if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors)
             {
                 if (m_taskController.ValidateTimingInfo(pacerMode) == false)
                 {
-                    m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.InvalidTimingInfo;
+                    m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.InvalidTimingInfo;
                     return m_errorInfo.ErrorCode;
                 } // end of if(m_taskController.ValidateTimingInfo(pacerMode) == false)
                 else
@@ -430,19 +430,19 @@ namespace EvbeTix
 
         public override int SetTimingImplicit(SampleMode SampMode, int SampPerChan)
 		{
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 
 			// Implicit timing is refused for tasks whose channels were created as CountEdges.
 			if (implicitTimingSupported == false)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.ImplicitTimingNotSupported;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.ImplicitTimingNotSupported;
 				return m_errorInfo.ErrorCode;
 			} // end of if (implicitTimingSupported == false)
 
 			if (m_taskController == null ||
                 m_taskController.ChannelInfoList.Count < 1)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoChannelsPresent;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoChannelsPresent;
 				return m_errorInfo.ErrorCode;
 			} // end of if (m_taskController == null ||
 			// m_taskController.ChannelInfoList.Count < 1)
@@ -453,16 +453,16 @@ namespace EvbeTix
 			// The settings are saved only when both checks pass.
 			if (SampPerChan < 0)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NumPerTrigger;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NumPerTrigger;
 			} // end of if (SampPerChan < 0)
 
 			// Do data clock frequency validation for a timing type
             if (m_taskController.ValidateTimingInfo(true) == false)
             {
-            	m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.ImplicitTimingNotSupported;
+            	m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.ImplicitTimingNotSupported;
             } // end of if (m_taskController.ValidateTimingInfo() == false)
 
-			if (m_errorInfo.ErrorCode == ErrorInfo.ErrorCode.NoErrors) // save the device settings
+			if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors) // save the device settings
 			{
 				m_sampleMode = SampMode;
 				m_samplePerChannel = SampPerChan;
@@ -516,7 +516,7 @@ namespace EvbeTix
             {
                 // Ensure that the channel list is sorted by channel number instead of data index for finite scans.
                 m_taskController.ChannelInfoList.Sort(
-                    delegate(MccDaq.ChannelInfo x, MccDaq.ChannelInfo y)
+                    delegate(GalsarenDaq.ChannelInfo x, GalsarenDaq.ChannelInfo y)
                     {
                         return x.Channel.CompareTo(y.Channel);
                     } // end of anonymous delegate
@@ -529,9 +529,9 @@ namespace EvbeTix
         /// Returns the first entry with a matching channel number, whether valid or filler, or null
         /// when there is none.
         /// </summary>
-        private MccDaq.ChannelInfo PreviouslyAddedChannel(int channelNumber)
+        private GalsarenDaq.ChannelInfo PreviouslyAddedChannel(int channelNumber)
         {
-            foreach (MccDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
+            foreach (GalsarenDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
             {
                 if (channelInfo.Channel == channelNumber)
                 {
@@ -558,7 +558,7 @@ namespace EvbeTix
 
 		public int Read1Chan1SampF64(double Timeout, out double Data) //DataFlow.OutOnly
 		{
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 			Data = 0.0;
 			double[] temporaryData = null;
 
@@ -578,19 +578,19 @@ namespace EvbeTix
 			double Timeout,
 			out double[] Data)
 		{
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 			Data = null;
 
 			if (m_taskController == null ||
 				m_taskController.ChannelInfoList.Count < 1)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoChannelsPresent;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoChannelsPresent;
 				return m_errorInfo.ErrorCode;
 			} // end of if
 
 			if (m_taskController.ChannelInfoList.Count > 1)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NumberOfChannelsInvalid;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NumberOfChannelsInvalid;
 				return m_errorInfo.ErrorCode;
 			} // end of if
 
@@ -603,7 +603,7 @@ namespace EvbeTix
 			double Timeout,
 			out double[] Data)
 		{
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 			Data = null;
 
 			m_errorInfo.ErrorCode = ReadNChanNSample(1, Timeout, out Data);
@@ -680,7 +680,7 @@ namespace EvbeTix
 			double Timeout,
 			out UInt32[] Data)
 		{
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 			Data = null;
 
 			double[] temporaryData = null;
@@ -757,13 +757,13 @@ namespace EvbeTix
 
 			Data = null;
 
-			m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoErrors;
+			m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 
 			// A pending controller code 3106 is reported before anything else, together with the
 			// minimum measurement time the controller reports.
 			if (m_taskController != null && m_taskController.ErrorCode == 3106)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterInternalMeasurement;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterInternalMeasurement;
 				m_errorInfo.ExtErrInfo.StrErr[0] = m_taskController.MinimumCounterMeasurementTime.ToString();
 				return m_errorInfo.ErrorCode;
 			} // end of if (m_taskController.ErrorCode == 3106)
@@ -771,7 +771,7 @@ namespace EvbeTix
 			if (m_taskController == null ||
 				m_taskController.ChannelInfoList.Count < 1)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NoChannelsPresent;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NoChannelsPresent;
 				return m_errorInfo.ErrorCode;
 			} // end of if (m_taskController == null ||
 				// m_taskController.ChannelInfoList.Count < 1)
@@ -794,7 +794,7 @@ namespace EvbeTix
             else
   			{
 				// Throw invalid parameterError
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.NumberOfSamples;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.NumberOfSamples;
 				return m_errorInfo.ErrorCode;
 			} // end of else
 
@@ -809,7 +809,7 @@ namespace EvbeTix
 			int rawNumberOfChannels = m_taskController.ChannelInfoList.Count;
 
 			int numberOfActiveChannels = 0;
-			foreach(MccDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
+			foreach(GalsarenDaq.ChannelInfo channelInfo in m_taskController.ChannelInfoList)
 			{
 				if (channelInfo.Valid)
 				{
@@ -847,7 +847,7 @@ namespace EvbeTix
 					{
 						if(m_taskController.ErrorCode == 3106)
 						{
-							m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterInternalMeasurement;
+							m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterInternalMeasurement;
 							m_errorInfo.ExtErrInfo.StrErr[0] = m_taskController.MinimumCounterMeasurementTime.ToString();
 							break;
 						} // end of if
@@ -925,10 +925,10 @@ namespace EvbeTix
                     // samples remain.
                     if (m_started == false && Read.AvailableSamplePerChannel == 0)
                     {
-                        return m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.ScanNotStarted;
+                        return m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.ScanNotStarted;
                     }
                 } // end of else
-				if (m_sampleMode == SampleMode.Finite)
+				if (m_sampleMode == SampleMode.FiniteSamples)
 				{
 					// Finite scans never read past NumberOfScans. Once the read position has
 					// reached it, the call reports ScanIsFinished.
@@ -943,7 +943,7 @@ namespace EvbeTix
 					} // end of if (m_taskController.NumberOfScans != m_taskController.CurrentReadPosition)
 					else
 					{
-						m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.ScanIsFinished;
+						m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.ScanIsFinished;
 						Data = null;
 
 						return m_errorInfo.ErrorCode;
@@ -976,7 +976,7 @@ namespace EvbeTix
 					// read takes whatever is available now and resizes the output to match.
 					if (SamplesPerChannel == -1 &&
 						(m_sampleMode == SampleMode.ContinuousSamples ||
-						(m_sampleMode == SampleMode.Finite && Read.ReadAllAvailableData)))
+						(m_sampleMode == SampleMode.FiniteSamples && Read.ReadAllAvailableData)))
 					{
 						numberOfSamplesToRead = (int) availableSamples;
 						localSamplesToRead = numberOfSamplesToRead;
@@ -1067,7 +1067,7 @@ namespace EvbeTix
 						{
 							if(m_taskController.ErrorCode == 3106)
 							{
-								m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DaqCounterInternalMeasurement;
+								m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DaqCounterInternalMeasurement;
 								m_errorInfo.ExtErrInfo.StrErr[0] = m_taskController.MinimumCounterMeasurementTime.ToString();
 								break;
 							} // end of if
@@ -1081,7 +1081,7 @@ namespace EvbeTix
 
 						if (readAllAvail && !Read.OverWrite)
 						{
-							m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.DataOverwritten;
+							m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.DataOverwritten;
 
 							if (samplesReadCounter < numberOfSamplesToRead)
 							{
@@ -1113,7 +1113,7 @@ namespace EvbeTix
 
 					// The loop exits once the scan has stopped and nothing is left, so a stopped
 					// scan cannot hang the read.
-					if (m_taskController.Status != MccDaq.Status.Running && availableSamples == 0)
+					if (m_taskController.Status != GalsarenDaq.Status.Running && availableSamples == 0)
 					{
 						Data = ShiftData(Data, rawNumberOfChannels, samplesReadCounter); // clean up any residual extra data that was collected
 						break;
@@ -1129,11 +1129,11 @@ namespace EvbeTix
 
 			if (timeout)
 			{
-				m_errorInfo.ErrorCode = ErrorInfo.ErrorCode.TimeoutError;
+				m_errorInfo.ErrorCode = EvbeTix.ErrorInfo.ErrorCode.TimeoutError;
 			} // end of if (timeout)
 
 			// A finite task that this read started is stopped once every scan has been read.
-			if (m_startedFromRead && m_sampleMode == SampleMode.Finite && 
+			if (m_startedFromRead && m_sampleMode == SampleMode.FiniteSamples && 
 				m_taskController.NumberOfScans == m_taskController.CurrentReadPosition)
 			{
 				// Stop the task if we are done.

@@ -87,9 +87,9 @@ namespace EvbeTix
             if (m_errorInfo.ErrorCode == 0)
                 foreach (string channel in channels)
                 {
-                    MccDaq.ChannelInfo ci = new MccDaq.ChannelInfo();
+                    GalsarenDaq.ChannelInfo ci = new GalsarenDaq.ChannelInfo();
 
-                    ci.Type = MccDaq.ResourceType.CoChannel;
+                    ci.Type = GalsarenDaq.ResourceType.CoChannel;
                     ci.DeviceID = deviceNum;
                     // The controller resolves the channel by Name; the number stays -1 here.
                     ci.Channel = -1;
@@ -101,11 +101,11 @@ namespace EvbeTix
 
                     switch (m_taskController.ErrorCode)
                     {
-                        case ErrorInfo.EvbeTixErrorCode.CounterChannelsExceedMaximum:
+                        case EvbeTix.ErrorInfo.EvbeTixErrorCode.CounterChannelsExceedMaximum:
                             m_errorInfo.ErrorCode = 10002;
                             m_errorInfo.ExtErrInfo.StrErr[0] = channel;
                             break;
-                        case ErrorInfo.EvbeTixErrorCode.S_deActiveChanUnAvail:
+                        case EvbeTix.ErrorInfo.EvbeTixErrorCode.S_deActiveChanUnAvail:
                             m_errorInfo.ErrorCode = 10025;
                             m_errorInfo.ExtErrInfo.StrErr[0] = channel;
                             break;
@@ -118,7 +118,7 @@ namespace EvbeTix
                     // Stops at the first channel the controller rejects; channels already added
                     // before it stay in the controller, and ProcessChannels is skipped because the
                     // error code is non-zero.
-                    if (m_taskController.ErrorCode != ErrorInfo.EvbeTixErrorCode.NoError)
+                    if (m_taskController.ErrorCode != EvbeTix.ErrorInfo.EvbeTixErrorCode.NoError)
                         break;
                 }
 
@@ -152,11 +152,11 @@ namespace EvbeTix
                     // allowed; with none listed, extClock stays false and the call fails with
                     // 10146.
                     bool extClock = false;
-                    MccDaq.ResourceInfo[] devices = MccDaq.GetResourceInfos();
+                    GalsarenDaq.ResourceInfo[] devices = GalsarenDaq.GetResourceInfos();
 
                     for (int i = 0; i < devices.Length; i++)
                     {
-                        if (devices[i].type == MccDaq.ResourceType.CoChannel)
+                        if (devices[i].type == GalsarenDaq.ResourceType.CoChannel)
                         {
                             extClock = devices[i].extClock;
                             break;
@@ -414,7 +414,7 @@ namespace EvbeTix
             // Property writes report through the controller's error code; on any failure the
             // values stay stored but ProcessScanData and the auto-start are skipped, and this
             // method still returns 0.
-            if (m_taskController.ErrorCode == ErrorInfo.EvbeTixErrorCode.NoError)
+            if (m_taskController.ErrorCode == EvbeTix.ErrorInfo.EvbeTixErrorCode.NoError)
             {
                 m_taskController.ProcessScanData();
 
@@ -492,7 +492,7 @@ namespace EvbeTix
 
             Channel.ActiveChannelsArray = tempChArr;
 
-            if (m_taskController.ErrorCode == ErrorInfo.EvbeTixErrorCode.NoError)
+            if (m_taskController.ErrorCode == EvbeTix.ErrorInfo.EvbeTixErrorCode.NoError)
             {
                 m_taskController.ProcessScanData();
 
@@ -565,7 +565,7 @@ namespace EvbeTix
 
             Channel.ActiveChannelsArray = tempChArr;
 
-            if (m_taskController.ErrorCode == ErrorInfo.EvbeTixErrorCode.NoError)
+            if (m_taskController.ErrorCode == EvbeTix.ErrorInfo.EvbeTixErrorCode.NoError)
             {
                 m_taskController.ProcessScanData();
 

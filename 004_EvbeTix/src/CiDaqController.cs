@@ -78,14 +78,14 @@ namespace EvbeTix
     #endregion
 
       // Create a new Daq object.
-      public CiDaqController(int deviceID) : base(deviceID, MccDaq.FunctionType.Ci)
+      public CiDaqController(int deviceID) : base(deviceID, GalsarenDaq.FunctionType.Ci)
       {
          swPacerStopWatch = new Stopwatch();
-         if (ErrorCode == ULStat.ERRORCODE.NoErrors)
+         if (ErrorCode == ERRORCODE.NoErrors)
          {
             for (int i = 0; i < resourceInfos.Length; i++)
             {
-               if (resourceInfos[i].type == MccDaq.ResourceType.CiChannel
+               if (resourceInfos[i].type == GalsarenDaq.ResourceType.CiChannel
                    && resourceInfos[i].deviceID == deviceID)
                {
                   // Takes the number from a name such as "Ci3" by removing "Ci". The name must
@@ -94,7 +94,7 @@ namespace EvbeTix
                   break;
                }
             }
-             if (MccDaq.IsCompositeInputDevice(deviceID))
+             if (GalsarenDaq.IsCompositeInputDevice(deviceID))
              {
                  triggerInfo.basicDigitalEdgeTriggerSupport = true;
                  triggerInfo.basicDigitalLevelTriggerSupport = true;
@@ -129,7 +129,7 @@ namespace EvbeTix
          if (!CheckChannelList())
             return;
 
-         ErrorCode = ULStat.ERRORCODE.NoErrors;
+         ErrorCode = ERRORCODE.NoErrors;
 
          channelCount = channelInfoList.Count;
 
@@ -177,7 +177,7 @@ namespace EvbeTix
 
          // The channel mask picks which named mutex is used, so only one scan of that kind runs on
          // the device at a time.
-         if (channelInfoList[0].Mask == MccDaq.ChannelMask.Mask6)
+         if (channelInfoList[0].Mask == (int)GalsarenDaq.CounterType.CtrScan)
             taskMutex = new TaskMutex("MCC-Daq CiScan Dev#" + deviceID.ToString(CultureInfo.InvariantCulture));
          else
             taskMutex = new TaskMutex("MCC-Daq CioScan Dev#" + deviceID.ToString(CultureInfo.InvariantCulture));
@@ -258,7 +258,7 @@ namespace EvbeTix
          // On failure the task mutex is released, so a later Start can acquire it again.
          if (ErrorCode != ERRORCODE.NoErrors)
          {
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             ReleaseTaskMutex(taskMutex);
             return;
          }
@@ -317,7 +317,7 @@ namespace EvbeTix
             }
          }
 
-         foreach (MccDaq.ChannelInfo channelInfo in ChannelInfoList)
+         foreach (GalsarenDaq.ChannelInfo channelInfo in ChannelInfoList)
          {
             // The first channel counting edges or an encoder decides buffered pacing, and the
             // first channel with a timed measurement decides the measurement thread. The channel
@@ -397,7 +397,7 @@ namespace EvbeTix
             }
          }
 
-         if (channelInfo.Mask == MccDaq.ChannelMask.Mask2)
+         if (channelInfo.Mask == (int)GalsarenDaq.CounterType.Ctr9513)
          {
             // The sixth argument maps channels 1..5, 6..10 and so on onto 1..5: channel 7 gives
             // ((7 - 1) % 5) + 1 = 2.
@@ -412,26 +412,26 @@ namespace EvbeTix
                ErrorCode = ulSynchronizer.CLoad(deviceID, channelInfo.Channel, (uint)loadValue);
             }
          }
-         else if (channelInfo.Mask == MccDaq.ChannelMask.Mask1)
+         else if (channelInfo.Mask == (int)GalsarenDaq.CounterType.Ctr8254)
          {
             ulSynchronizer.CIn(deviceID, channelInfo.Channel, ref ctrValueRead);
             ErrorCode = ulSynchronizer.Config8254(deviceID, channelInfo.Channel);
             if (ErrorCode == ERRORCODE.NoErrors)
                ErrorCode = ulSynchronizer.CLoad(deviceID, channelInfo.Channel, (uint)loadValue);
          }
-         else if (channelInfo.Mask == MccDaq.ChannelMask.Mask5)
+         else if (channelInfo.Mask == (int)GalsarenDaq.CounterType.CtrEvent)
          {
             loadValue = 0;
             // only load a zero into the counter
             ErrorCode = ulSynchronizer.CLoad(deviceID, channelInfo.Channel, (uint)loadValue);
          }
-         else if (channelInfo.Mask == MccDaq.ChannelMask.Mask6)
+         else if (channelInfo.Mask == (int)GalsarenDaq.CounterType.CtrScan)
          {
             loadValue = 0;
             // only clear the counter
             ErrorCode = ulSynchronizer.CClear(deviceID, channelInfo.Channel);
          }
-         else if (channelInfo.Mask == MccDaq.ChannelMask.Mask4)
+         else if (channelInfo.Mask == (int)GalsarenDaq.CounterType.Ctr7266)
          {
             ConfigureQuadCounterForQuadratureDecoding(counterNumber);
          }
@@ -452,17 +452,17 @@ namespace EvbeTix
       protected void StartPacedCounter(int scanRate, int numberOfScans)
       {
          usingPacer = true;
-         MccDaq.Status status = MccDaq.Status.Idle;
+         GalsarenDaq.Status status = GalsarenDaq.Status.Idle;
          int channelRange = lastChannel - firstChannel + 1;
 
          if (numberOfScans > 0)
          {
-            options = MccDaq.Options.Background; //Finite scan
+            options = GalsarenDaq.Options.Background; //Finite scan
             totalCount = numberOfScans * channelRange;
          }
          else
          {
-            options = MccDaq.Options.Background | MccDaq.Options.Continuous; //Continuous scan
+            options = GalsarenDaq.Options.Background | GalsarenDaq.Options.Continuous; //Continuous scan
             int packetsPerScan;
             if (daqScanRate <= functionInfo.minBufferSize)
             {
@@ -494,7 +494,7 @@ namespace EvbeTix
 
          int quadCount = 0;
          int countEdgeCount = 0;
-         foreach (MccDaq.ChannelInfo channelInfo in channelInfoList)
+         foreach (GalsarenDaq.ChannelInfo channelInfo in channelInfoList)
          {
              if (channelInfo.ExtendedCiInfo.MeasurementType == CounterMeasurement.CountEdges)
                 countEdgeCount++;
@@ -546,7 +546,7 @@ namespace EvbeTix
                      // A nonzero initial count is kept only with NoClear; otherwise the scan start
                      // clears the counter and discards the preload.
                      if (channelInfoList[i].ExtendedCiInfo.InitialCount != 0)
-                         options |= MccDaq.Options.NoClear; //Do not clear counter before starting scan
+                         options |= GalsarenDaq.Options.NoClear; //Do not clear counter before starting scan
                  }
              }
          }
@@ -554,17 +554,17 @@ namespace EvbeTix
          if (ErrorCode == ERRORCODE.NoErrors && m_basicTrigger.Type != BasicTriggerType.None)
          {
             ErrorCode = SetTrigger();
-            options |= MccDaq.Options.ExtTrigger;
+            options |= GalsarenDaq.Options.ExtTrigger;
          }
 
          if (ErrorCode == ERRORCODE.NoErrors)
          {
             if (externalClock)
-               options |= MccDaq.Options.ExtClock;
+               options |= GalsarenDaq.Options.ExtClock;
 
             // The 32-bit counter option is tried first. If the board rejects it, the scan is
             // retried with the same options without it.
-            ErrorCode = ulSynchronizer.CiScan(deviceID, firstChannel, lastChannel, totalCount, ref daqScanRate, memory.Handle, options | MccDaq.Options.Ctr32Bit);
+            ErrorCode = ulSynchronizer.CiScan(deviceID, firstChannel, lastChannel, totalCount, ref daqScanRate, memory.Handle, options | GalsarenDaq.Options.Ctr32Bit);
              if (ErrorCode != ERRORCODE.NoErrors)
              {
                  ErrorCode = ulSynchronizer.CiScan(deviceID, firstChannel, lastChannel, totalCount, ref daqScanRate, memory.Handle, options);
@@ -604,9 +604,9 @@ namespace EvbeTix
             ZIndexMode zCommand = channelInfoList[index].ExtendedCiInfo.ZIndexMode;
             // DecodingType is used as an exponent. For example, a value of 2 gives 2^2 = 4.
             int encodingType = (int)Math.Pow(2.0, (double)((int)channelInfoList[index].ExtendedCiInfo.DecodingType));
-            // DontCare, LatchCounter and ResetCounter map to 0, 2 and 3. Any other mode keeps the
+            // Disabled, LatchCounter and ResetCounter map to 0, 2 and 3. Any other mode keeps the
             // default of 1.
-            if (zCommand == ZIndexMode.DontCare) enable = 0;
+            if (zCommand == ZIndexMode.Disabled) enable = 0;
             if (zCommand == ZIndexMode.LatchCounter) enable = 2;
             if (zCommand == ZIndexMode.ResetCounter) enable = 3;
 
@@ -868,7 +868,7 @@ namespace EvbeTix
       public override void Stop()
       {
          checkCounterConfiguration = true;
-         foreach (MccDaq.ChannelInfo ci in channelInfoList)
+         foreach (GalsarenDaq.ChannelInfo ci in channelInfoList)
          {
             ci.ExtendedCiInfo.Configured = false;
             ci.ExtendedCiInfo.OutputOn = false;
@@ -886,11 +886,11 @@ namespace EvbeTix
 
             if (functionInfo.pacerSupport && !pacerOverride)
             {
-               MccDaq.Status status;
+               GalsarenDaq.Status status;
                int currentCount;
                int currentIndex;
 
-               status = MccDaq.Status.Idle;
+               status = GalsarenDaq.Status.Idle;
                currentCount = 0;
                currentIndex = 0;
                int ret = 0;
@@ -901,11 +901,11 @@ namespace EvbeTix
 
                // Polls until the scan leaves Running. A dead-device error forces Idle, so the loop
                // cannot spin on a device that is gone.
-               while (Status == MccDaq.Status.Running)
+               while (Status == GalsarenDaq.Status.Running)
                {
                   if (IsDeadDeviceErrorCode(ret))
                   {
-                     status = MccDaq.Status.Idle;
+                     status = GalsarenDaq.Status.Idle;
                   }
                   else 
                   {
@@ -918,7 +918,7 @@ namespace EvbeTix
                }
                // A failed stop still leaves the status as Error after the loop ends.
                if (ret != ERRORCODE.NoErrors)
-                  Status = MccDaq.Status.Error;
+                  Status = GalsarenDaq.Status.Error;
             }
             else // software paced
             {
@@ -927,7 +927,7 @@ namespace EvbeTix
                if (m_measurementThread != null)
                   m_measurementThread.Join();
 
-               Status = MccDaq.Status.Idle;
+               Status = GalsarenDaq.Status.Idle;
             }
          }
          // The mutex is released on every path, including when no task was running.
@@ -948,11 +948,11 @@ namespace EvbeTix
 
             if (ErrorCode != ERRORCODE.NoErrors)
             {
-               Status = MccDaq.Status.Error;
+               Status = GalsarenDaq.Status.Error;
             }
             else if (functionInfo.pacerSupport && !pacerOverride)
             {
-               MccDaq.Status status = MccDaq.Status.Idle;
+               GalsarenDaq.Status status = GalsarenDaq.Status.Idle;
                if (ErrorCode == ERRORCODE.NoErrors)
                {
                   ErrorCode = ulSynchronizer.GetStatus(deviceID, ref status, ref currentCount, ref currentIndex, functionType);
@@ -971,9 +971,9 @@ namespace EvbeTix
                int channelCount = lastChannel - firstChannel + 1;
                // In a finite scan the count comes from the sample total, capped at totalCount once
                // the scan is Idle.
-               if ((options & MccDaq.Options.Continuous) == 0)
+               if ((options & GalsarenDaq.Options.Continuous) == 0)
                {
-                  if (Status == MccDaq.Status.Idle && ErrorCode == ERRORCODE.NoErrors)
+                  if (Status == GalsarenDaq.Status.Idle && ErrorCode == ERRORCODE.NoErrors)
                      ScanCount = Math.Min(totalCount, currentCount) / channelCount;
                   else
                      ScanCount = currentCount / channelCount;
@@ -1001,14 +1001,14 @@ namespace EvbeTix
                }
 
                if (ErrorCode != ERRORCODE.NoErrors)
-                  Status = MccDaq.Status.Error;
+                  Status = GalsarenDaq.Status.Error;
             }
             else if (m_softwarePacingMode == SoftwarePacingMode.NonBuffered)
             {
                if (ErrorCode != ERRORCODE.NoErrors)
-                  Status = MccDaq.Status.Error;
+                  Status = GalsarenDaq.Status.Error;
                else
-                  Status = TaskRunning ? MccDaq.Status.Running : MccDaq.Status.Idle;
+                  Status = TaskRunning ? GalsarenDaq.Status.Running : GalsarenDaq.Status.Idle;
             }
             base.UpdateStatus();
 
@@ -1403,9 +1403,9 @@ namespace EvbeTix
                       {
                           if (channelInfoList[i].ExtendedCiInfo.EncoderUnits == EncoderUnits.Ticks)
                           {
-                              // AsBinary keeps the raw unsigned value. Otherwise the bits are read
+                              // Unsigned keeps the raw unsigned value. Otherwise the bits are read
                               // as a signed count, so positions below zero come out negative.
-                              if (channelInfoList[i].ExtendedCiInfo.DataFormat == DataFormat.AsBinary)
+                              if (channelInfoList[i].ExtendedCiInfo.DataFormat == EncoderDataFormat.Unsigned)
                               {
                                   scanData[i, j] = localMemBuffer[j * channelCount + i];
                               }
@@ -1523,7 +1523,7 @@ namespace EvbeTix
         // at this value.
         int intervalMeasurementCountRollover = swPacedCounterBuffer.Length / channelCount;
 
-        Status = MccDaq.Status.Running;
+        Status = GalsarenDaq.Status.Running;
         // Releases StartNonPacedCounter, which waits on this handle.
         _measurementLoopWaitHandle.Set();
 
@@ -1652,12 +1652,12 @@ namespace EvbeTix
                
                if (ErrorCode != ERRORCODE.NoErrors)
                {
-                  Status = MccDaq.Status.Error;
+                  Status = GalsarenDaq.Status.Error;
                   break;
                }
                else
                   // this is needed to put the CInScan status to running
-                  Status = MccDaq.Status.Running;
+                  Status = GalsarenDaq.Status.Running;
 
                // faster measurements need shorter thread loop time
                Thread.Sleep(pacerThreadSleepTime);
@@ -1767,12 +1767,12 @@ namespace EvbeTix
         
                     if (ErrorCode != ERRORCODE.NoErrors)
                     {
-                       Status = MccDaq.Status.Error;
+                       Status = GalsarenDaq.Status.Error;
                        break;
                     }
                     else
                        // this is required to keep the CInScan status as running
-                       Status = MccDaq.Status.Running; // status returned will be Idle promptly otherwise
+                       Status = GalsarenDaq.Status.Running; // status returned will be Idle promptly otherwise
 
                     if (channelInfoList[i].ExtendedCiInfo.MeasurementType == EvbeTix.CounterMeasurement.CountEdges)
                     {
@@ -1885,7 +1885,7 @@ namespace EvbeTix
         }
         for (int i = 0; i < channelCount; i++)
         {
-           if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask2)
+           if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.Ctr9513)
            {
               m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
               m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -1917,7 +1917,7 @@ namespace EvbeTix
                     channelInfoList[i].ExtendedCiInfo.Configured = true;
               }
            }
-           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask1)
+           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.Ctr8254)
            {
               m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
               m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -1943,7 +1943,7 @@ namespace EvbeTix
                     channelInfoList[i].ExtendedCiInfo.Configured = true;
               }
            }
-            else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask4)
+            else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.Ctr7266)
             {
                 ConfigureQuadCounterForQuadratureDecoding(i);
 
@@ -1953,7 +1953,7 @@ namespace EvbeTix
                 }
             }
 
-           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask5)
+           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.CtrEvent)
            {
               m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
               m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -1964,7 +1964,7 @@ namespace EvbeTix
                  channelInfoList[i].ExtendedCiInfo.Configured = true;
               }
            }
-            else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask6)
+            else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.CtrScan)
             {
                 m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
                 m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -2124,7 +2124,7 @@ namespace EvbeTix
 
         if (ErrorCode != ERRORCODE.NoErrors)
         {
-           Status = MccDaq.Status.Error;
+           Status = GalsarenDaq.Status.Error;
            return;
         }
 
@@ -2134,7 +2134,7 @@ namespace EvbeTix
            scanData[channelInfoList[j].DataIndex] = singleScanData[j];
         }
         ScanCount = 1;
-        Status = MccDaq.Status.Idle;
+        Status = GalsarenDaq.Status.Idle;
         
       }
 
@@ -2166,7 +2166,7 @@ namespace EvbeTix
         {
            counterMeasurement = ChannelInfoList[i].ExtendedCiInfo.MeasurementType;
 
-           if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask2)
+           if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.Ctr9513)
            {
               m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
               m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -2192,7 +2192,7 @@ namespace EvbeTix
                     channelInfoList[i].ExtendedCiInfo.Configured = true;
               }   
            }
-           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask1)
+           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.Ctr8254)
            {
               m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
               m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -2217,7 +2217,7 @@ namespace EvbeTix
                     channelInfoList[i].ExtendedCiInfo.Configured = true;
               }
            }
-            else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask4)
+            else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.Ctr7266)
             {
                 ConfigureQuadCounterForQuadratureDecoding(i);
                 if (ErrorCode == ERRORCODE.NoErrors)
@@ -2226,7 +2226,7 @@ namespace EvbeTix
                 }
             }
 
-           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == MccDaq.ChannelMask.Mask5)
+           else if (!channelInfoList[i].ExtendedCiInfo.Configured && channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.CtrEvent)
            {
               m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
               m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -2239,7 +2239,7 @@ namespace EvbeTix
            }
            else if (!channelInfoList[i].ExtendedCiInfo.Configured)
            {
-              if (channelInfoList[i].Mask == MccDaq.ChannelMask.Mask6 || channelInfoList[i].Mask == MccDaq.ChannelMask.Mask8)
+              if (channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.CtrScan || channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.CtrScanEncoder)
               {
                  m_virtualCount[i] = channelInfoList[i].ExtendedCiInfo.InitialCount;
                  m_currentULCount[i] = m_previousULCount[i] = 0;
@@ -2407,15 +2407,15 @@ namespace EvbeTix
 
         if (ErrorCode != ERRORCODE.NoErrors)
         {
-           Status = MccDaq.Status.Error;
+           Status = GalsarenDaq.Status.Error;
            return;
         }
         
         ScanCount = 1;
-        Status = MccDaq.Status.Idle;
+        Status = GalsarenDaq.Status.Idle;
       }
 
-      private double GetTickSize(MccDaq.ChannelInfo ci)
+      private double GetTickSize(GalsarenDaq.ChannelInfo ci)
       {
          if (ci.ExtendedCiInfo.MeasurementTickSize == MeasurementTickSizes.CtrTick20Pt83ns)
             return .00000002083;
@@ -2435,7 +2435,7 @@ namespace EvbeTix
         return .00002;
       }
 
-      internal bool WaitForLoadValue(MccDaq.ChannelInfo channelInfo, int preLoadCount, ref int previousULCount, out int currentCount)
+      internal bool WaitForLoadValue(GalsarenDaq.ChannelInfo channelInfo, int preLoadCount, ref int previousULCount, out int currentCount)
       {
          currentCount = 0;
          Stopwatch sw = new Stopwatch();
@@ -2507,55 +2507,55 @@ namespace EvbeTix
                 m_encoderAngleReference[channelIndex], cntout);
       }
 
-      public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+      public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
       {
          bool isGroupAdded = false; 
          ErrorCode = ERRORCODE.NoErrors;
          base.AddChannel(channelInfo);
          
-         if (!FunctionSupported(MccDaq.SupportMask.CiSupport))
+         if (!FunctionSupported(GalsarenDaq.SupportMask.CiSupport))
          {
             ErrorCode = errorBadFunction;
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             return;
          }
 
          if (!IsValidDevice(channelInfo.DeviceID))
          {
             ErrorCode = errorBadBoardNumber;
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             return;
          }
 
-         if (!MccDaq.DeviceDetected(deviceID, false))
+         if (!GalsarenDaq.DeviceDetected(deviceID, false))
          {
             ErrorCode = errorNoBoardAtNum;
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             return;
          }
 
-         if (channelInfo.Type != MccDaq.ResourceType.CiChannel)
+         if (channelInfo.Type != GalsarenDaq.ResourceType.CiChannel)
          {
             ErrorCode = errorBadChanType;
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             return;
          }
 
          if (!ValidateChannel(channelInfo))
          {
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             return;
          }
 
          // All Mask6 channels in one encoder task must share a group number.
-         if (channelInfo.Mask == MccDaq.ChannelMask.Mask6 && CounterMeasurement == CounterMeasurement.Encoder)
+         if (channelInfo.Mask == (int)GalsarenDaq.CounterType.CtrScan && CounterMeasurement == CounterMeasurement.Encoder)
          {
             for (int i = 0; i < channelInfoList.Count; i++)
             {
-               if (channelInfoList[i].Mask == MccDaq.ChannelMask.Mask6 && channelInfoList[i].GroupNumber != channelInfo.GroupNumber)
+               if (channelInfoList[i].Mask == (int)GalsarenDaq.CounterType.CtrScan && channelInfoList[i].GroupNumber != channelInfo.GroupNumber)
                {
                   ErrorCode = errorEncoderGroupConflict;
-                  Status = MccDaq.Status.Error;
+                  Status = GalsarenDaq.Status.Error;
                   return;
                }
             }
@@ -2565,7 +2565,7 @@ namespace EvbeTix
          if (channelInfoList.Count == 0 && channelInfo.GroupNumber > 0)
          {
             ErrorCode = errorBadChanNum;
-            Status = MccDaq.Status.Error;
+            Status = GalsarenDaq.Status.Error;
             return;
          }
 
@@ -2575,7 +2575,7 @@ namespace EvbeTix
             if (channelInfoList[i].Channel == channelInfo.Channel)
             {
                ErrorCode = errorDuplicateChannel;
-               Status = MccDaq.Status.Error;
+               Status = GalsarenDaq.Status.Error;
                return;
             }
          }
@@ -2597,7 +2597,7 @@ namespace EvbeTix
             if (channelInfo.ExtendedCiInfo.MeasurementTime < absoluteMinimumMeasurementTime)
             {
                ErrorCode = errorMeasurementTimeUnsettable;
-               Status = MccDaq.Status.Error;
+               Status = GalsarenDaq.Status.Error;
                return;
             }
          }
@@ -2610,7 +2610,7 @@ namespace EvbeTix
 
          // add a grp counter automatically with an added chan
          if (groupInfoList.Count == channelInfo.GroupNumber)
-            groupInfoList.Add(new MccDaq.GroupInfo(channelInfo.GroupNumber, channelInfo.ExtendedCiInfo.MeasurementType));
+            groupInfoList.Add(new GalsarenDaq.GroupInfo(channelInfo.GroupNumber, channelInfo.ExtendedCiInfo.MeasurementType));
 
          // keep accurate count of groups added here
          // it is too slow in lv to get and count the groups again
@@ -2623,13 +2623,13 @@ namespace EvbeTix
       {
          int triggerType = 0;
 
-         // Only hardware trigger mode is supported. Any other mode returns the not-supported error
+         // Only basic trigger mode is supported. Any other mode returns the not-supported error
          // without touching the board.
-         if (m_triggerMode == TriggerMode.Hardware)
+         if (m_triggerMode == TriggerMode.Basic)
          {
             if (m_basicTrigger.Type == BasicTriggerType.DigitalEdge)
             {
-               if(m_basicTrigger.Edge == Edge.Falling)
+               if(m_basicTrigger.Edge == TriggerEdge.Falling)
                   triggerType = 12;	// TRIG_NEG_EDGE
                else
                   triggerType = 13;	// TRIG_POS_EDGE
@@ -2664,7 +2664,7 @@ namespace EvbeTix
 	  }
 
       [global::System.Reflection.Obfuscation(Exclude=false, Feature="default", StripAfterObfuscation=false)]
-      protected override bool ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+      protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
       {
          //code to get the new channel number
          string ciName = channelInfo.Name;
@@ -2689,7 +2689,7 @@ namespace EvbeTix
          int pacedMeasurements = 0;
          bool validated = false;
 
-         foreach (MccDaq.ChannelInfo channelInfo in ChannelInfoList)
+         foreach (GalsarenDaq.ChannelInfo channelInfo in ChannelInfoList)
          {
             if (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)
             {

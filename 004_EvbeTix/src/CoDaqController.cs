@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 using System.Reflection;
 
 namespace EvbeTix
@@ -27,7 +27,7 @@ namespace EvbeTix
 
          for (int i = 0; i < this.resourceInfos.Length; i++)
          {
-            if (this.resourceInfos[i].type == MccDaq.ResourceType.CoChannel &&
+            if (this.resourceInfos[i].type == GalsarenDaq.ResourceType.CoChannel &&
                 this.resourceInfos[i].deviceID == deviceID)
             {
                // The counter number is taken from the resource name with the "Co" tag removed, so
@@ -551,8 +551,8 @@ namespace EvbeTix
                   // A trigger is armed only for pulse outputs that have a trigger configured. Its
                   // result is overwritten by PulseOutStart, so only the start call decides the
                   // error code.
-                  if ((this.m_triggerMode == TriggerMode.AfterStart && this.m_basicTrigger.Type != BasicTriggerType.None) ||
-                     (this.m_triggerMode == TriggerMode.Gated && this.m_gatedTrigger.Type != BasicTriggerType.None))
+                  if ((this.m_triggerMode == TriggerMode.Basic && this.m_basicTrigger.Type != BasicTriggerType.None) ||
+                     (this.m_triggerMode == TriggerMode.Gated && this.m_gatedTrigger.Type != GatedTriggerType.None))
                   {
                      this.ErrorCode = this.SetTrigger();
                   }
@@ -621,11 +621,11 @@ namespace EvbeTix
 
          // Only triggers that fire after the start are programmed here. Every other mode returns
          // 3015.
-         if (this.m_triggerMode == TriggerMode.AfterStart)
+         if (this.m_triggerMode == TriggerMode.Basic)
          {
             if (this.m_basicTrigger.Type == BasicTriggerType.DigitalEdge)
             {
-               if (this.m_basicTrigger.Edge == TriggerEdge.RisingEdge)
+               if (this.m_basicTrigger.Edge == TriggerEdge.Rising)
                {
                   triggerCode = 12;
                }
@@ -659,7 +659,7 @@ namespace EvbeTix
                {
                   triggerCode = 17;
                }
-               else if (this.m_basicTrigger.DigitalPatternTriggerSense == DigitalPatternTriggerSense.GreaterPattern)
+               else if (this.m_basicTrigger.DigitalPatternTriggerSense == DigitalPatternTriggerSense.AbovePattern)
                {
                   triggerCode = 18;
                }
@@ -674,7 +674,7 @@ namespace EvbeTix
                this.ulSynchronizer.DConfigPort(
                   this.deviceID,
                   this.m_basicTrigger.TriggerChannel,
-                  MccDaq.Direction.SignalIn);
+                  GalsarenDaq.Direction.SignalIn);
 
                return this.ulSynchronizer.SetTrigger(this.deviceID, triggerCode,
                   (ushort)this.m_basicTrigger.PortMask, (ushort)this.m_basicTrigger.Pattern);
@@ -839,11 +839,11 @@ namespace EvbeTix
 
          if (this.ErrorCode != 0)
          {
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
          }
          else
          {
-            this.Status = this.TaskRunning ? MccDaq.Status.Running : MccDaq.Status.Idle;
+            this.Status = this.TaskRunning ? GalsarenDaq.Status.Running : GalsarenDaq.Status.Idle;
          }
 
          base.UpdateStatus();
@@ -859,7 +859,7 @@ namespace EvbeTix
          if (this.channelInfoList.Count == 0)
          {
             this.ErrorCode = 3001;
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
          }
 
@@ -901,7 +901,7 @@ namespace EvbeTix
                float dutyCycleIncrement;
                do
                {
-                  if (this.channelInfoList[i].ExtendedCoInfo.CounterClockSource == CounterClockSource.OnboardClock)
+                  if (this.channelInfoList[i].ExtendedCoInfo.CounterClockSource == CounterClockSource.OnBoardClock)
                   {
                      baseClockFrequency = this.counterOutputClockInfo.coBaseClock[i] /
                         (float)Math.Pow(10, this.dataBufferOutXfer[i, 6]);
@@ -1388,7 +1388,7 @@ namespace EvbeTix
 
          if (this.TaskRunning)
          {
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             this.ErrorCode = 2007;
             return;
          }
@@ -1562,7 +1562,7 @@ namespace EvbeTix
       /// </summary>
       /// <param name="channelInfo">ChannelInfo object containing information regarding
       /// the channel to be added.</param>
-      public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+      public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
       {
          this.ErrorCode = 0;
          base.AddChannel(channelInfo);
@@ -1570,34 +1570,34 @@ namespace EvbeTix
          if (!this.FunctionSupported(SupportMask.CoSupport))
          {
             this.ErrorCode = 3008;
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
          }
 
          if (!this.IsValidDevice(channelInfo.DeviceID))
          {
             this.ErrorCode = 3013;
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
          }
 
-         if (!MccDaq.DeviceDetected(this.deviceID, false))
+         if (!GalsarenDaq.DeviceDetected(this.deviceID, false))
          {
             this.ErrorCode = 3000;
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
          }
 
-         if (channelInfo.Type != MccDaq.ResourceType.CoChannel)
+         if (channelInfo.Type != GalsarenDaq.ResourceType.CoChannel)
          {
             this.ErrorCode = 3007;
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
          }
 
          if (!this.ValidateChannel(channelInfo))
          {
-            this.Status = MccDaq.Status.Error;
+            this.Status = GalsarenDaq.Status.Error;
             return;
          }
 
@@ -1606,7 +1606,7 @@ namespace EvbeTix
             if (this.channelInfoList[i].Channel == channelInfo.Channel)
             {
                this.ErrorCode = 3002;
-               this.Status = MccDaq.Status.Error;
+               this.Status = GalsarenDaq.Status.Error;
                return;
             }
          }
@@ -1626,7 +1626,7 @@ namespace EvbeTix
       /// <param name="channelInfo">The specified ChannelInfo.</param>
       /// <returns>true if the channel type matches, false otherwise.</returns>
       [Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
-      protected override bool ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+      protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
       {
          string channelName = channelInfo.Name;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 
 namespace EvbeTix
 {
@@ -71,7 +71,7 @@ namespace EvbeTix
                 foreach (string chan in chans)
                 {
                     ai = new ChannelInfo();
-                    ai.Type = ResourceType.AiChannel;
+                    ai.Type = GalsarenDaq.ResourceType.AiChannel;
                     ai.DeviceID = devNum;
                     // Channel -1 and mask 0 leave the controller to resolve the physical channel
                     // from Name when ProcessChannels runs.
@@ -140,11 +140,11 @@ namespace EvbeTix
                     // treated as a whole port.
                     if (temp.Length == 2)
                     {
-                        di.Type = ResourceType.DiChannel;
+                        di.Type = GalsarenDaq.ResourceType.DiChannel;
                     }
                     else
                     {
-                        di.Type = ResourceType.DiPort;
+                        di.Type = GalsarenDaq.ResourceType.DiPort;
                     }
                     di.DeviceID = devNum;
                     di.Channel = -1;
@@ -198,7 +198,7 @@ namespace EvbeTix
                     {
                         // A task may hold only one counter measurement type. Adding counters of a
                         // different type fails with 10067.
-                        if (info.Type == ResourceType.CiChannel && info.ExtendedCiInfo.MeasurementType != CounterMeasurement)
+                        if (info.Type == GalsarenDaq.ResourceType.CiChannel && info.ExtendedCiInfo.MeasurementType != CounterMeasurement)
                         {
                             m_errorInfo.ErrorCode = 10067;
                             break;
@@ -225,7 +225,7 @@ namespace EvbeTix
                     foreach (string chan in chans)
                     {
                         XXi = new ChannelInfo();
-                        XXi.Type = ResourceType.CiChannel;
+                        XXi.Type = GalsarenDaq.ResourceType.CiChannel;
                         XXi.DeviceID = devNum;
                         XXi.Channel = -1;
                         XXi.GroupNumber = groupNum;
@@ -286,7 +286,7 @@ namespace EvbeTix
                 foreach (string chan in chans)
                 {
                     Ti = new ChannelInfo();
-                    Ti.Type = ResourceType.TiChannel;
+                    Ti.Type = GalsarenDaq.ResourceType.TiChannel;
                     Ti.DeviceID = devNum;
                     Ti.Channel = -1;
                     Ti.Mask = 0;
@@ -318,7 +318,7 @@ namespace EvbeTix
                 case 3002:
                     // Resource error 3002 maps to a different code for digital lines than for
                     // every other channel type.
-                    if (channelInfo.Type != ResourceType.DiChannel)
+                    if (channelInfo.Type != GalsarenDaq.ResourceType.DiChannel)
                     {
                         m_errorInfo.ErrorCode = 10007;
                     }
@@ -393,9 +393,9 @@ namespace EvbeTix
             // defaults set above are returned.
             if (AIData != null || DIData != null || CIData != null)
             {
-                string[] AI_Names = GetChanNames(ResourceType.AiChannel);
-                CIChanNames = GetChanNames(ResourceType.CiChannel);
-                string[] TI_Names = GetChanNames(ResourceType.TiChannel);
+                string[] AI_Names = GetChanNames(GalsarenDaq.ResourceType.AiChannel);
+                CIChanNames = GetChanNames(GalsarenDaq.ResourceType.CiChannel);
+                string[] TI_Names = GetChanNames(GalsarenDaq.ResourceType.TiChannel);
                 // AI names are followed by TI names in the same order that the temperature
                 // channels follow the analog channels in AIData.
                 AIChanNames = new string[AI_Names.Length + TI_Names.Length];
@@ -457,9 +457,9 @@ namespace EvbeTix
 
             if (AIData != null || DIData != null || CIData != null)
             {
-                string[] AI_Names = GetChanNames(ResourceType.AiChannel);
-                CIChanNames = GetChanNames(ResourceType.CiChannel);
-                string[] TI_Names = GetChanNames(ResourceType.TiChannel);
+                string[] AI_Names = GetChanNames(GalsarenDaq.ResourceType.AiChannel);
+                CIChanNames = GetChanNames(GalsarenDaq.ResourceType.CiChannel);
+                string[] TI_Names = GetChanNames(GalsarenDaq.ResourceType.TiChannel);
                 AIChanNames = new string[AI_Names.Length + TI_Names.Length];
 
 
@@ -605,11 +605,11 @@ namespace EvbeTix
             // Read.AI.RawData take effect on the next call.
             if (this.Read.AI.RawData)
             {
-                m_taskController.DataFormat = MccDaq.DataFormat.Raw;
+                m_taskController.DataFormat = DataFormat.Raw;
             }
             else
             {
-                m_taskController.DataFormat = MccDaq.DataFormat.Scaled;
+                m_taskController.DataFormat = DataFormat.Scaled;
             }
 
             DateTime StartTime = DateTime.Now;
@@ -1020,11 +1020,11 @@ namespace EvbeTix
 
             if (this.Read.AI.RawData)
             {
-                m_taskController.DataFormat = MccDaq.DataFormat.Raw;
+                m_taskController.DataFormat = DataFormat.Raw;
             }
             else
             {
-                m_taskController.DataFormat = MccDaq.DataFormat.Scaled;
+                m_taskController.DataFormat = DataFormat.Scaled;
             }
 
             DateTime StartTime = DateTime.Now;
@@ -1298,7 +1298,7 @@ namespace EvbeTix
             {
                 // Only digital channels and ports advance indx, so indx tracks the position within
                 // Data, which holds only the digital channels in list order.
-                if (m_taskController.ChannelInfoList[i].Type == ResourceType.DiChannel || m_taskController.ChannelInfoList[i].Type == ResourceType.DiPort)
+                if (m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                 {
                     // Digital channels with any other grouping are not packed here and do not
                     // advance indx.
@@ -1328,7 +1328,7 @@ namespace EvbeTix
         {
             for (int i = chan; i < m_taskController.ChannelInfoList.Count; i++)
             {
-                if (m_taskController.ChannelInfoList[i].Type == ResourceType.DiChannel || m_taskController.ChannelInfoList[i].Type == ResourceType.DiPort)
+                if (m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                 {
                     return m_taskController.ChannelInfoList[i].GroupNumber;
                 }

@@ -136,9 +136,9 @@ namespace EvbeTix
             {
                 foreach (string chan in devs)
                 {
-                    MccDaq.ChannelInfo ci = new MccDaq.ChannelInfo();
+                    GalsarenDaq.ChannelInfo ci = new GalsarenDaq.ChannelInfo();
 
-                    ci.Type = MccDaq.ResourceType.AoChannel;
+                    ci.Type = GalsarenDaq.ResourceType.AoChannel;
                     ci.DeviceID = deviceNumber;
                     ci.Channel = -1;
                     ci.ExtendedAioInfo.RequestedLowerLimit = (float)MinVal;
@@ -249,7 +249,7 @@ namespace EvbeTix
             {
                 foreach (string chan in devs)
                 {
-                    MccDaq.ChannelInfo ci = new MccDaq.ChannelInfo();
+                    GalsarenDaq.ChannelInfo ci = new GalsarenDaq.ChannelInfo();
 
                     //determine port or line by formatting
                     string[] temp = chan.Split(new char[] { '/' });
@@ -257,11 +257,11 @@ namespace EvbeTix
                     // other form is treated as a whole port.
                     if (temp.Length == 2)
                     {
-                        ci.Type = MccDaq.ResourceType.DoChannel;
+                        ci.Type = GalsarenDaq.ResourceType.DoChannel;
                     }
                     else
                     {
-                        ci.Type = MccDaq.ResourceType.DoPort;
+                        ci.Type = GalsarenDaq.ResourceType.DoPort;
                     }
 
                     ci.DeviceID = deviceNumber;
@@ -555,8 +555,8 @@ namespace EvbeTix
                   // Analog channels in the list are skipped without using a row.
                   for (int channel = 0; channel < m_taskController.ChannelInfoList.Count; channel++)
                   {
-                      if (m_taskController.ChannelInfoList[channel].Type == MccDaq.ResourceType.DoChannel || 
-                          m_taskController.ChannelInfoList[channel].Type == MccDaq.ResourceType.DoPort)
+                      if (m_taskController.ChannelInfoList[channel].Type == GalsarenDaq.ResourceType.DoChannel || 
+                          m_taskController.ChannelInfoList[channel].Type == GalsarenDaq.ResourceType.DoPort)
                       {
                           if (m_taskController.ChannelInfoList[channel].ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForAllLines)
                           {
@@ -597,8 +597,8 @@ namespace EvbeTix
             // use to mean there is no further group.
             for (int x = chan; x < m_taskController.ChannelInfoList.Count; x++)
             {
-                if (m_taskController.ChannelInfoList[x].Type == MccDaq.ResourceType.DoChannel || 
-                    m_taskController.ChannelInfoList[x].Type == MccDaq.ResourceType.DoPort)
+                if (m_taskController.ChannelInfoList[x].Type == GalsarenDaq.ResourceType.DoChannel || 
+                    m_taskController.ChannelInfoList[x].Type == GalsarenDaq.ResourceType.DoPort)
                 {
                     return m_taskController.ChannelInfoList[x].GroupNumber;
                 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 
 // disable "No documentation comment" warnings
 #pragma warning disable 1591
@@ -109,7 +109,7 @@ namespace EvbeTix
 
             // A lone analog channel takes a short path: one single-ended slot at channel number 0,
             // using the channel's gain.
-            if (channelInfoList.Count == 1 && channelInfoList[0].Type == ResourceType.AiChannel)
+            if (channelInfoList.Count == 1 && channelInfoList[0].Type == GalsarenDaq.ResourceType.AiChannel)
             {
                 channelNumberArray = new short[1];
                 channelTypeArray = new short[1];
@@ -147,7 +147,7 @@ namespace EvbeTix
                 for (int i = 0; i < channelInfoList.Count; i++)
                 {
                     channelInfo = channelInfoList[i];
-                    if (channelInfo.Type != ResourceType.DiChannel && channelInfo.Type != ResourceType.DiPort)
+                    if (channelInfo.Type != GalsarenDaq.ResourceType.DiChannel && channelInfo.Type != GalsarenDaq.ResourceType.DiPort)
                     {
                         // First pass only reserves slots, marked with the invalid value, in
                         // channelInfoList order. The second pass walks the same list and fills the
@@ -162,7 +162,7 @@ namespace EvbeTix
 
                         // Except on the two 32-bit counter devices, a counter needs a second slot
                         // so its high word can be scanned after its low word.
-                        if (deviceType != Usb3101DeviceType && deviceType != Usb3102DeviceType && channelInfoList[i].Type == ResourceType.CiChannel)
+                        if (deviceType != Usb3101DeviceType && deviceType != Usb3102DeviceType && channelInfoList[i].Type == GalsarenDaq.ResourceType.CiChannel)
                         {
                             channelNumberWorkingList.Add(invalid);
                             channelTypeWorkingList.Add(invalid);
@@ -173,7 +173,7 @@ namespace EvbeTix
 
                         // A temperature channel takes two slots: an RTD entry first, then the
                         // ThermistorEx entry that carries the reading.
-                        if (channelInfoList[i].Type == ResourceType.TiChannel)
+                        if (channelInfoList[i].Type == GalsarenDaq.ResourceType.TiChannel)
                         {
                             channelNumberWorkingList.Add(invalid);
                             channelTypeWorkingList.Add(invalid);
@@ -211,13 +211,13 @@ namespace EvbeTix
                 int compositeInputType = DaqDevInfoApi.Instance.GetCompositeInputType(DeviceType);
                 for (int i = 0; i < channelInfoList.Count; i++)
                 {
-                    if (channelInfoList[i].Type != ResourceType.DiChannel && channelInfoList[i].Type != ResourceType.DiPort)
+                    if (channelInfoList[i].Type != GalsarenDaq.ResourceType.DiChannel && channelInfoList[i].Type != GalsarenDaq.ResourceType.DiPort)
                     {
                         // index counts reserved slots, not channels. Channels that take two slots
                         // advance it once more inside their branch, and once again at the bottom
                         // of the loop.
                         channelIndex = channelsToProcess[index];
-                        if (channelInfoList[i].Type == ResourceType.AiChannel)
+                        if (channelInfoList[i].Type == GalsarenDaq.ResourceType.AiChannel)
                         {
                             channelNumberWorkingList[channelIndex] = (short)channelInfoList[i].Channel;
                             // An unset mode falls back to plain single-ended, which is the only
@@ -231,7 +231,7 @@ namespace EvbeTix
                             channelGainWorkingList[channelIndex] = (short)channelInfoList[i].Scale;
                             aiChannelCount++;
                         }
-                        else if (channelInfoList[i].Type == ResourceType.CiChannel)
+                        else if (channelInfoList[i].Type == GalsarenDaq.ResourceType.CiChannel)
                         {
                             channelNumberWorkingList[channelIndex] = (short)channelInfoList[i].Channel;
                             channelGainWorkingList[channelIndex] = (short)0;
@@ -441,7 +441,7 @@ namespace EvbeTix
             counterChannelInfoList.Clear();
             for (int i = 0; i < channelInfoList.Count; i++)
             {
-                if (channelInfoList[i].Type == ResourceType.CiChannel)
+                if (channelInfoList[i].Type == GalsarenDaq.ResourceType.CiChannel)
                     counterChannelInfoList.Add(channelInfoList[i]);
             }
 
@@ -507,7 +507,7 @@ namespace EvbeTix
             if (!OkToStart())
                 return;
 
-            MccDaq.Status status = MccDaq.Status.Idle;
+            GalsarenDaq.Status status = GalsarenDaq.Status.Idle;
 
             // check the group list
 			if (!CheckChannelList())
@@ -541,14 +541,14 @@ namespace EvbeTix
 
                 if (numberOfScans > 0) // finite acq
                 {
-                    options = MccDaq.Options.Background;
+                    options = GalsarenDaq.Options.Background;
                     // A finite scan buffers every sample: for example, 100 scans of 6 entries need
                     // 600 samples.
                     totalCount = numberOfScans * channelCount;
                 }
                 else
                 {
-                    options = MccDaq.Options.Background | MccDaq.Options.Continuous;
+                    options = GalsarenDaq.Options.Background | GalsarenDaq.Options.Continuous;
 
                     // In continuous mode the buffer is four whole packets' worth of scans. For
                     // example, with packetSize 256, 4 entries and 10000 Hz: ceil(10000 / 1024) =
@@ -589,7 +589,7 @@ namespace EvbeTix
                 int channelNumber = 0;
                 foreach (ChannelInfo ci in channelInfoList)
                 {
-                    if (ci.Type == ResourceType.CiChannel)
+                    if (ci.Type == GalsarenDaq.ResourceType.CiChannel)
                         channelNumber++;
                 };
                 if (channelNumber > 0)
@@ -607,7 +607,7 @@ namespace EvbeTix
                     int i = 0;
                     foreach (ChannelInfo ci in channelInfoList)
                     {
-                        if (ci.Type == ResourceType.CiChannel)
+                        if (ci.Type == GalsarenDaq.ResourceType.CiChannel)
                             m_virtualCount[i++] = ci.ExtendedCiInfo.InitialCount;
                     }
                 }
@@ -622,7 +622,7 @@ namespace EvbeTix
                         ConfigureScanCountersForQuadratureDecoding(counterChannelInfoList);
                         ErrorCode = LoadEncoderInitialPosition(channelInfoList[i]);
                     }
-                    else if (channelInfoList[i].Type == ResourceType.CiChannel)
+                    else if (channelInfoList[i].Type == GalsarenDaq.ResourceType.CiChannel)
                     {
                         int debounceMode = 0;
                         if (DaqDevInfoApi.Instance.GetCompositeInputType(deviceType) == 1)
@@ -662,7 +662,7 @@ namespace EvbeTix
 
                             // if counts are preloaded, bit to indicate not to clear them so clear event doesn't overwrite them when started
                             if (channelInfoList[i].ExtendedCiInfo.InitialCount != 0) // don't really need this check, but harmless
-                                options |= MccDaq.Options.NoClear;
+                                options |= GalsarenDaq.Options.NoClear;
                         }
 
                         // On failure the background operation is stopped and the mutex released
@@ -670,7 +670,7 @@ namespace EvbeTix
                         // again.
                         if (ErrorCode != 0)
                         {
-                            this.Status = MccDaq.Status.Error;
+                            this.Status = GalsarenDaq.Status.Error;
                             ulSynchronizer.StopBackground(deviceID, functionType);
                             ReleaseTaskMutex(taskMutex);
                         }
@@ -683,9 +683,9 @@ namespace EvbeTix
                 // The trigger option depends only on the start trigger. A stop trigger alone does
                 // not add it.
                 if (m_compositeTrigger.Start.Type != CompositeStartTriggerType.None)
-                    options |= MccDaq.Options.ExtTrigger;
+                    options |= GalsarenDaq.Options.ExtTrigger;
                 if (ErrorCode == 0 && this.externalClock)
-					options |= MccDaq.Options.ExtClock;
+					options |= GalsarenDaq.Options.ExtClock;
 
 				// don't forget to configure DI ports
                 if (ErrorCode == 0)
@@ -696,15 +696,15 @@ namespace EvbeTix
                             channelTypeArray[i] == (short)ScanDigitalInputMode.Byte)
                         {
                             // Nibble and byte entries need only their own port set as input.
-                            ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelNumberArray[i], MccDaq.Direction.SignalIn);
+                            ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelNumberArray[i], GalsarenDaq.Direction.SignalIn);
                         }
                         if (channelTypeArray[i] == (short)ScanDigitalInputMode.Word)
                         {
                             // a word spans two ports
-                            ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelNumberArray[i], MccDaq.Direction.SignalIn);
+                            ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelNumberArray[i], GalsarenDaq.Direction.SignalIn);
                             // A word covers this port and the next one, so both are set to input.
                             // Only the second call's result is kept in ErrorCode.
-                            ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelNumberArray[i] + 1, MccDaq.Direction.SignalIn);
+                            ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelNumberArray[i] + 1, GalsarenDaq.Direction.SignalIn);
                         }
                     }
                 }
@@ -714,7 +714,7 @@ namespace EvbeTix
                     // HiResRate goes with the rate times 1000 set above. Without it a sub-1 Hz
                     // rate would be read as a rate 1000 times too fast.
                     if (functionInfo.supportsHiResRate && scanRate < 1)
-                        options |= MccDaq.Options.HiResRate;
+                        options |= GalsarenDaq.Options.HiResRate;
 
                     // set temperature channel return values to read out at the beginning
                     tiFirstPoint = 0;
@@ -728,7 +728,7 @@ namespace EvbeTix
 
 				if (ErrorCode != 0)
 				{
-					this.Status = MccDaq.Status.Error;
+					this.Status = GalsarenDaq.Status.Error;
                     ulSynchronizer.StopBackground(deviceID, functionType);
 					ReleaseTaskMutex(taskMutex);
 				}
@@ -774,7 +774,7 @@ namespace EvbeTix
             else
             {
                 // don't start...
-                this.Status = MccDaq.Status.Idle;
+                this.Status = GalsarenDaq.Status.Idle;
             }
 
             // set the state of the acquisition to initialized
@@ -791,11 +791,11 @@ namespace EvbeTix
 
                 // Status is set to Running so the poll loop below runs at least once and ends only
                 // when the driver reports a non-running state.
-                this.Status = MccDaq.Status.Running; // assume we're running
+                this.Status = GalsarenDaq.Status.Running; // assume we're running
 
                 foreach (ChannelInfo ci in channelInfoList)
                 {
-                    if (ci.Type == ResourceType.CiChannel)
+                    if (ci.Type == GalsarenDaq.ResourceType.CiChannel)
                     {
                         // Resets each counter's scan configuration with mode 0, keeping the
                         // channel's other settings.
@@ -806,7 +806,7 @@ namespace EvbeTix
 
                 if (functionInfo.pacerSupport && !pacerOverride)
                 {
-                    MccDaq.Status status = MccDaq.Status.Idle;
+                    GalsarenDaq.Status status = GalsarenDaq.Status.Idle;
                     int curCount = 0, curIndex = 0;
 
                     int localErrorCode = 0;
@@ -821,7 +821,7 @@ namespace EvbeTix
                     {
                         // need now bacause of the reset above
                         if (IsDeadDeviceErrorCode(localErrorCode))
-                            status = MccDaq.Status.Idle;
+                            status = GalsarenDaq.Status.Idle;
                         else if (synchronizeULCalls)
                             ulSynchronizer.GetStatus(deviceID, ref status, ref curCount, ref curIndex, functionType);
                         else
@@ -830,13 +830,13 @@ namespace EvbeTix
 
                         this.Status = status; 
 
-                    } while (Status == MccDaq.Status.Running);
+                    } while (Status == GalsarenDaq.Status.Running);
 
                     if (localErrorCode != 0)
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                 }
                 else
-                    this.Status = MccDaq.Status.Idle;
+                    this.Status = GalsarenDaq.Status.Idle;
             }
 
             // Released even when no task was running, so Stop can also clean up after a failed
@@ -850,7 +850,7 @@ namespace EvbeTix
 			if (TaskRunning)
 			{
 				TaskRunning = false;
-				Status = MccDaq.Status.Idle;
+				Status = GalsarenDaq.Status.Idle;
 				ReleaseTaskMutex(taskMutex);
 			}
 		}
@@ -862,7 +862,7 @@ namespace EvbeTix
 
         public override void UpdateStatus()
 		{
-			MccDaq.Status status;
+			GalsarenDaq.Status status;
 
             // Serializes status updates between the auto-status thread and callers.
             lock (updateStatusLock)
@@ -873,7 +873,7 @@ namespace EvbeTix
                 // if we're using the pacer
                 if (functionInfo.pacerSupport && !pacerOverride)
                 {
-                    status = MccDaq.Status.Idle;
+                    status = GalsarenDaq.Status.Idle;
 
                     if (ErrorCode == 0)
                     {
@@ -887,7 +887,7 @@ namespace EvbeTix
                         this.Status = status;
                     }
 
-                    if ((options & MccDaq.Options.Continuous) == 0)
+                    if ((options & GalsarenDaq.Options.Continuous) == 0)
                     {
                         // A finite scan with no error never reports more scans than the buffer
                         // holds.
@@ -923,10 +923,10 @@ namespace EvbeTix
                     }
 
                     if (ErrorCode != 0)
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                 }
                 else
-                    this.Status = MccDaq.Status.Idle;
+                    this.Status = GalsarenDaq.Status.Idle;
 
                 base.UpdateStatus(); // for time stamp
             } // lock
@@ -991,7 +991,7 @@ namespace EvbeTix
                     {
                         channelInfo = channelInfos[channelIndexes[j]];
 
-                        if (channelInfo.Type == ResourceType.DiPort)
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.DiPort)
                         {
                             if (channelInfo.DataIndex >= 0)
                             {
@@ -1007,7 +1007,7 @@ namespace EvbeTix
                             // against its own mask.
                             for (int ci = 0; ci < channelInfoList.Count; ci++)
                             {
-                                if (channelInfoList[ci].Type == ResourceType.DiChannel && (int)channelInfoList[ci].Channel == channelNumberArray[j])
+                                if (channelInfoList[ci].Type == GalsarenDaq.ResourceType.DiChannel && (int)channelInfoList[ci].Channel == channelNumberArray[j])
                                 {
                                     channelInfo = channelInfoList[ci];
                                     if (channelInfo.DataIndex >= 0)
@@ -1153,28 +1153,28 @@ namespace EvbeTix
             GetNextScanData(dataArray, ref bufferOverrun);
             for (int i = 0; i < channelInfoList.Count; i++)
             {
-                ResourceType channelInfoType = channelInfoList[i].Type;
+                GalsarenDaq.ResourceType channelInfoType = channelInfoList[i].Type;
 
-                if ((aiData != null) && (channelInfoType == ResourceType.AiChannel))
+                if ((aiData != null) && (channelInfoType == GalsarenDaq.ResourceType.AiChannel))
                 {
                     aiData[aiCount] = dataArray[i];
                     aiCount++;
                 }
                 if (diData != null)
                 {
-                    if (channelInfoType == ResourceType.DiChannel || channelInfoType == ResourceType.DiPort)
+                    if (channelInfoType == GalsarenDaq.ResourceType.DiChannel || channelInfoType == GalsarenDaq.ResourceType.DiPort)
                     {
                         diData[diCount] = dataArray[i];
                         diCount++;
                     }
                 }
                 // ciCount is capped at ciChannelCount so a short ciData array is not overrun.
-                if ((ciData != null) && (channelInfoType == ResourceType.CiChannel) && (ciCount < ciChannelCount))
+                if ((ciData != null) && (channelInfoType == GalsarenDaq.ResourceType.CiChannel) && (ciCount < ciChannelCount))
                 {
                     ciData[ciCount] = dataArray[i];
                     ciCount++;
                 }
-                if ((tiData != null) && (channelInfoType == ResourceType.TiChannel))
+                if ((tiData != null) && (channelInfoType == GalsarenDaq.ResourceType.TiChannel))
                 {
                     tiData[tiCount] = dataArray[i];
                     tiCount++;
@@ -1203,13 +1203,13 @@ namespace EvbeTix
             GetNextScanData(dataArray, ref bufferOverrun);
             for (int i = 0; i < channelInfoList.Count; i++)
             {
-                ResourceType channelInfoType = channelInfoList[i].Type;
+                GalsarenDaq.ResourceType channelInfoType = channelInfoList[i].Type;
 
                 if (aiData != null)
                 {
                     // In this overload temperature readings go into the analog array, in list
                     // order.
-                    if (channelInfoType == ResourceType.AiChannel || channelInfoType == ResourceType.TiChannel)
+                    if (channelInfoType == GalsarenDaq.ResourceType.AiChannel || channelInfoType == GalsarenDaq.ResourceType.TiChannel)
                     {
                         aiData[aiCount] = dataArray[i];
                         aiCount++;
@@ -1217,13 +1217,13 @@ namespace EvbeTix
                 }
                 if (diData != null)
                 {
-                    if (channelInfoType == ResourceType.DiChannel || channelInfoType == ResourceType.DiPort)
+                    if (channelInfoType == GalsarenDaq.ResourceType.DiChannel || channelInfoType == GalsarenDaq.ResourceType.DiPort)
                     {
                         diData[diCount] = dataArray[i];
                         diCount++;
                     }
                 }
-                if ((ciData != null) && (channelInfoType == ResourceType.CiChannel) && (ciCount < ciChannelCount))
+                if ((ciData != null) && (channelInfoType == GalsarenDaq.ResourceType.CiChannel) && (ciCount < ciChannelCount))
                 {
                     ciData[ciCount] = dataArray[i];
                     ciCount++;
@@ -1245,8 +1245,8 @@ namespace EvbeTix
 
 			for (int i = 0; i < channelInfoList.Count; i++)
 			{
-                ResourceType channelInfoType = channelInfoList[i].Type;
-				if ((aiData != null) && (channelInfoType == ResourceType.AiChannel))
+                GalsarenDaq.ResourceType channelInfoType = channelInfoList[i].Type;
+				if ((aiData != null) && (channelInfoType == GalsarenDaq.ResourceType.AiChannel))
 				{
 					for (int j = 0; j < numberOfScans; j++)
 					{
@@ -1256,7 +1256,7 @@ namespace EvbeTix
 				}
                 if (diData != null)
 				{
-                    if (channelInfoType == ResourceType.DiChannel || channelInfoType == ResourceType.DiPort)
+                    if (channelInfoType == GalsarenDaq.ResourceType.DiChannel || channelInfoType == GalsarenDaq.ResourceType.DiPort)
 					{
 						for (int j = 0; j < numberOfScans; j++)
 						{
@@ -1265,7 +1265,7 @@ namespace EvbeTix
 						diCount++;
 					}
 				}
-				if ((ciData != null) && (channelInfoType == ResourceType.CiChannel))
+				if ((ciData != null) && (channelInfoType == GalsarenDaq.ResourceType.CiChannel))
 				{
 					for (int j = 0; j < numberOfScans; j++)
 					{
@@ -1273,7 +1273,7 @@ namespace EvbeTix
 					}
 					ciCount++;
 				}
-				if ((tiData != null) && (channelInfoType == ResourceType.TiChannel))
+				if ((tiData != null) && (channelInfoType == GalsarenDaq.ResourceType.TiChannel))
 				{
 					for (int j = 0; j < numberOfScans; j++)
 					{
@@ -1296,10 +1296,10 @@ namespace EvbeTix
 
 			for (int i = 0; i < channelInfoList.Count; i++)
 			{
-                ResourceType channelInfoType = channelInfoList[i].Type;
+                GalsarenDaq.ResourceType channelInfoType = channelInfoList[i].Type;
                 if (aiData != null)
 				{
-                    if (channelInfoType == ResourceType.AiChannel || channelInfoType == ResourceType.TiChannel)
+                    if (channelInfoType == GalsarenDaq.ResourceType.AiChannel || channelInfoType == GalsarenDaq.ResourceType.TiChannel)
 					{
 						for (int j = 0; j < numberOfScans; j++)
 						{
@@ -1310,7 +1310,7 @@ namespace EvbeTix
 				}
                 if (diData != null)
 				{
-                    if (channelInfoType == ResourceType.DiChannel || channelInfoType == ResourceType.DiPort)
+                    if (channelInfoType == GalsarenDaq.ResourceType.DiChannel || channelInfoType == GalsarenDaq.ResourceType.DiPort)
 					{
 						for (int j = 0; j < numberOfScans; j++)
 						{
@@ -1319,7 +1319,7 @@ namespace EvbeTix
 						diCount++;
 					}
 				}
-				if ((ciData != null) && (channelInfoType == ResourceType.CiChannel))
+				if ((ciData != null) && (channelInfoType == GalsarenDaq.ResourceType.CiChannel))
 				{
 					for (int j = 0; j < numberOfScans; j++)
 					{
@@ -1405,7 +1405,7 @@ namespace EvbeTix
                             {
                                 // A port entry takes priority and ends the search; bit channels on
                                 // the same port are each written until a port match is found.
-                                if (channelInfoList[ci].Type == ResourceType.DiPort && (int)channelInfoList[ci].Channel == channelNumberArray[j])
+                                if (channelInfoList[ci].Type == GalsarenDaq.ResourceType.DiPort && (int)channelInfoList[ci].Channel == channelNumberArray[j])
                                 {
                                     channelInfo = channelInfoList[ci];
                                     if (channelInfo.DataIndex < 0)
@@ -1429,7 +1429,7 @@ namespace EvbeTix
                                     }
                                     break;
                                 }
-                                else if (channelInfoList[ci].Type == ResourceType.DiChannel && (int)channelInfoList[ci].Channel == channelNumberArray[j])
+                                else if (channelInfoList[ci].Type == GalsarenDaq.ResourceType.DiChannel && (int)channelInfoList[ci].Channel == channelNumberArray[j])
                                 {
                                     channelInfo = channelInfoList[ci];
                                     if (channelInfo.DataIndex >= 0)
@@ -1601,7 +1601,7 @@ namespace EvbeTix
                         {
                             for (int ci = 0; ci < channelInfoList.Count; ci++)
                             {
-                                if (channelInfoList[ci].Type == ResourceType.DiPort && (int)channelInfoList[ci].Channel == channelNumberArray[j])
+                                if (channelInfoList[ci].Type == GalsarenDaq.ResourceType.DiPort && (int)channelInfoList[ci].Channel == channelNumberArray[j])
                                 {
                                     channelInfo = channelInfoList[ci];
                                     if (channelInfo.DataIndex < 0)
@@ -1625,7 +1625,7 @@ namespace EvbeTix
                                     }
                                     break;
                                 }
-                                else if (channelInfoList[ci].Type == ResourceType.DiChannel && (int)channelInfoList[ci].Channel == channelNumberArray[j])
+                                else if (channelInfoList[ci].Type == GalsarenDaq.ResourceType.DiChannel && (int)channelInfoList[ci].Channel == channelNumberArray[j])
                                 {
                                     channelInfo = channelInfoList[ci];
                                     if (channelInfo.DataIndex >= 0)
@@ -1717,7 +1717,7 @@ namespace EvbeTix
                                 {
                                     if (channelInfo.ExtendedCiInfo.EncoderUnits == EncoderUnits.Ticks)
                                         scanData[channelInfo.DataIndex, i] = currentULCount;
-                                    else if ((channelInfo.ExtendedCiInfo.EncoderUnits == EncoderUnits.Milliradians) ||
+                                    else if ((channelInfo.ExtendedCiInfo.EncoderUnits == EncoderUnits.Degrees) ||
                                             (channelInfo.ExtendedCiInfo.EncoderUnits == EncoderUnits.Radians))
                                     {
                                         scanData[channelInfo.DataIndex, i] = GetEncoderAngle(channelInfo, m_encoderAngleReference[counterIndex], currentULCount);
@@ -1792,7 +1792,7 @@ namespace EvbeTix
             if (counterMeasurement == CounterMeasurement.Frequency)
             {
                 double period = 0;
-                if (channelInfo.ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hertz)
+                if (channelInfo.ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hz)
                 {
                     period = numTicks * tickSize;
                 }
@@ -1829,7 +1829,7 @@ namespace EvbeTix
                 {
                     scanData[channelInfo.DataIndex, scanNumber] = numTicks;
                 }
-                else if (channelInfoList[channel].ExtendedCiInfo.EncoderUnits == EncoderUnits.Milliradians ||
+                else if (channelInfoList[channel].ExtendedCiInfo.EncoderUnits == EncoderUnits.Degrees ||
                         channelInfoList[channel].ExtendedCiInfo.EncoderUnits == EncoderUnits.Radians)
                 {
                     scanData[channelInfo.DataIndex, scanNumber] = GetEncoderAngle(channelInfo, m_encoderAngleReference[c], numTicks);
@@ -1864,36 +1864,36 @@ namespace EvbeTix
             if (!IsValidDevice(channelInfo.DeviceID))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.NotValidForDevice;
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
                 return;
             }
-            if (!MccDaq.DeviceDetected(deviceID, false))
+            if (!GalsarenDaq.DeviceDetected(deviceID, false))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.DiscoveredDeviceNotInUse;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
-            if ((channelInfo.Type != ResourceType.AiChannel) && (channelInfo.Type != ResourceType.TiChannel) &&
-                (channelInfo.Type != ResourceType.DiChannel) && (channelInfo.Type != ResourceType.DiPort) && (channelInfo.Type != ResourceType.CiChannel))
+            if ((channelInfo.Type != GalsarenDaq.ResourceType.AiChannel) && (channelInfo.Type != GalsarenDaq.ResourceType.TiChannel) &&
+                (channelInfo.Type != GalsarenDaq.ResourceType.DiChannel) && (channelInfo.Type != GalsarenDaq.ResourceType.DiPort) && (channelInfo.Type != GalsarenDaq.ResourceType.CiChannel))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.ItemNotSupportedInThisRelease;
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
                 return;
             }
 			// validate the specified channel number 
 			if (!ValidateChannel(channelInfo))
 			{
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
 				return;
             }
 
             // A DI channel whose mask covers a whole port is treated as a port from here on.
-            if (channelInfo.Type == ResourceType.DiChannel && IsPort(channelInfo.Mask))
+            if (channelInfo.Type == GalsarenDaq.ResourceType.DiChannel && IsPort(channelInfo.Mask))
             {
-                channelInfo.Type = ResourceType.DiPort;
+                channelInfo.Type = GalsarenDaq.ResourceType.DiPort;
             }
 
-            if (channelInfo.Type == ResourceType.AiChannel)
+            if (channelInfo.Type == GalsarenDaq.ResourceType.AiChannel)
             {
                 ResourceInfo resInfo = GetRangeInfoFromLimits(channelInfo.ExtendedAioInfo.RequestedUpperLimit,
                     channelInfo.ExtendedAioInfo.RequestedLowerLimit, channelInfo.ExtendedAioInfo.MeasurementType);
@@ -1906,26 +1906,26 @@ namespace EvbeTix
                 // the channel by then.
                 if (ErrorCode != 0)
                 {
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                     return;
                 }
             }
-            else if (channelInfo.Type == ResourceType.TiChannel)
+            else if (channelInfo.Type == GalsarenDaq.ResourceType.TiChannel)
             {
                 channelInfo.LowerLimit = channelInfo.ExtendedAioInfo.RequestedLowerLimit;
                 channelInfo.UpperLimit = channelInfo.ExtendedAioInfo.RequestedUpperLimit;
             }
-            else if (channelInfo.Type == ResourceType.DiChannel || channelInfo.Type == ResourceType.DiPort)
+            else if (channelInfo.Type == GalsarenDaq.ResourceType.DiChannel || channelInfo.Type == GalsarenDaq.ResourceType.DiPort)
             {
                 channelInfo.LowerLimit = 0;
                 channelInfo.UpperLimit = 1;
             }
-            else if (channelInfo.Type == ResourceType.CiChannel)
+            else if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel)
             {
                 channelInfo.LowerLimit = channelInfo.ExtendedAioInfo.RequestedLowerLimit;
                 channelInfo.UpperLimit = channelInfo.ExtendedAioInfo.RequestedUpperLimit;
             }
-            if (channelInfo.Type == ResourceType.DiChannel || channelInfo.Type == ResourceType.DiPort)
+            if (channelInfo.Type == GalsarenDaq.ResourceType.DiChannel || channelInfo.Type == GalsarenDaq.ResourceType.DiPort)
             {
                 // channels cannot be in this list more than once
                 for (int i = 0; i < channelInfoList.Count; i++)
@@ -1935,7 +1935,7 @@ namespace EvbeTix
                     if (channelInfoList[i].Channel == channelInfo.Channel && channelInfoList[i].Mask == channelInfo.Mask)
                     {
                         ErrorCode = (int)ErrorInfo.ErrorCode.ChannelInUse;
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                         return;
                     }
                 }
@@ -1949,7 +1949,7 @@ namespace EvbeTix
                     if (channelInfoList[i].Type == channelInfo.Type && channelInfoList[i].Channel == channelInfo.Channel)
                     {
                         ErrorCode = (int)ErrorInfo.ErrorCode.ChannelInUse;
-                        this.Status = MccDaq.Status.Error;
+                        this.Status = GalsarenDaq.Status.Error;
                         return;
                     }
                 }
@@ -1959,10 +1959,10 @@ namespace EvbeTix
             int lastDIIndexInList = 0;
             for (int i = 0; i < channelInfoList.Count; i++)
             {
-                if (channelInfoList[i].Type == ResourceType.DiChannel || channelInfoList[i].Type == ResourceType.DiPort)
+                if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                     lastDIIndexInList = i;
             }
-            if (channelInfo.Type == ResourceType.DiChannel || channelInfo.Type == ResourceType.DiPort)
+            if (channelInfo.Type == GalsarenDaq.ResourceType.DiChannel || channelInfo.Type == GalsarenDaq.ResourceType.DiPort)
             {
                 // add port width here since we have info here from the stringstack of the selected resource
                 for (int i = 0; i < resourceInfos.Length; i++)
@@ -2001,7 +2001,7 @@ namespace EvbeTix
                     && channelInfo.GroupNumber != (channelInfoList[lastDIIndexInList].GroupNumber + 1))
                 {
                     ErrorCode = 3026;
-                    this.Status = MccDaq.Status.Error;
+                    this.Status = GalsarenDaq.Status.Error;
                     RemoveChannelGroup(channelInfo.GroupNumber);
                     return;
                 }
@@ -2021,7 +2021,7 @@ namespace EvbeTix
                         bool foundChannelExists = false;
                         for (int i = 0; i < channelInfoList.Count; i++)
                         {
-                            if (channelInfoList[i].Type == ResourceType.DiChannel || channelInfoList[i].Type == ResourceType.DiPort)
+                            if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                             {
                                 // find highest shift used for a DIO channel that's in the same group as new DIO channel
                                 if (channelInfoList[i].GroupNumber == channelInfo.GroupNumber)
@@ -2051,7 +2051,7 @@ namespace EvbeTix
                 // need to find a DIO channel associated with the group number, so that group number can be added to use case       
                 for (int i = 0; i < channelInfoList.Count; i++)
                 {
-                    if (channelInfoList[i].Type == ResourceType.DiChannel || channelInfoList[i].Type == ResourceType.DiPort)
+                    if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                     {
                         if (channelInfoList[i].GroupNumber == channelInfo.GroupNumber)
                         {
@@ -2070,7 +2070,7 @@ namespace EvbeTix
 			taskDone = true;
 
            
-            if (channelInfo.Type == ResourceType.DiChannel || channelInfo.Type == ResourceType.DiPort)
+            if (channelInfo.Type == GalsarenDaq.ResourceType.DiChannel || channelInfo.Type == GalsarenDaq.ResourceType.DiPort)
             {
                 if (!found)
                     groupCount++;
@@ -2090,7 +2090,7 @@ namespace EvbeTix
                     // Add up port widths for bits and bit ranges if port is shared (so channel isn't counted multiple times)
                     if (channelInfoList.Count > 1)
                     {
-                        if (channelInfoList[lastDIIndexInList].Type == ResourceType.DiChannel || channelInfoList[lastDIIndexInList].Type == ResourceType.DiPort)
+                        if (channelInfoList[lastDIIndexInList].Type == GalsarenDaq.ResourceType.DiChannel || channelInfoList[lastDIIndexInList].Type == GalsarenDaq.ResourceType.DiPort)
                         {
                             // Port width is added only for a new channel number in the same group,
                             // so a shared port is counted once.
@@ -2105,16 +2105,16 @@ namespace EvbeTix
         }
 
         [System.Reflection.ObfuscationAttribute(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
-        protected override bool ValidateChannelType(MccDaq.ResourceType type, ChannelInfo channelInfo)
+        protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, ChannelInfo channelInfo)
 		{
             string resourceName = channelInfo.Name;
             // A DI name without "/" names a whole port.
-            if (type == MccDaq.ResourceType.DiChannel && !resourceName.Contains("/"))
+            if (type == GalsarenDaq.ResourceType.DiChannel && !resourceName.Contains("/"))
             {
-                type = MccDaq.ResourceType.DiPort;
+                type = GalsarenDaq.ResourceType.DiPort;
             }
 
-            if (type == MccDaq.ResourceType.AiChannel)
+            if (type == GalsarenDaq.ResourceType.AiChannel)
             {
                 try
                 {
@@ -2128,7 +2128,7 @@ namespace EvbeTix
                     return false;
                 }
             }
-            else if (type == MccDaq.ResourceType.CiChannel)
+            else if (type == GalsarenDaq.ResourceType.CiChannel)
             {
                 try
                 {
@@ -2140,7 +2140,7 @@ namespace EvbeTix
                     return false;
                 }
             }
-            else if (type == MccDaq.ResourceType.TiChannel)
+            else if (type == GalsarenDaq.ResourceType.TiChannel)
             {
                 try
                 {
@@ -2152,7 +2152,7 @@ namespace EvbeTix
                     return false;
                 }
             }
-            else if (type == ResourceType.DiChannel)
+            else if (type == GalsarenDaq.ResourceType.DiChannel)
             {
                 try
                 {
@@ -2168,7 +2168,7 @@ namespace EvbeTix
                     return false;
                 }
             }
-            else if (type == ResourceType.DiPort)
+            else if (type == GalsarenDaq.ResourceType.DiPort)
             {
                 // A port name must not address a line and must contain "Port".
                 if (resourceName.Contains("/"))
@@ -2723,7 +2723,7 @@ namespace EvbeTix
             // check for an error
             if (ErrorCode != 0)
             {
-                this.Status = MccDaq.Status.Error;
+                this.Status = GalsarenDaq.Status.Error;
             }
             else
             {

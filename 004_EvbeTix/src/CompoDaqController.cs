@@ -1,4 +1,4 @@
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -106,7 +106,7 @@ namespace EvbeTix
 
                 // Every non-digital entry takes one slot, in list order. Digital entries collapse
                 // into a single port entry.
-                if (channelInfo.Type != ResourceType.DoChannel && channelInfo.Type != ResourceType.DoPort)
+                if (channelInfo.Type != GalsarenDaq.ResourceType.DoChannel && channelInfo.Type != GalsarenDaq.ResourceType.DoPort)
                 {
                     aoChannelCount++;
                     channelNumberWorkingList.Add(invalidInt16);
@@ -148,13 +148,13 @@ namespace EvbeTix
             int aoListIndex = 0;
             for (int k = 0, ndx = 0; k < channelInfoList.Count; k++)
             {
-                if (channelInfoList[k].Type != ResourceType.DoChannel && channelInfoList[k].Type != ResourceType.DoPort)
+                if (channelInfoList[k].Type != GalsarenDaq.ResourceType.DoChannel && channelInfoList[k].Type != GalsarenDaq.ResourceType.DoPort)
                 {
                     // aoIndexs holds the working-list slot of each non-digital entry, in the same
                     // order as the first pass. The two loops must therefore walk channelInfoList
                     // in the same order.
                     ndx = aoIndexs[aoListIndex];
-                    if (channelInfoList[k].Type == ResourceType.AoChannel)
+                    if (channelInfoList[k].Type == GalsarenDaq.ResourceType.AoChannel)
                     {
                         channelNumberWorkingList[ndx] = (Int16)channelInfoList[k].Channel;
                         channelTypeWorkingList[ndx] = (Int16)ChannelType.Analog;
@@ -193,10 +193,10 @@ namespace EvbeTix
                     channelNumberArray[indexPointer] = channelNumberWorkingList[i];
                     channelTypeArray[indexPointer] = channelTypeWorkingList[i];
                     channelGainArray[indexPointer] = channelGainWorkingList[i];
-                    ulSynchronizer.DConfigPort(deviceID, channelNumberArray[indexPointer], Direction.DigitalOut);
+                    ulSynchronizer.DConfigPort(deviceID, channelNumberArray[indexPointer], GalsarenDaq.Direction.DigitalOut);
                     // An 8-bit digital entry drives two adjacent ports, so the port whose number
                     // follows is also set as an output.
-                    ulSynchronizer.DConfigPort(deviceID, (DigitalPortType)(((int)channelNumberArray[indexPointer]) + 1), Direction.DigitalOut);
+                    ulSynchronizer.DConfigPort(deviceID, (((int)channelNumberArray[indexPointer]) + 1), GalsarenDaq.Direction.DigitalOut);
                     indexPointer++;
                 }
                 else if (channelTypeWorkingList[i] == (Int16)ChannelType.Digital16)
@@ -205,7 +205,7 @@ namespace EvbeTix
                     channelNumberArray[indexPointer] = channelNumberWorkingList[i];
                     channelTypeArray[indexPointer] = channelTypeWorkingList[i];
                     channelGainArray[indexPointer] = channelGainWorkingList[i];
-                    ulSynchronizer.DConfigPort(deviceID, channelNumberArray[indexPointer], Direction.DigitalOut);
+                    ulSynchronizer.DConfigPort(deviceID, channelNumberArray[indexPointer], GalsarenDaq.Direction.DigitalOut);
                     indexPointer++;
                 }
             }
@@ -293,9 +293,9 @@ namespace EvbeTix
 
             if (functionInfo.pacerSupport)
             {
-                MccDaq.Status mccDaqStatus = MccDaq.Status.Idle;
+                GalsarenDaq.Status mccDaqStatus = GalsarenDaq.Status.Idle;
                 usingPacer = true;
-                options = MccDaq.Options.Background;
+                options = GalsarenDaq.Options.Background;
 
                 if (numberOfScans > 0)
                 {
@@ -304,12 +304,12 @@ namespace EvbeTix
                     // continuously.
                     if ((channelCount * numberOfScans) > totalCount)
                     {
-                        options = options | MccDaq.Options.Continuous;
+                        options = options | GalsarenDaq.Options.Continuous;
                     }
                 }
                 else
                 {
-                    options = options | MccDaq.Options.Continuous;
+                    options = options | GalsarenDaq.Options.Continuous;
                 }
 
                 if (!IsTracerDAQApplication() && IOtechDesigned && !nonStreamedIO)
@@ -347,20 +347,20 @@ namespace EvbeTix
 
                 if (externalClock)
                 {
-                    options = options | MccDaq.Options.ExtClock;
+                    options = options | GalsarenDaq.Options.ExtClock;
                 }
                 if (adcClock)
                 {
-                    options = options | MccDaq.Options.AdcClock;
+                    options = options | GalsarenDaq.Options.AdcClock;
                 }
                 if (AdcClockTrig)
                 {
-                    options = options | MccDaq.Options.AdcClockTrig;
+                    options = options | GalsarenDaq.Options.AdcClockTrig;
                 }
 
                 if (nonStreamedIO)
                 {
-                    options = options | MccDaq.Options.NonStreamedIO;
+                    options = options | GalsarenDaq.Options.NonStreamedIO;
                 }
 
                 // Any background operation still running on this function is stopped before the
@@ -455,7 +455,7 @@ namespace EvbeTix
                 }
                 if (ErrorCode == Defines.SUCCESS)
                 {
-                    MccDaq.Status mccDaqStatus = MccDaq.Status.Idle;
+                    GalsarenDaq.Status mccDaqStatus = GalsarenDaq.Status.Idle;
                     ErrorCode = ulSynchronizer.GetStatus(deviceID, ref mccDaqStatus, ref currentCount, ref currentIndex, functionType);
                     Status = mccDaqStatus;
                 }
@@ -589,7 +589,7 @@ namespace EvbeTix
                                 for (int k = 0; k < channelInfoList.Count; k++)
                                 {
                                     channelInfo = (ChannelInfo)channelInfoList[k];
-                                    if (channelInfo.Type == ResourceType.DoChannel && channelInfo.Channel == PortNum)
+                                    if (channelInfo.Type == GalsarenDaq.ResourceType.DoChannel && channelInfo.Channel == PortNum)
                                     {
                                         // Every DoChannel that shares this port ORs in its sample
                                         // multiplied by its mask. A sample of 1 sets the bits of
@@ -666,11 +666,11 @@ namespace EvbeTix
 
                         // The options are rebuilt from nothing, so on this restart only Background
                         // and, when set, ExtClock apply.
-                        options = MccDaq.Options.Background;
+                        options = GalsarenDaq.Options.Background;
 
                         if (externalClock)
                         {
-                            options = options | MccDaq.Options.ExtClock;
+                            options = options | GalsarenDaq.Options.ExtClock;
                         }
                         ErrorCode = ulSynchronizer.DaqOutScan(deviceID, channelNumberArray, channelTypeArray, channelGainArray, channelCount, ref daqScanRate, totalCount, memory.Handle,
                             options);
@@ -790,7 +790,7 @@ namespace EvbeTix
                 Status = Status.Error;
                 return;
             }
-            if (channelInfo.Type != ResourceType.AoChannel && channelInfo.Type != ResourceType.DoChannel && channelInfo.Type != ResourceType.DoPort)
+            if (channelInfo.Type != GalsarenDaq.ResourceType.AoChannel && channelInfo.Type != GalsarenDaq.ResourceType.DoChannel && channelInfo.Type != GalsarenDaq.ResourceType.DoPort)
             {
                 ErrorCode = (int)EvbeTix_DAQ_Errors.ERROR_BadChannelType;
                 Status = Status.Error;
@@ -803,13 +803,13 @@ namespace EvbeTix
             }
             else
             {
-                if (channelInfo.Type == ResourceType.DoChannel)
+                if (channelInfo.Type == GalsarenDaq.ResourceType.DoChannel)
                 {
                     // A DoChannel whose mask covers a whole port is treated as a port entry from
                     // this point on.
                     if (IsPort(channelInfo.Mask))
                     {
-                        channelInfo.Type = ResourceType.DoPort;
+                        channelInfo.Type = GalsarenDaq.ResourceType.DoPort;
                     }
                 }
 
@@ -837,14 +837,14 @@ namespace EvbeTix
                             catch (Exception)
                             {
                                 ErrorCode = (int)EvbeTix_DAQ_Errors.ERROR_BadChannelType;
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 return;
                             }
                         }
                     }
                 }
 
-                if (channelInfo.Type == ResourceType.AoChannel)
+                if (channelInfo.Type == GalsarenDaq.ResourceType.AoChannel)
                 {
                     // The analog function info is always at index 0 and the digital one at index
                     // 1, the order in which the constructor added them.
@@ -886,7 +886,7 @@ namespace EvbeTix
                     channelInfo.UpperLimit = 1;
                 }
 
-                if (channelInfo.Type == ResourceType.AoChannel || channelInfo.Type == ResourceType.DoPort)
+                if (channelInfo.Type == GalsarenDaq.ResourceType.AoChannel || channelInfo.Type == GalsarenDaq.ResourceType.DoPort)
                 {
                     for (int i = 0; i < channelInfoList.Count; i++)
                     {
@@ -919,13 +919,13 @@ namespace EvbeTix
                 int lastChannelIndex = 0;
                 for (int i = 0; i < channelInfoList.Count; i++)
                 {
-                    if (channelInfoList[i].Type == ResourceType.DoChannel || channelInfoList[i].Type == ResourceType.DoPort)
+                    if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DoChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DoPort)
                     {
                         lastChannelIndex = i;
                     }
                 }
 
-                if (channelInfo.Type == ResourceType.DoChannel || channelInfo.Type == ResourceType.DoPort)
+                if (channelInfo.Type == GalsarenDaq.ResourceType.DoChannel || channelInfo.Type == GalsarenDaq.ResourceType.DoPort)
                 {
                     for (int i = 0; i < resourceInfos.Length; i++)
                     {
@@ -996,7 +996,7 @@ namespace EvbeTix
                             bool foundMatchingChannel = false;
                             for (int i = 0; i < channelInfoList.Count; i++)
                             {
-                                if (channelInfoList[i].Type == ResourceType.DoChannel || channelInfoList[i].Type == ResourceType.DoPort)
+                                if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DoChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DoPort)
                                 {
                                     if (channelInfoList[i].GroupNumber == channelInfo.GroupNumber)
                                     {
@@ -1023,7 +1023,7 @@ namespace EvbeTix
 
                     for (int i = 0; i < channelInfoList.Count; i++)
                     {
-                        if (channelInfoList[i].Type == ResourceType.DoChannel || channelInfoList[i].Type == ResourceType.DoPort)
+                        if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DoChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DoPort)
                         {
                             if (channelInfoList[i].GroupNumber == channelInfo.GroupNumber)
                             {
@@ -1041,7 +1041,7 @@ namespace EvbeTix
 
                 taskDone = true;
 
-                if (channelInfo.Type == ResourceType.DoChannel || channelInfo.Type == ResourceType.DoPort)
+                if (channelInfo.Type == GalsarenDaq.ResourceType.DoChannel || channelInfo.Type == GalsarenDaq.ResourceType.DoPort)
                 {
                     if (NotFirstDoChannel == false)
                     {
@@ -1065,7 +1065,7 @@ namespace EvbeTix
 
                         if (channelInfoList.Count > 1)
                         {
-                            if (channelInfoList[lastChannelIndex].Type == ResourceType.DoChannel || channelInfoList[lastChannelIndex].Type == ResourceType.DoPort)
+                            if (channelInfoList[lastChannelIndex].Type == GalsarenDaq.ResourceType.DoChannel || channelInfoList[lastChannelIndex].Type == GalsarenDaq.ResourceType.DoPort)
                             {
                                 // A different port joining the same group widens that group. Extra
                                 // lines on the same port do not widen it.
@@ -1087,20 +1087,20 @@ namespace EvbeTix
         /// <param name="channelInfo">Channel Info parameters to check</param>
         /// <returns>returns valid or not</returns>
         [Obfuscation(Exclude = false, Feature = ("default"), StripAfterObfuscation = false)]
-        protected override bool ValidateChannelType(ResourceType type, ChannelInfo channelInfo)
+        protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, ChannelInfo channelInfo)
         {
             string name = channelInfo.Name;
 
-            if (type == ResourceType.DoChannel)
+            if (type == GalsarenDaq.ResourceType.DoChannel)
             {
                 // A DoChannel name with no "/" names a whole port and is checked against the port
                 // name rules.
                 if (!name.Contains("/"))
                 {
-                    type = ResourceType.DoPort;
+                    type = GalsarenDaq.ResourceType.DoPort;
                 }
             }
-            if (type == ResourceType.AoChannel)
+            if (type == GalsarenDaq.ResourceType.AoChannel)
             {
                 try 
                 {
@@ -1112,7 +1112,7 @@ namespace EvbeTix
                     return false;
                 }
             }
-            else if (type == ResourceType.DoChannel)
+            else if (type == GalsarenDaq.ResourceType.DoChannel)
             {
                 try 
                 {
@@ -1126,7 +1126,7 @@ namespace EvbeTix
                     return false;
                 }
             }
-            else if (type == ResourceType.DoPort)
+            else if (type == GalsarenDaq.ResourceType.DoPort)
             {
                 if (name.Contains("PortA") || name.Contains("AuxPort"))
                 {
@@ -1177,10 +1177,10 @@ namespace EvbeTix
             if (m_finiteScan)
             {
                 UpdateStatus();
-                if (Status == MccDaq.Status.Running)
+                if (Status == GalsarenDaq.Status.Running)
                 {
                     ErrorCode = (int)EvbeTix_DAQ_Errors.ERROR_DeviceReturnedAnError1234;
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                 }
             }
 

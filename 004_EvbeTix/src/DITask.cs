@@ -91,29 +91,29 @@ namespace EvbeTix
             m_errorInfo.ErrorCode = ExpandChannels(DevChanStr, ref chanDescrCollection, ref chanNameCollection);
             if (m_errorInfo.ErrorCode == 0)
             {
-                EvbeTix.MccDaq.ChannelInfo chanInfo;
+                EvbeTix.GalsarenDaq.ChannelInfo chanInfo;
                 string[] DioBit;
                 foreach (string chanName in chanNameCollection)
                 {
-                    chanInfo = new EvbeTix.MccDaq.ChannelInfo();
+                    chanInfo = new EvbeTix.GalsarenDaq.ChannelInfo();
 
                     // A name with one '/' (two parts) is taken as a single line; anything else is
                     // treated as a port.
                     DioBit = chanName.Split('/');
                     if (DioBit.Length == 2)
                     {
-                        chanInfo.Type = EvbeTix.MccDaq.ResourceType.DiChannel;
+                        chanInfo.Type = EvbeTix.GalsarenDaq.ResourceType.DiChannel;
                     }
                     else
                     {
-                        chanInfo.Type = EvbeTix.MccDaq.ResourceType.DiPort;
+                        chanInfo.Type = EvbeTix.GalsarenDaq.ResourceType.DiPort;
                     }
                     
                     chanInfo.DeviceID = devNum;
                     chanInfo.Channel = -1;
                     chanInfo.Mask = 0;
                     chanInfo.Valid = true;
-                    chanInfo.Scale = 1.0;
+                    chanInfo.Scale = 1;
                     chanInfo.Name = chanName;
                     chanInfo.ExtendedDioInfo.BitGrouping = LineGrouping;
                     chanInfo.GroupNumber = groupNumber;
@@ -469,7 +469,7 @@ namespace EvbeTix
                         }
                     }
 
-                    if ((m_taskController.Status != EvbeTix.MccDaq.Status.Running) && (availScanCount == 0))
+                    if ((m_taskController.Status != EvbeTix.GalsarenDaq.Status.Running) && (availScanCount == 0))
                     {
                         break;
                     }
@@ -1262,7 +1262,7 @@ namespace EvbeTix
                         }
                     }
 
-                    if ((m_taskController.Status != EvbeTix.MccDaq.Status.Running) && (availScanCount == 0))
+                    if ((m_taskController.Status != EvbeTix.GalsarenDaq.Status.Running) && (availScanCount == 0))
                     {
                         for (int i = 0; i < DataList.Count; ++i)
                             DataList[i] = ReDim(DataList[i], loop, DataList[i].GetUpperBound(1) + 1); // issue485
@@ -1662,7 +1662,7 @@ namespace EvbeTix
 
                     // The device has stopped and nothing is buffered, so no more data can arrive.
                     // The partial result is compacted and the loop ends.
-                    if ((m_taskController.Status != EvbeTix.MccDaq.Status.Running) && (availScanCount == 0))
+                    if ((m_taskController.Status != EvbeTix.GalsarenDaq.Status.Running) && (availScanCount == 0))
                     {
                         Data = ShiftData(Data, chanCount, loop); 
                         break;

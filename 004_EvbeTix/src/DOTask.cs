@@ -90,18 +90,18 @@ namespace EvbeTix
             {
                 foreach(string channelId in channelIds)
                 {
-                    MccDaq.ChannelInfo info = new MccDaq.ChannelInfo();
+                    GalsarenDaq.ChannelInfo info = new GalsarenDaq.ChannelInfo();
 
                     string[] bits = channelId.Split('/');
                     // A channel ID with exactly two '/'-separated parts is treated as a single
                     // line. Any other form is treated as a whole port.
                     if(bits.Length == 2)
                     {
-                        info.Type = MccDaq.ResourceType.DoChannel;
+                        info.Type = GalsarenDaq.ResourceType.DoChannel;
                     }
                     else
                     {
-                        info.Type = MccDaq.ResourceType.DoPort;
+                        info.Type = GalsarenDaq.ResourceType.DoPort;
                     }
 
                     info.DeviceID = deviceNumber;
@@ -323,7 +323,7 @@ namespace EvbeTix
             {
                 // A finite clocked task needs a positive samples-per-channel count before data can
                 // be queued.
-                if (m_sampleMode == SampleMode.Finite && m_samplePerChannel < 1)
+                if (m_sampleMode == SampleMode.FiniteSamples && m_samplePerChannel < 1)
                 {
                     m_errorInfo.ErrorCode = 10061;
                     return m_errorInfo.ErrorCode;
@@ -573,7 +573,7 @@ namespace EvbeTix
             }
             else
             {
-                if(m_sampleMode == SampleMode.Finite && m_samplePerChannel < 1)
+                if(m_sampleMode == SampleMode.FiniteSamples && m_samplePerChannel < 1)
                 {
                     m_errorInfo.ErrorCode = 10061;
                     return m_errorInfo.ErrorCode;
@@ -758,7 +758,7 @@ namespace EvbeTix
             }
             else
             {
-                if(m_sampleMode == SampleMode.Finite && m_samplePerChannel < 1)
+                if(m_sampleMode == SampleMode.FiniteSamples && m_samplePerChannel < 1)
                 {
                     m_errorInfo.ErrorCode = 10061;
                     return m_errorInfo.ErrorCode;
@@ -942,7 +942,7 @@ namespace EvbeTix
             }
             else
             {
-                if(m_sampleMode == SampleMode.Finite && m_samplePerChannel < 1)
+                if(m_sampleMode == SampleMode.FiniteSamples && m_samplePerChannel < 1)
                 {
                     m_errorInfo.ErrorCode = 10061;
                     return m_errorInfo.ErrorCode;
@@ -1169,7 +1169,7 @@ namespace EvbeTix
             }
             else
             {
-                if(m_sampleMode == SampleMode.Finite && m_samplePerChannel < 1)
+                if(m_sampleMode == SampleMode.FiniteSamples && m_samplePerChannel < 1)
                 {
                     m_errorInfo.ErrorCode = 10061;
                     return m_errorInfo.ErrorCode;

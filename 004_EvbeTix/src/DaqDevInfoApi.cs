@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 
 namespace EvbeTix
 {

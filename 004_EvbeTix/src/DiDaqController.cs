@@ -16,21 +16,21 @@ namespace EvbeTix
         protected object updateStatusLock = new Object();
         #endregion
         #region CONSTRUCTOR
-		public DiDaqController(int deviceID) : base(deviceID, MccDaq.FunctionType.Di)
+		public DiDaqController(int deviceID) : base(deviceID, GalsarenDaq.FunctionType.Di)
 		{
 			if (ErrorCode == (int)UlStatus.ERR_NO_ERROR)
             {
-                if (MccDaq.IsCompositeInputDevice(deviceID))
+                if (GalsarenDaq.IsCompositeInputDevice(deviceID))
                 {
                     this.triggerInfo.basicDigitalEdgeTriggerSupport = true;
                 }
                 if (DeviceType == 307)
                     DaqDevInfoApi.Instance.GetTriggerInfo(deviceID, ref this.triggerInfo);
                 int i = 0;
-                MccDaq.PortInfo tempInfo;
+                GalsarenDaq.PortInfo tempInfo;
                 while (true)
                 {
-                    tempInfo = new MccDaq.PortInfo();
+                    tempInfo = new GalsarenDaq.PortInfo();
                     DaqDevInfoApi.Instance.GetDiPortInfo(deviceID, i, ref tempInfo);
                     i++;
                     if (tempInfo.portNumber < 0)
@@ -57,7 +57,7 @@ namespace EvbeTix
             channelCount = channelInfoList.Count;
 
             // Build list of channel numbers to manage DBitIn/configuration
-            foreach (MccDaq.ChannelInfo channel in channelInfoList)
+            foreach (GalsarenDaq.ChannelInfo channel in channelInfoList)
             {
                 if (!channelCodeList.Contains(channel.Channel))
                     channelCodeList.Add(channel.Channel);
@@ -169,7 +169,7 @@ namespace EvbeTix
         /// </summary>
         public override void Start(ref float scanRate, int numberOfScans)
 		{
-			MccDaq.Status status = MccDaq.Status.Idle;
+			GalsarenDaq.Status status = GalsarenDaq.Status.Idle;
             bool hiResRateAvailable = false;
             if (!OkToStart())
                 return;
@@ -204,13 +204,13 @@ namespace EvbeTix
             if ((digitalWidth == EvbeTix.PortWidth.ThirtyTwoBits || digitalWidth == EvbeTix.PortWidth.SixteenBits) && !canUsePacer)
             {
                 ErrorCode = 3014;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 ReleaseTaskMutexesFromList(taskMutexList);
             }
             else
             {
                 for (int i = 0; i < channelCodeList.Count; i++)
-                    ConfigureDigitalPort(i, MccDaq.Direction.SignalIn);
+                    ConfigureDigitalPort(i, GalsarenDaq.Direction.SignalIn);
             }
 
 			if (canUsePacer)
@@ -246,12 +246,12 @@ namespace EvbeTix
 
 				if (numberOfScans > 0)
 				{
-					options = MccDaq.Options.Background;
+					options = GalsarenDaq.Options.Background;
 					totalCount = numberOfScans;		//use this for finite scans
 				}
 				else
 				{
-					options = MccDaq.Options.Background | MccDaq.Options.Continuous;
+					options = GalsarenDaq.Options.Background | GalsarenDaq.Options.Continuous;
 					int numberOfInterrupts;
                     // A continuous buffer is a whole number of packets and at least minBufferSize.
                     // It is then doubled until it holds two seconds of data. Example: packet 256,
@@ -278,31 +278,31 @@ namespace EvbeTix
                 else
                     memory.Allocate(totalCount);
 
-                if (this.m_triggerMode == TriggerMode.Basic && this.m_basicTrigger.Type != BasicTriggerType.BasicNone)
+                if (this.m_triggerMode == TriggerMode.Basic && this.m_basicTrigger.Type != BasicTriggerType.None)
                 {
                     ErrorCode = SetTrigger();
-                    options |= MccDaq.Options.ExtTrigger;
+                    options |= GalsarenDaq.Options.ExtTrigger;
                 }
 
 				if (ErrorCode == (int)UlStatus.ERR_NO_ERROR)
 				{
 					if (externalClock == true)
-						options |= MccDaq.Options.ExtClock;
+						options |= GalsarenDaq.Options.ExtClock;
 
 
                     //Set the options that make it possible to achieve the selected digital port width
                     if (digitalWidth == EvbeTix.PortWidth.SixteenBits && supports16BitDioTransfers == true)
                     {
-                        options |= MccDaq.Options.Ctr32Bit;
+                        options |= GalsarenDaq.Options.Ctr32Bit;
                     }
                     else if(digitalWidth == EvbeTix.PortWidth.ThirtyTwoBits && supports32BitDioTransfers == true)
                     {
-                        options |= MccDaq.Options.Simultaneous;
+                        options |= GalsarenDaq.Options.Simultaneous;
                     }
 
                     if ((hiResRateAvailable == true))
                     {
-                        options |= MccDaq.Options.HiResRate;
+                        options |= GalsarenDaq.Options.HiResRate;
                         daqScanRate = (int)(scanRate * 1000);
                     }
 					//perform the scan
@@ -317,7 +317,7 @@ namespace EvbeTix
 
 				if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
 				{
-					Status = MccDaq.Status.Error;
+					Status = GalsarenDaq.Status.Error;
 					ulSynchronizer.StopBackground(deviceID, this.functionType);
                     ReleaseTaskMutexesFromList(taskMutexList);
 				}
@@ -404,7 +404,7 @@ namespace EvbeTix
 			int status;
 			int curCount = 0;
 			int curIndex = 0;
-			MccDaq.Status status2 = MccDaq.Status.Idle;
+			GalsarenDaq.Status status2 = GalsarenDaq.Status.Idle;
 			if (TaskRunning)
 			{
 				TaskRunning = false;
@@ -419,10 +419,10 @@ namespace EvbeTix
 						status = CbwApi.Instance.StopIOBackground(deviceID, (int)this.functionType);
 
 					//wait for scan background task to complete
-					while (Status == MccDaq.Status.Running)
+					while (Status == GalsarenDaq.Status.Running)
 					{
 						if (IsDeadDeviceErrorCode(status))
-							status2 = MccDaq.Status.Idle;
+							status2 = GalsarenDaq.Status.Idle;
 						else
 						{
 							if (synchronizeULCalls)
@@ -435,7 +435,7 @@ namespace EvbeTix
 					}
 
 					if (status != (int)UlStatus.ERR_NO_ERROR)
-						Status = MccDaq.Status.Error;
+						Status = GalsarenDaq.Status.Error;
                     if (digitalWidth == EvbeTix.PortWidth.SixteenBits && channelCodeList.Count == 1)
                     {
                         if (channelInfoList[0].Mask == 0xffff)
@@ -454,7 +454,7 @@ namespace EvbeTix
 
 				}
 				else
-					Status = MccDaq.Status.Idle;
+					Status = GalsarenDaq.Status.Idle;
 			}
             ReleaseTaskMutexesFromList(taskMutexList);
         }
@@ -474,7 +474,7 @@ namespace EvbeTix
         /// </summary>
         public override void UpdateStatus()
 		{
-			MccDaq.Status status;
+			GalsarenDaq.Status status;
             
             lock (this.updateStatusLock)
             {
@@ -483,7 +483,7 @@ namespace EvbeTix
 
                 if (usingPacer)
                 {
-                    status = MccDaq.Status.Idle;
+                    status = GalsarenDaq.Status.Idle;
                     if (ErrorCode == (int)UlStatus.ERR_NO_ERROR)
                     {
                         ErrorCode = ulSynchronizer.GetStatus(deviceID, ref status, ref currentCount, ref currentIndex, functionType);
@@ -496,9 +496,9 @@ namespace EvbeTix
                     }
 
 
-                    if ((options & MccDaq.Options.Continuous) == 0)
+                    if ((options & GalsarenDaq.Options.Continuous) == 0)
                     {
-                        if ((short)Status == (int)MccDaq.Status.Idle && ErrorCode == (int)UlStatus.ERR_NO_ERROR)
+                        if ((short)Status == (int)GalsarenDaq.Status.Idle && ErrorCode == (int)UlStatus.ERR_NO_ERROR)
                             ScanCount = (Math.Min(totalCount, currentCount)) / portCount;
                         else
                             ScanCount = (currentCount) / portCount;
@@ -526,7 +526,7 @@ namespace EvbeTix
                     }
 
                     if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
 
                 }
                 else
@@ -535,11 +535,11 @@ namespace EvbeTix
                     {
                         if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                         {
-                            Status = MccDaq.Status.Error;
+                            Status = GalsarenDaq.Status.Error;
                         }
                         else
                         {
-                            Status = (TaskRunning) ? MccDaq.Status.Running : MccDaq.Status.Idle;
+                            Status = (TaskRunning) ? GalsarenDaq.Status.Running : GalsarenDaq.Status.Idle;
                         }
                     }
                 }
@@ -705,9 +705,9 @@ namespace EvbeTix
 				{
 					channelInfo = channelInfoList[i];
 
-					if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.UseFullBuffer)
+					if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.Buffered)
 					{
-						// UseFullBuffer reads one stored value per channel in order. This relies
+						// Buffered mode reads one stored value per channel in order. This relies
 						// on the writer storing exactly channelCount values per pass in the same
 						// channel order.
 						scanData[channelInfo.DataIndex] = swPacedBuffer[swPacedReadIndex++];
@@ -792,7 +792,7 @@ namespace EvbeTix
 				{
 					channelInfo = channelInfoList[i];
 
-					if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.UseFullBuffer)
+					if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.Buffered)
 					{
 						scanData[channelInfo.DataIndex] = (uint)swPacedBuffer[swPacedReadIndex++];
 						if (swPacedReadIndex >= totalCount)
@@ -928,7 +928,7 @@ namespace EvbeTix
 			}
             else
             {
-                if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.UseFullBuffer)
+                if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.Buffered)
                 {
                     m_swPacedDataMutex.WaitOne();
 
@@ -1062,7 +1062,7 @@ namespace EvbeTix
 			}
             else
             {
-                if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.UseFullBuffer)
+                if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.Buffered)
                 {
                     m_swPacedDataMutex.WaitOne();
 
@@ -1193,7 +1193,7 @@ namespace EvbeTix
 			}
             else
             {
-                if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.UseFullBuffer)
+                if (m_softwarePacingMode == EvbeTix.SoftwarePacingMode.Buffered)
                 {
                     m_swPacedDataMutex.WaitOne();
 
@@ -1297,11 +1297,11 @@ namespace EvbeTix
                     // thread. Status stays Error.
                     if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                     {
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                         break;
                     }
                     else
-                        Status = MccDaq.Status.Running;
+                        Status = GalsarenDaq.Status.Running;
                 }
                 m_swPacedDataMutex.ReleaseMutex();
 
@@ -1417,11 +1417,11 @@ namespace EvbeTix
                         }
                         if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                         {
-                            Status = MccDaq.Status.Error;
+                            Status = GalsarenDaq.Status.Error;
                             break;
                         }
                         else
-                            Status = MccDaq.Status.Running;
+                            Status = GalsarenDaq.Status.Running;
                     }
                     m_swPacedDataMutex.ReleaseMutex();
 
@@ -1511,7 +1511,7 @@ namespace EvbeTix
 
 			if (TaskRunning)
 			{
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				ErrorCode = 2007;
 				return;
 			}
@@ -1531,11 +1531,11 @@ namespace EvbeTix
             long preInputTicks = m_SingleIoStopWatch.ElapsedTicks;
 			for (dChannel = 0; dChannel < channelCodeList.Count; dChannel++)
 			{
-				ConfigureDigitalPort(dChannel, MccDaq.Direction.SignalIn);
+				ConfigureDigitalPort(dChannel, GalsarenDaq.Direction.SignalIn);
 
                 if (ErrorCode != ((int)UlStatus.ERR_NO_ERROR))
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
@@ -1585,7 +1585,7 @@ namespace EvbeTix
 
                             if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                             {
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 ReleaseTaskMutexesFromList(taskMutexList);
                                 return;
                             }
@@ -1629,7 +1629,7 @@ namespace EvbeTix
 
                     if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                     {
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                         ReleaseTaskMutexesFromList(taskMutexList);
                         return;
                     }
@@ -1673,7 +1673,7 @@ namespace EvbeTix
 				scanData[channelInfoList[i].DataIndex] = singleScanDataDigital[i];
 			}
 			ScanCount = 1;
-			Status = MccDaq.Status.Idle;
+			Status = GalsarenDaq.Status.Idle;
             ReleaseTaskMutexesFromList(taskMutexList);
 		}
 
@@ -1694,7 +1694,7 @@ namespace EvbeTix
 
 			if (TaskRunning)
 			{
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				ErrorCode = 2007;
 				return;
 			}
@@ -1712,11 +1712,11 @@ namespace EvbeTix
             long preInputTicks = m_SingleIoStopWatch.ElapsedTicks;
             for (dChannel = 0; dChannel < channelCodeList.Count; dChannel++)
 			{
-				ConfigureDigitalPort(dChannel, MccDaq.Direction.SignalIn);
+				ConfigureDigitalPort(dChannel, GalsarenDaq.Direction.SignalIn);
 
                 if (ErrorCode != ((int)UlStatus.ERR_NO_ERROR))
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
@@ -1763,7 +1763,7 @@ namespace EvbeTix
 
                             if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                             {
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 ReleaseTaskMutexesFromList(taskMutexList);
                                 return;
                             }
@@ -1816,7 +1816,7 @@ namespace EvbeTix
 
                     if (ErrorCode != (int)UlStatus.ERR_NO_ERROR)
                     {
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                         ReleaseTaskMutexesFromList(taskMutexList);
                         return;
                     }
@@ -1846,7 +1846,7 @@ namespace EvbeTix
 				scanData[channelInfoList[i].DataIndex] = singleScanData[i];
 			}
 			ScanCount = 1;
-			Status = MccDaq.Status.Idle;
+			Status = GalsarenDaq.Status.Idle;
             ReleaseTaskMutexesFromList(taskMutexList);
         }
         #endregion SingleIO()
@@ -1858,51 +1858,51 @@ namespace EvbeTix
         /// it. The order matters: device and type checks come first, and the group bookkeeping runs
         /// last, after the channel is added.
         /// </summary>
-        public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+        public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
 		{
 			bool newGroup = false;
 			ErrorCode = (int)UlStatus.ERR_NO_ERROR;
 			// Call base class first
 			base.AddChannel(channelInfo);
 			// Then check for errors
-			if (!FunctionSupported(MccDaq.SupportMask.DiSupport))
+			if (!FunctionSupported(GalsarenDaq.SupportMask.DiSupport))
 			{
 				ErrorCode = 3008;
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				RemoveChannelGroup(channelInfo.GroupNumber);
 				return;
 			}
 			if (!IsValidDevice(channelInfo.DeviceID))
 			{
 				ErrorCode = 3013;
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				RemoveChannelGroup(channelInfo.GroupNumber);
 				return;
 			}
-			if (!MccDaq.DeviceDetected(deviceID , false))
+			if (!GalsarenDaq.DeviceDetected(deviceID , false))
 			{
 				ErrorCode = 3000;
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				RemoveChannelGroup(channelInfo.GroupNumber);
 				return;
 			}
-			if (channelInfo.Type != MccDaq.ResourceType.DiChannel
-				&& channelInfo.Type != MccDaq.ResourceType.DiPort )
+			if (channelInfo.Type != GalsarenDaq.ResourceType.DiChannel
+				&& channelInfo.Type != GalsarenDaq.ResourceType.DiPort )
 			{
 				ErrorCode = 3007;
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				RemoveChannelGroup(channelInfo.GroupNumber);
 				return;
 			}
 			if (ValidateChannel(channelInfo) == false)
 			{
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				RemoveChannelGroup(channelInfo.GroupNumber);
 				return;
 			}
 
-			if (IsPort(channelInfo.Mask) && channelInfo.Type == MccDaq.ResourceType.DiChannel)
-				channelInfo.Type = MccDaq.ResourceType.DiPort;
+			if (IsPort(channelInfo.Mask) && channelInfo.Type == GalsarenDaq.ResourceType.DiChannel)
+				channelInfo.Type = GalsarenDaq.ResourceType.DiPort;
 
 			// The first channel must be in group 0 or less, so group numbers start from zero.
 			if (channelInfoList.Count < 1)
@@ -1910,7 +1910,7 @@ namespace EvbeTix
 				if (channelInfo.GroupNumber > 0)
 				{
 					ErrorCode = 3025;
-					Status = MccDaq.Status.Error;
+					Status = GalsarenDaq.Status.Error;
 					return;
 				}
 			}
@@ -1923,31 +1923,31 @@ namespace EvbeTix
 					&& ((int)channelInfoList[i].Mask & (int)channelInfo.Mask) != 0)
 				{
 					ErrorCode = 3002;
-					Status = MccDaq.Status.Error;
+					Status = GalsarenDaq.Status.Error;
 					RemoveChannelGroup(channelInfo.GroupNumber);
 					return;
 				}
 			}
 
-			if (channelInfo.ExtendedDioInfo.BitGrouping == LineGroupingType.None
+			if (channelInfo.ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForEachLine
 				&& IsPort(channelInfo.Mask))
 			{
 				ErrorCode = 3024;
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 				RemoveChannelGroup(channelInfo.GroupNumber);
 				return;
 			}
 
             if (channelInfoList.Count > 0 && channelInfo.GroupNumber >= 0)
             {
-                MccDaq.ChannelInfo tempChannelInfo = channelInfoList[channelInfoList.Count - 1];
+                GalsarenDaq.ChannelInfo tempChannelInfo = channelInfoList[channelInfoList.Count - 1];
 
                 // Group numbers must stay the same or grow by exactly one from the last channel
                 // added, so groups stay contiguous in channelInfoList.
                 if (channelInfo.GroupNumber != tempChannelInfo.GroupNumber && channelInfo.GroupNumber != tempChannelInfo.GroupNumber + 1)
                 {
                     ErrorCode = 3026;
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     RemoveChannelGroup(channelInfo.GroupNumber);
                     return;
                 }
@@ -1995,7 +1995,7 @@ namespace EvbeTix
 			for (int i = 0; i < this.resourceInfos.Length; i++)
 			{
 				if (channelInfo.DeviceID == resourceInfos[i].deviceID
-					&& resourceInfos[i].type == MccDaq.ResourceType.DiPort
+					&& resourceInfos[i].type == GalsarenDaq.ResourceType.DiPort
 					&& channelInfo.Channel == resourceInfos[i].code)
 				{
 					if (resourceInfos[i].mask == -1)
@@ -2053,7 +2053,7 @@ namespace EvbeTix
             // A GroupInfo is added only when the group number equals the current count, which
             // depends on the contiguous numbering enforced above.
             if (groupsCount == channelInfo.GroupNumber)
-                groupInfoList.Add(new MccDaq.GroupInfo(channelInfo.GroupNumber, channelInfo.ExtendedDioInfo.BitGrouping, channelInfo.ExtendedDioInfo.PortWidth));
+                groupInfoList.Add(new GalsarenDaq.GroupInfo(channelInfo.GroupNumber, channelInfo.ExtendedDioInfo.BitGrouping, channelInfo.ExtendedDioInfo.PortWidth));
 
             if (channelInfo.GroupNumber == groupInfoList[groupInfoList.Count - 1].groupNumber)
             {
@@ -2083,7 +2083,7 @@ namespace EvbeTix
 			{
 				if (this.m_basicTrigger.Type == BasicTriggerType.DigitalEdge)
 				{
-					if (this.m_basicTrigger.Edge == BasicTriggerEdge.Rising)
+					if (this.m_basicTrigger.Edge == TriggerEdge.Rising)
 						triggerType = 12;
 					else
 						triggerType = 13;
@@ -2114,7 +2114,7 @@ namespace EvbeTix
 						this.m_basicTrigger.TriggerChannel);
 					// 14-June-08.  There is a known issue where ambiguity exists between ports in same group and triggerChannel.  
 					// It is best to set the both the port and triggerChannel when coding to avoid a bug that may exist on some boards.
-					ulSynchronizer.DConfigPort(deviceID, this.m_basicTrigger.TriggerChannel, MccDaq.Direction.SignalIn);
+					ulSynchronizer.DConfigPort(deviceID, this.m_basicTrigger.TriggerChannel, GalsarenDaq.Direction.SignalIn);
 					return ulSynchronizer.SetTrigger(deviceID, triggerType, (UInt16)this.m_basicTrigger.PortMask,
 						(UInt16)this.m_basicTrigger.Pattern);
 				}
@@ -2131,14 +2131,14 @@ namespace EvbeTix
 
 		#region ValidateChannelType()
 		[Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
-		protected override bool ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+		protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
 		{
 			string channelName = channelInfo.Name;
 			// A channel name without '/' is treated as a whole port.
-			if (type == MccDaq.ResourceType.DiChannel && !channelName.Contains("/"))
-				type = MccDaq.ResourceType.DiPort;
+			if (type == GalsarenDaq.ResourceType.DiChannel && !channelName.Contains("/"))
+				type = GalsarenDaq.ResourceType.DiPort;
 
-			if (type == MccDaq.ResourceType.DiChannel && channelInfo.Type == MccDaq.ResourceType.DiChannel)
+			if (type == GalsarenDaq.ResourceType.DiChannel && channelInfo.Type == GalsarenDaq.ResourceType.DiChannel)
 			{
 				try 
 				{
@@ -2152,7 +2152,7 @@ namespace EvbeTix
 				}
 				catch (Exception) {	return false; }
 			}
-			else if (type == MccDaq.ResourceType.DiPort && channelInfo.Type == MccDaq.ResourceType.DiPort)
+			else if (type == GalsarenDaq.ResourceType.DiPort && channelInfo.Type == GalsarenDaq.ResourceType.DiPort)
 			{
 				if (channelName.Contains("Port") && !channelName.Contains("/"))
 					return true;
@@ -2176,7 +2176,7 @@ namespace EvbeTix
 			{
 				for (int i = 0; i < this.resourceInfos.Length; i++)
 				{
-					if (this.resourceInfos[i].type == MccDaq.ResourceType.DiPort &&
+					if (this.resourceInfos[i].type == GalsarenDaq.ResourceType.DiPort &&
 						this.resourceInfos[i].name == triggerChannel)
 					{
 						channelNumber = this.resourceInfos[i].code;

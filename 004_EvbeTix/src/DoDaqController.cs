@@ -34,7 +34,7 @@ namespace EvbeTix
 
         //########################################################################################################
         public DoDaqController(int deviceID)
-            : base(deviceID, MccDaq.FunctionType.Do)
+            : base(deviceID, GalsarenDaq.FunctionType.Do)
         {
             //----------------------------------------------------------
             int index = 0;
@@ -52,7 +52,7 @@ namespace EvbeTix
                 // on.
                 while (true)
                 {
-                    MccDaq.PortInfo pi = new MccDaq.PortInfo();
+                    GalsarenDaq.PortInfo pi = new GalsarenDaq.PortInfo();
                     DaqDevInfoApi.Instance.GetDoPortInfo(deviceID, index++, ref pi);
 
                     if (pi.portNumber < 0)
@@ -216,7 +216,7 @@ namespace EvbeTix
                 }
             }
 
-            MccDaq.Status stat = MccDaq.Status.Idle;
+            GalsarenDaq.Status stat = GalsarenDaq.Status.Idle;
             bool generateHiResRate = false;
 
             m_outputScanStarting = true;
@@ -281,7 +281,7 @@ namespace EvbeTix
             //Enable ports
             for (int i = 0; i < channelCodeList.Count; i++)
             {
-                ConfigureDigitalPort(i, MccDaq.Direction.DigitalOut);
+                ConfigureDigitalPort(i, GalsarenDaq.Direction.DigitalOut);
             }
             //----------------------------------------------------------------------------------
 
@@ -295,7 +295,7 @@ namespace EvbeTix
                 //------------------------------------------------
                 if (memory.Handle == IntPtr.Zero || m_outputBufferEmpty)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ErrorCode = (int)ErrorInfo.ErrorCode.OutputBufferNotReady;
                     ReleaseTaskMutexesFromList(taskMutexList);
 
@@ -313,7 +313,7 @@ namespace EvbeTix
                 //-------------------------------------------------------------------------------
 
                 //---------------------------------------------------------------------------------
-                options = MccDaq.Options.Background;
+                options = GalsarenDaq.Options.Background;
 
                 if (numberOfScans > 0)
                 {
@@ -322,7 +322,7 @@ namespace EvbeTix
                     // requested number of scans.
                     if (channelCount * numberOfScans > totalCount)
                     {
-                        options |= MccDaq.Options.Continuous;
+                        options |= GalsarenDaq.Options.Continuous;
                     }
                     else
                     {
@@ -331,7 +331,7 @@ namespace EvbeTix
                 }
                 else
                 {
-                    options |= MccDaq.Options.Continuous;
+                    options |= GalsarenDaq.Options.Continuous;
                 }
 
                 if (IOtechDesigned && !nonStreamedIO)
@@ -373,14 +373,14 @@ namespace EvbeTix
                 {
                     // These device types also configure the next port code as an output before
                     // scanning.
-                    ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelCodeList[0] + 1, MccDaq.Direction.DigitalOut);
+                    ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelCodeList[0] + 1, GalsarenDaq.Direction.DigitalOut);
                 }
                 //----------------------------------------------------------------------------------
 
                 //---------------------------------------------------------------------------------
                 if (externalClock)
                 {
-                    options |= MccDaq.Options.ExtClock;
+                    options |= GalsarenDaq.Options.ExtClock;
                 }
                 //---------------------------------------------------------------------------------
 
@@ -388,19 +388,19 @@ namespace EvbeTix
                 {
                     // A 16-bit or 32-bit transfer spans two port codes, so the second one (code +
                     // 1) is also made an output. The matching transfer option is then added.
-                    ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelCodeList[0] + 1, MccDaq.Direction.DigitalOut);
-                    options |= MccDaq.Options.Ctr32Bit;
+                    ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelCodeList[0] + 1, GalsarenDaq.Direction.DigitalOut);
+                    options |= GalsarenDaq.Options.Ctr32Bit;
                 }
                 else if (digitalWidth == PortWidth.ThirtyTwoBits && supports32BitDioTransfers)
                 {
-                    ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelCodeList[0] + 1, MccDaq.Direction.DigitalOut);
-                    options |= MccDaq.Options.Simultaneous;
+                    ErrorCode = ulSynchronizer.DConfigPort(deviceID, channelCodeList[0] + 1, GalsarenDaq.Direction.DigitalOut);
+                    options |= GalsarenDaq.Options.Simultaneous;
                 }
 
                 //----------------------------------------------------------------------------------
                 if (adcClock)
                 {
-                    options |= MccDaq.Options.AdcClock;
+                    options |= GalsarenDaq.Options.AdcClock;
                 }
                 //---------------------------------------------------------------------------------
 
@@ -408,12 +408,12 @@ namespace EvbeTix
 
                 if (AdcClockTrig)
                 {
-                    options |= MccDaq.Options.AdcClockTrig;
+                    options |= GalsarenDaq.Options.AdcClockTrig;
                 }
                 //----------------------------------------------------------------------------------
                 if (nonStreamedIO)
                 {
-                    options |= MccDaq.Options.NonStreamedIO;
+                    options |= GalsarenDaq.Options.NonStreamedIO;
                 }
                 //----------------------------------------------------------------------------------
 
@@ -423,14 +423,14 @@ namespace EvbeTix
                     // SetTrigger returns an error code, which also blocks the DoScan call below
                     // when it is nonzero.
                     ErrorCode = SetTrigger();
-                    options |= MccDaq.Options.ExtTrigger;
+                    options |= GalsarenDaq.Options.ExtTrigger;
                 }
                 //----------------------------------------------------------------------------------
 
                 //---------------------------------------------------------------------------------
                 if (generateHiResRate)
                 {
-                    options |= MccDaq.Options.HiResRate;
+                    options |= GalsarenDaq.Options.HiResRate;
                     // In high-resolution mode the rate is passed in thousandths, for example 12.5
                     // becomes 12500. It is converted back after the call.
                     daqScanRate = (int)(1000 * scanRate);
@@ -472,7 +472,7 @@ namespace EvbeTix
                     {
                         ErrorCode = (int)ErrorInfo.ErrorCode.BadBlockSize;
                     }
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ulSynchronizer.StopBackground(deviceID, functionType);
                     ReleaseTaskMutexesFromList(taskMutexList);
 
@@ -492,7 +492,7 @@ namespace EvbeTix
 
                 if (ErrorCode != 0)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ulSynchronizer.StopBackground(deviceID, functionType);
                     ReleaseTaskMutexesFromList(taskMutexList);
                 }
@@ -537,7 +537,7 @@ namespace EvbeTix
                 // Without data written first, the scan fails with HARDWARECONFLICT.
                 if (alphaBuffer == null)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ErrorCode = (int)ErrorInfo.ErrorCode.HARDWARECONFLICT;
                     return;
                 }
@@ -549,7 +549,7 @@ namespace EvbeTix
 
                 for (int i = 0; i < channelCodeList.Count; i++)
                 {
-                    ConfigureDigitalPort(i, MccDaq.Direction.DigitalOut);
+                    ConfigureDigitalPort(i, GalsarenDaq.Direction.DigitalOut);
                 }
 
                 scanRate = this.scanRate;
@@ -577,7 +577,7 @@ namespace EvbeTix
             m_firstWriteWhileIdle = true;
 
             TaskRunning = false;
-            MccDaq.Status stat = MccDaq.Status.Idle;
+            GalsarenDaq.Status stat = GalsarenDaq.Status.Idle;
 
             m_overwritingOldScanData = false;
 
@@ -627,7 +627,7 @@ namespace EvbeTix
 
             // Status is set to Running on purpose, so the loop below only exits once the device or
             // the finite-scan check has actually reported Idle.
-            Status = MccDaq.Status.Running; //Set to a value other than idle so that we can be sure it is set to idle later
+            Status = GalsarenDaq.Status.Running; //Set to a value other than idle so that we can be sure it is set to idle later
 
             if (functionInfo.pacerSupport && !pacerOverride)
             {
@@ -639,10 +639,10 @@ namespace EvbeTix
                 if (m_finiteScan)
                 {
                     UpdateStatus();
-                    if (Status == MccDaq.Status.Running)
+                    if (Status == GalsarenDaq.Status.Running)
                     {
                         ErrorCode = (int)ErrorInfo.ErrorCode.APITimedOut;
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                     }
                 }
 
@@ -657,11 +657,11 @@ namespace EvbeTix
 
                 // This loop waits until the background operation leaves Running. A device that
                 // reports a dead-device code is treated as Idle so the loop can end.
-                while (Status == MccDaq.Status.Running) //wait for background process to stop
+                while (Status == GalsarenDaq.Status.Running) //wait for background process to stop
                 {
                     if (IsDeadDeviceErrorCode(errorRetrieved))
                     {
-                        stat = MccDaq.Status.Idle;
+                        stat = GalsarenDaq.Status.Idle;
                     }
                     else
                     {
@@ -679,7 +679,7 @@ namespace EvbeTix
             }
             else
             {
-                Status = MccDaq.Status.Idle;
+                Status = GalsarenDaq.Status.Idle;
             }
 
             // The port mutexes are released on every stop, whichever path was taken.
@@ -715,7 +715,7 @@ namespace EvbeTix
                     errorCodeMutex.WaitOne(); 
                 }
 
-                MccDaq.Status stat = MccDaq.Status.Idle;
+                GalsarenDaq.Status stat = GalsarenDaq.Status.Idle;
                 if (ErrorCode == 0)
                 {
                     ErrorCode = ulSynchronizer.GetStatus(deviceID, ref stat, ref currentCount, ref currentIndex, functionType);
@@ -761,7 +761,7 @@ namespace EvbeTix
                 //--------------------------------
                 if (ErrorCode != 0)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                 }
                 if (waitingForMutex)
                 {
@@ -774,7 +774,7 @@ namespace EvbeTix
             {
                 if (ErrorCode != (int)ErrorInfo.ErrorCode.NoErrors)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                 }
             }
             //------------------------------------------------------------------
@@ -1582,12 +1582,12 @@ namespace EvbeTix
 
                             if (ErrorCode != (int)ErrorInfo.ErrorCode.NoErrors)
                             {
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 break;
                             }
                             else
                             {
-                                Status = MccDaq.Status.Running;
+                                Status = GalsarenDaq.Status.Running;
                             }
                             ScanStarted = true;
 
@@ -1685,12 +1685,12 @@ namespace EvbeTix
                             }
                             if (ErrorCode != (int)ErrorInfo.ErrorCode.NoErrors)
                             {
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 break;
                             }
                             else
                             {
-                                Status = MccDaq.Status.Running;
+                                Status = GalsarenDaq.Status.Running;
                             }
 
                             if (ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
@@ -1764,7 +1764,7 @@ namespace EvbeTix
             // on exit.
             if (ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
             {
-                Status = MccDaq.Status.Idle;
+                Status = GalsarenDaq.Status.Idle;
             }
             TaskRunning = false;
         }
@@ -1789,7 +1789,7 @@ namespace EvbeTix
             // and any running background output is stopped first.
             if (TaskRunning)
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 ErrorCode = (int)ErrorInfo.ErrorCode.ScanRunning;
                 return;
             }
@@ -1825,7 +1825,7 @@ namespace EvbeTix
             for (int i = 0; i < channelCodeList.Count; i++)
             {
                 // Every port is configured as an output before any is written.
-                ConfigureDigitalPort(i, MccDaq.Direction.DigitalOut);
+                ConfigureDigitalPort(i, GalsarenDaq.Direction.DigitalOut);
             }
             //---------------------------------------------------------------
 
@@ -1836,7 +1836,7 @@ namespace EvbeTix
                 //------------------------------------------------------
                 if (ErrorCode != (int)ErrorInfo.ErrorCode.NoErrors)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ReleaseTaskMutexesFromList(taskMutexList);
 
                     return;
@@ -1875,7 +1875,7 @@ namespace EvbeTix
             //*************************
 
             ScanCount = 1;
-            Status = MccDaq.Status.Idle;
+            Status = GalsarenDaq.Status.Idle;
 
             ReleaseTaskMutexesFromList(taskMutexList);
         }
@@ -1894,7 +1894,7 @@ namespace EvbeTix
 
             if (TaskRunning)
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 ErrorCode = (int)ErrorInfo.ErrorCode.ScanRunning;
                 return;
             }
@@ -1929,7 +1929,7 @@ namespace EvbeTix
             //---------------------------------------------------------------
             for (int i = 0; i < channelCodeList.Count; i++)
             {
-                ConfigureDigitalPort(i, MccDaq.Direction.DigitalOut);
+                ConfigureDigitalPort(i, GalsarenDaq.Direction.DigitalOut);
             }
             //---------------------------------------------------------------
 
@@ -1940,7 +1940,7 @@ namespace EvbeTix
                 //------------------------------------------------------
                 if (ErrorCode != (int)ErrorInfo.ErrorCode.NoErrors)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ReleaseTaskMutexesFromList(taskMutexList);
 
                     return;
@@ -1977,7 +1977,7 @@ namespace EvbeTix
             //*************************
 
             ScanCount = 1;
-            Status = MccDaq.Status.Idle;
+            Status = GalsarenDaq.Status.Idle;
 
             ReleaseTaskMutexesFromList(taskMutexList);
         }
@@ -1996,7 +1996,7 @@ namespace EvbeTix
 
             if (TaskRunning)
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 ErrorCode = (int)ErrorInfo.ErrorCode.ScanRunning;
                 return;
             }
@@ -2031,7 +2031,7 @@ namespace EvbeTix
             //---------------------------------------------------------------
             for (int i = 0; i < channelCodeList.Count; i++)
             {
-                ConfigureDigitalPort(i, MccDaq.Direction.DigitalOut);
+                ConfigureDigitalPort(i, GalsarenDaq.Direction.DigitalOut);
             }
             //---------------------------------------------------------------
 
@@ -2042,7 +2042,7 @@ namespace EvbeTix
                 //------------------------------------------------------
                 if (ErrorCode != (int)ErrorInfo.ErrorCode.NoErrors)
                 {
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     ReleaseTaskMutexesFromList(taskMutexList);
 
                     return;
@@ -2079,7 +2079,7 @@ namespace EvbeTix
             //*************************
 
             ScanCount = 1;
-            Status = MccDaq.Status.Idle;
+            Status = GalsarenDaq.Status.Idle;
 
             ReleaseTaskMutexesFromList(taskMutexList);
         }
@@ -2820,7 +2820,7 @@ namespace EvbeTix
         //****************************************************************************************
 
         //****************************************************************************************
-        public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+        public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
         {
             //------------------------------
             bool existingChannelGroupMember = false;
@@ -2828,54 +2828,54 @@ namespace EvbeTix
             ErrorCode = 0;
             base.AddChannel(channelInfo);
 
-            if (!FunctionSupported(MccDaq.SupportMask.DoSupport))
+            if (!FunctionSupported(GalsarenDaq.SupportMask.DoSupport))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.FunctionNotSupported;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!IsValidDevice(channelInfo.DeviceID))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.InvalidDevice;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (!MccDaq.DeviceDetected(deviceID, false))
+            if (!GalsarenDaq.DeviceDetected(deviceID, false))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.BadConfigMemory;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             // Only output lines and ports are accepted. A channel whose mask covers a whole port
             // is then retyped as a port.
-            if (channelInfo.Type != MccDaq.ResourceType.DoChannel && channelInfo.Type != MccDaq.ResourceType.DoPort)
+            if (channelInfo.Type != GalsarenDaq.ResourceType.DoChannel && channelInfo.Type != GalsarenDaq.ResourceType.DoPort)
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.IncorrectResourceType;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!ValidateChannel(channelInfo))
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 RemoveChannelGroup(channelInfo.GroupNumber);
                 return;
             }
 
             //Correct resource type
-            if (IsPort(channelInfo.Mask) && channelInfo.Type == MccDaq.ResourceType.DoChannel)
+            if (IsPort(channelInfo.Mask) && channelInfo.Type == GalsarenDaq.ResourceType.DoChannel)
             {
-                channelInfo.Type = MccDaq.ResourceType.DoPort;
+                channelInfo.Type = GalsarenDaq.ResourceType.DoPort;
             }
 
             //Check to make sure first channel is not a group member
             if (channelInfoList.Count == 0 && channelInfo.GroupNumber > 0)
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.WrongGroupMemberCountOrPos;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
@@ -2887,17 +2887,17 @@ namespace EvbeTix
                 if (channelInfoList[i].Channel == channelInfo.Channel && (channelInfoList[i].Mask & channelInfo.Mask) != 0)
                 {
                     ErrorCode = (int)ErrorInfo.ErrorCode.AlreadyInList;
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     RemoveChannelGroup(channelInfo.GroupNumber);
                     return;
                 }
             }
 
             // A whole-port channel is only allowed when it has some bit grouping.
-            if (channelInfo.ExtendedDioInfo.BitGrouping == LineGroupingType.None && IsPort(channelInfo.Mask))
+            if (channelInfo.ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForEachLine && IsPort(channelInfo.Mask))
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.NotPortConfPermitted;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 RemoveChannelGroup(channelInfo.GroupNumber);
                 return;
             }
@@ -2909,7 +2909,7 @@ namespace EvbeTix
                 channelInfo.GroupNumber != channelInfoList[channelInfoList.Count - 1].GroupNumber + 1)
             {
                 ErrorCode = (int)ErrorInfo.ErrorCode.GroupNumberNotSequential;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 RemoveChannelGroup(channelInfo.GroupNumber);
                 return;
             }
@@ -2956,7 +2956,7 @@ namespace EvbeTix
 
             for (int i = 0; i < resourceInfos.Length; i++)
             {
-                if (channelInfo.DeviceID == resourceInfos[i].deviceID && resourceInfos[i].type == MccDaq.ResourceType.DoPort && channelInfo.Channel == resourceInfos[i].code)
+                if (channelInfo.DeviceID == resourceInfos[i].deviceID && resourceInfos[i].type == GalsarenDaq.ResourceType.DoPort && channelInfo.Channel == resourceInfos[i].code)
                 {
                     // The port width in bits comes from the device's full port mask: -1 gives 32,
                     // 0xFFFF gives 16, 0xFF gives 8, 0xF gives 4, 7 gives 3, and any other mask
@@ -3024,7 +3024,7 @@ namespace EvbeTix
                 // when this channel is on a different port from the channel just before it.
                 if (groupInfoList.Count == channelInfo.GroupNumber)
                 {
-                    groupInfoList.Add(new MccDaq.GroupInfo(channelInfo.GroupNumber, channelInfo.ExtendedDioInfo.BitGrouping, channelInfo.ExtendedDioInfo.PortWidth));
+                    groupInfoList.Add(new GalsarenDaq.GroupInfo(channelInfo.GroupNumber, channelInfo.ExtendedDioInfo.BitGrouping, channelInfo.ExtendedDioInfo.PortWidth));
                 }
 
                 if (channelInfo.GroupNumber == groupInfoList[groupInfoList.Count - 1].groupNumber)
@@ -3055,11 +3055,11 @@ namespace EvbeTix
             int triggerCode = 0;
 
             // Only basic triggers are handled. Any other mode returns InvalidTriggerMode.
-            if (m_triggerMode == TriggerMode.BASIC)
+            if (m_triggerMode == TriggerMode.Basic)
             {
                 if (m_basicTrigger.Type == BasicTriggerType.DigitalEdge)
                 {
-                    if (m_basicTrigger.Edge == BasicTriggerEdge.rising)
+                    if (m_basicTrigger.Edge == TriggerEdge.Rising)
                     {
                         triggerCode = 12;
                     }
@@ -3102,7 +3102,7 @@ namespace EvbeTix
                     // The mask and pattern are cut to 16 bits.
                     CbwApi.Instance.SetConfig(2, deviceID, 0, 345, m_basicTrigger.TriggerChannel);
 
-                    ulSynchronizer.DConfigPort(deviceID, m_basicTrigger.TriggerChannel, MccDaq.Direction.SignalIn);
+                    ulSynchronizer.DConfigPort(deviceID, m_basicTrigger.TriggerChannel, GalsarenDaq.Direction.SignalIn);
                     return ulSynchronizer.SetTrigger(deviceID, triggerCode, (ushort)m_basicTrigger.PortMask, (ushort)m_basicTrigger.Pattern);
                 }
             }
@@ -3113,21 +3113,21 @@ namespace EvbeTix
 
         //****************************************************************************************
         [Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
-        protected override bool ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+        protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
         {
             bool ret = false;
             string tempName = channelInfo.Name;
 
-            if (type == MccDaq.ResourceType.DoChannel)
+            if (type == GalsarenDaq.ResourceType.DoChannel)
             {
                 // A line name without a "/" is checked as a port.
                 if (!tempName.Contains("/"))
                 {
-                    type = MccDaq.ResourceType.DoPort;
+                    type = GalsarenDaq.ResourceType.DoPort;
                 }
             }
 
-            if (type == MccDaq.ResourceType.DoChannel && channelInfo.Type == MccDaq.ResourceType.DoChannel)
+            if (type == GalsarenDaq.ResourceType.DoChannel && channelInfo.Type == GalsarenDaq.ResourceType.DoChannel)
             {
                 try
                 {
@@ -3146,7 +3146,7 @@ namespace EvbeTix
                     ret = false;
                 }
             }
-            else if (type == MccDaq.ResourceType.DoPort && channelInfo.Type == MccDaq.ResourceType.DoPort)
+            else if (type == GalsarenDaq.ResourceType.DoPort && channelInfo.Type == GalsarenDaq.ResourceType.DoPort)
             {
                 if (tempName.Contains("Port") && !tempName.Contains("/"))
                 {
@@ -3168,12 +3168,12 @@ namespace EvbeTix
             channelNumber = -1;
             bool validResourceName = false;
 
-            if (m_triggerMode == TriggerMode.BASIC && m_basicTrigger.Type == BasicTriggerType.DigitalPattern)
+            if (m_triggerMode == TriggerMode.Basic && m_basicTrigger.Type == BasicTriggerType.DigitalPattern)
             {
                 // verify the channel belongs to the device
                 for (int i = 0; i < resourceInfos.Length; i++)
                 {
-                    if (resourceInfos[i].type == MccDaq.ResourceType.DiPort && resourceInfos[i].name == triggerChannel)
+                    if (resourceInfos[i].type == GalsarenDaq.ResourceType.DiPort && resourceInfos[i].name == triggerChannel)
                     {
                         channelNumber = resourceInfos[i].code;
                         validResourceName = true;

@@ -46,8 +46,8 @@ namespace EvbeTix
 
                 // Units only apply when the controller is in Ti or Compi mode; any other function
                 // type reports 10049 without touching the channels.
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ti) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ti) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     // Reads the Scale field across the active channels; the null second argument
                     // means Scale is read directly rather than as a sub-field.
@@ -76,8 +76,8 @@ namespace EvbeTix
                 int err = 0;
 
                 // The setter applies the same Ti or Compi gate as the getter.
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ti) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ti) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     err = this.m_ioTask.SetActiveChannelsProperty("Scale", null, value);
                 }

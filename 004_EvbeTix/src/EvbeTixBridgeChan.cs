@@ -46,7 +46,7 @@ namespace EvbeTix
                 bool shuntCalEnable = false;
 
                 // Shunt calibration is only available when the controller function type is Ai.
-                if(this.m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ai)
+                if(this.m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ai)
                     err = 10049;
 
                 if (err == 10049)
@@ -65,7 +65,7 @@ namespace EvbeTix
                 int err = 0;
 
                 // Outside Ai mode nothing is written and only the error code is set.
-                if (this.m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ai)
+                if (this.m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ai)
                     err = 10049;
 
                 if (err == 10049)

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 
 namespace EvbeTix
 {
@@ -63,15 +63,15 @@ namespace EvbeTix
                 CounterEdgeDetection edge = CounterEdgeDetection.Rising;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     // Every counter input channel on the controller is checked, not just the
                     // active ones; one channel in a non CountEdges mode blocks the read for all of
                     // them.
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             // The loop keeps going after a failure; err only stays at 10049, so
@@ -103,15 +103,15 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
                         // A channel in another mode is still accepted if its mode matches its
                         // group's measurementType; GroupNumber must be a valid index into
                         // GroupInfoList.
-                        if ((channelInfo.Type == ResourceType.CiChannel) &&
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -148,14 +148,14 @@ namespace EvbeTix
                 CountDirection countDir = EvbeTix.CountDirection.CountUp;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     // Uses the same all-counter-channels CountEdges check as Edge; the getter does
                     // not allow the group match that the setter accepts.
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) &&
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -183,14 +183,14 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
                         // A channel may differ from CountEdges only if its mode matches its
                         // group's measurementType.
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -232,12 +232,12 @@ namespace EvbeTix
                 object retVal = null;
 
                 // Gated like the other CountEdges members to Ci or Compi controllers.
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -266,14 +266,14 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
                         // The same group-aware mode check as the other setters; an index outside
                         // GroupInfoList throws.
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -307,14 +307,14 @@ namespace EvbeTix
                 bool opt = false;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     // ClearOnRead needs every counter input channel to be in CountEdges mode
                     // before it is read.
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -342,12 +342,12 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -385,13 +385,13 @@ namespace EvbeTix
                 bool rec = false;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     // Recycle follows the same all-channels CountEdges rule as the other getters.
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -419,12 +419,12 @@ namespace EvbeTix
             {
                 int err = 0;                
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -461,13 +461,13 @@ namespace EvbeTix
                 bool outOn = false;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     // The same CountEdges check guards the OutputOn read.
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -495,12 +495,12 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -543,12 +543,12 @@ namespace EvbeTix
                 bool rangeLimitOn = false;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -576,12 +576,12 @@ namespace EvbeTix
             {
                 int err = 0;
                 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -620,12 +620,12 @@ namespace EvbeTix
                 bool invGate = false;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -653,12 +653,12 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -698,12 +698,12 @@ namespace EvbeTix
                 GateFunction gf = EvbeTix.GateFunction.Disabled;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -730,12 +730,12 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {
@@ -775,12 +775,12 @@ namespace EvbeTix
                 OutputInitialState ois = EvbeTix.OutputInitialState.Low;
                 object retVal = null;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges))
                         {
                             err = 10049;
@@ -807,12 +807,12 @@ namespace EvbeTix
             {
                 int err = 0;
 
-                if ((this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci) ||
-                    (this.m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi))
+                if ((this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci) ||
+                    (this.m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi))
                 {
                     foreach (ChannelInfo channelInfo in this.m_ioTask.Controller.ChannelInfoList)
                     {
-                        if ((channelInfo.Type == ResourceType.CiChannel) && 
+                        if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges) &&
                             (channelInfo.ExtendedCiInfo.MeasurementType != this.m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                                 {

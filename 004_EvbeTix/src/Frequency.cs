@@ -37,16 +37,16 @@ namespace EvbeTix
 
                 // Counter-input settings only apply when the controller runs a Ci or Compi
                 // function. Any other function type records code 10049.
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
                     // Every counter-input channel in the list must be set up for frequency. One
                     // mismatch is enough to set 10049, and the loop keeps running without clearing
                     // it. Channels of other resource types are skipped. An empty list passes
                     // straight to the read.
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency)
                         {
                             errorCode = 10049;
@@ -99,14 +99,14 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
                         // GroupNumber indexes GroupInfoList directly, so every counter-input
                         // channel needs a valid group entry, or the indexer throws.
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -150,14 +150,14 @@ namespace EvbeTix
                 double time = 0;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
                         // The same rule as the other getters applies: one counter-input channel
                         // that is not Frequency fails the whole read with 10049.
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency)
                         {
                             errorCode = 10049;
@@ -198,14 +198,14 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
                         // A channel passes when its type is Frequency or matches the measurement
                         // type of its group.
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -248,12 +248,12 @@ namespace EvbeTix
                 FrequencyUnits frequencyUnits = FrequencyUnits.Hz;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency)
                         {
                             errorCode = 10049;
@@ -295,12 +295,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -343,12 +343,12 @@ namespace EvbeTix
                 bool invertGate = false;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency)
                         {
                             errorCode = 10049;
@@ -387,12 +387,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -439,12 +439,12 @@ namespace EvbeTix
                 FrequencyGateFunction frequencyGateFunction = FrequencyGateFunction.Disabled;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency)
                         {
                             errorCode = 10049;
@@ -484,12 +484,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Frequency &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {

@@ -1170,7 +1170,7 @@ namespace EvbeTix
             /// Write-only. It hands one controller to all four extended-info objects, so their
             /// validated setters check against that controller from then on.
             /// </summary>
-            public GalsarenDaqController ControllerRef
+            public MccDaqController ControllerRef
             {
                 set
                 {
@@ -1189,12 +1189,12 @@ namespace EvbeTix
         /// </summary>
         public class ExtendedInfo
         {
-            protected GalsarenDaqController m_controllerRef;
+            protected MccDaqController m_controllerRef;
             public ExtendedInfo()
             {
             }
 
-            internal GalsarenDaqController ControllerRef
+            internal MccDaqController ControllerRef
             {
                 set { m_controllerRef = value; }
                 get { return m_controllerRef; }
@@ -2717,6 +2717,69 @@ namespace EvbeTix
             BLUETOOTH_IFC = 2,
             ETHERNET_IFC = 4,
             ANY_IFC = USB_IFC | ETHERNET_IFC | BLUETOOTH_IFC
+        }
+
+        /// <summary>
+        /// The UL data buffer that a controller's scans fill or drain, through Handle. Allocate
+        /// holds 16-bit samples, Allocate32 32-bit samples and Allocate64 64-bit samples. Each
+        /// call first frees the block held before, so Handle is the last block allocated, and is
+        /// IntPtr.Zero before the first call, after Dispose, or when the allocation failed. The
+        /// block comes from DaqDevInfoApi.StdBufAlloc (size in bytes) and goes back through
+        /// StdBufFree.
+        /// </summary>
+        public class Memory : IDisposable
+        {
+            private IntPtr handle = IntPtr.Zero;
+            private bool isContiguous;
+
+            public IntPtr Handle
+            {
+                get { return handle; }
+            }
+
+            /// <summary>
+            /// Set when the device needs the samples in one contiguous block
+            /// (FunctionInfo.contigMemoryRequired or chanParityRequired). StdBufAlloc always
+            /// returns a single block, so the flag only records the request.
+            /// </summary>
+            public bool IsContiguous
+            {
+                get { return isContiguous; }
+                set { isContiguous = value; }
+            }
+
+            public void Allocate(int sampleCount)
+            {
+                Allocate(sampleCount, sizeof(ushort));
+            }
+
+            public void Allocate32(int sampleCount)
+            {
+                Allocate(sampleCount, sizeof(uint));
+            }
+
+            public void Allocate64(int sampleCount)
+            {
+                Allocate(sampleCount, sizeof(double));
+            }
+
+            private void Allocate(int sampleCount, int sampleSize)
+            {
+                Dispose();
+                handle = DaqDevInfoApi.Instance.StdBufAlloc(sampleCount * sampleSize);
+            }
+
+            /// <summary>
+            /// Frees the block, if any. A controller calls it when it is disposed.
+            /// </summary>
+            public void Dispose()
+            {
+                if (handle != IntPtr.Zero)
+                {
+                    DaqDevInfoApi.Instance.StdBufFree(handle);
+                    handle = IntPtr.Zero;
+                }
+            }
         }
     }
 }

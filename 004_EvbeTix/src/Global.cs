@@ -28,7 +28,7 @@ namespace EvbeTix {
                 double outputValue = 0;
                 object outputData = null;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Time)) {
                     errorCode = m_ioTask.GetActiveChannelsProperty("ExtendedCoInfo" , "PulseHighTime" , out outputData);
                 } else {
@@ -56,7 +56,7 @@ namespace EvbeTix {
             set {
                 int errorCode = 0;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Time)) {
                     // The time value is written only when the counter output is generating by
                     // time; in tick mode this property refuses and records 10049.
@@ -101,7 +101,7 @@ namespace EvbeTix {
                 double outputValue = 0;
                 object outputData = null;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Time)) {
                     // Same flow as HighTime, but it reads the low part of the pulse.
                     errorCode = m_ioTask.GetActiveChannelsProperty("ExtendedCoInfo" , "PulseLowTime" , out outputData);
@@ -123,7 +123,7 @@ namespace EvbeTix {
             set {
                 int errorCode = 0;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Time)) {
                     // The low time is written only in time mode and is checked against the same
                     // duty cycle time limits as the high time.
@@ -183,7 +183,7 @@ namespace EvbeTix {
                 uint outputValue = 0;
                 object outputData = null;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Ticks)) {
                     errorCode = m_ioTask.GetActiveChannelsProperty("ExtendedCoInfo" , "PulseHighTicks" , out outputData);
                 } else {
@@ -212,7 +212,7 @@ namespace EvbeTix {
             set {
                 int errorCode = 0;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Ticks)) {
                     errorCode = m_ioTask.SetActiveChannelsProperty("ExtendedCoInfo" , "PulseHighTicks" , value);
                 } else {
@@ -252,7 +252,7 @@ namespace EvbeTix {
                 uint outputValue = 0;
                 object outputData = null;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Ticks)) {
                     errorCode = m_ioTask.GetActiveChannelsProperty("ExtendedCoInfo" , "PulseLowTicks" , out outputData);
                 } else {
@@ -278,7 +278,7 @@ namespace EvbeTix {
             set {
                 int errorCode = 0;
 
-                if ((m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Co) &&
+                if ((m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Co) &&
                     (m_ioTask.Controller.RateGenerationType == RateGenerationType.Ticks)) {
                     errorCode = m_ioTask.SetActiveChannelsProperty("ExtendedCoInfo" , "PulseLowTicks" , value);
                 } else {

@@ -85,7 +85,7 @@ namespace EvbeTix
             {
                 // A board that is not detected yields 10001. No controller or property nodes are
                 // created in that case.
-                m_boardDetected = MccDaq.DeviceDetected(BoardNumber, false);
+                m_boardDetected = GalsarenDaq.DeviceDetected(BoardNumber, false);
                 //Create controller if device is detected.
                 if (m_boardDetected)
                 {
@@ -262,12 +262,12 @@ namespace EvbeTix
         /// <summary>
         /// Channel numbers must be strictly increasing. Duplicates fail, and an empty list passes.
         /// </summary>
-        protected internal bool ValidateAscendingOrderOfChanels(List<MccDaq.ChannelInfo> ChannelInfoList)
+        protected internal bool ValidateAscendingOrderOfChanels(List<GalsarenDaq.ChannelInfo> ChannelInfoList)
         {
             int lastChanNum = -1;
             int currentChanNum;
 
-            foreach (MccDaq.ChannelInfo ci in ChannelInfoList)
+            foreach (GalsarenDaq.ChannelInfo ci in ChannelInfoList)
             {
                 currentChanNum = ci.Channel;
                 // The starting value of -1 lets channel 0 pass as the first entry.
@@ -1449,7 +1449,7 @@ namespace EvbeTix
                     long startTime, endTime;
                     startTime = DateTime.Now.Ticks;
                     m_taskController.UpdateStatus();
-                    while (m_taskController.Status == MccDaq.Status.Running)  //task running.
+                    while (m_taskController.Status == GalsarenDaq.Status.Running)  //task running.
                     {
                         if (Timeout > 0.0)  //finite timeout specified.
                         {
@@ -1638,7 +1638,7 @@ namespace EvbeTix
         }
 
         [Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)] 
-        internal string[] GetChanNames(MccDaq.ResourceType ResourceType)
+        internal string[] GetChanNames(GalsarenDaq.ResourceType ResourceType)
         {
             string[] names = new string[0];
             if (m_taskController != null)
@@ -1646,19 +1646,19 @@ namespace EvbeTix
                 int numChans = 0;
                 switch (ResourceType)
                 {
-                    case MccDaq.ResourceType.AiChannel:
+                    case GalsarenDaq.ResourceType.AiChannel:
                         // The array is sized from the controller's count for that resource type.
                         // DiChannel and DiPort share the DI count.
                         numChans = m_taskController.AiChannelCount;
                         break;
-                    case MccDaq.ResourceType.DiChannel:
-                    case MccDaq.ResourceType.DiPort:
+                    case GalsarenDaq.ResourceType.DiChannel:
+                    case GalsarenDaq.ResourceType.DiPort:
                         numChans = m_taskController.DiChannelCount;
                         break;
-                    case MccDaq.ResourceType.CiChannel:
+                    case GalsarenDaq.ResourceType.CiChannel:
                         numChans = m_taskController.CiChannelCount;
                         break;
-                    case MccDaq.ResourceType.TiChannel:
+                    case GalsarenDaq.ResourceType.TiChannel:
                         numChans = m_taskController.TiChannelCount;
                         break;
                 }

@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 
 namespace EvbeTix
 {
@@ -32,12 +32,12 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
                         // Every CI channel in the list must be set up as an encoder, whether or
                         // not it is valid. The loop does not break, but any single mismatch leaves
                         // errorCode at BADCOUNTERTYPE.
-                        if (channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder)
                                 errorCode = (int)ULErrors.BADCOUNTERTYPE;
                     }
@@ -72,13 +72,13 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
                         // The setter checks only channels marked Valid. It accepts a channel whose
                         // measurement type is Encoder or matches its group's measurementType, and
                         // stops at the first channel that is neither. The getter checks every CI
                         // channel, valid or not, and accepts only Encoder.
-                        if (channelInfo.Valid == true && channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Valid == true && channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder && 
                                 channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -112,9 +112,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder)
                                 errorCode = (int)ULErrors.BADCOUNTERTYPE;
                     }
@@ -144,9 +144,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Valid == true && channelInfo.Type == ResourceType.CiChannel &&
+                        if (channelInfo.Valid == true && channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder && 
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -222,9 +222,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder)
                             errorCode = (int)ULErrors.BADCOUNTERTYPE;
                     }
@@ -254,9 +254,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Valid == true && channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Valid == true && channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder && 
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -289,9 +289,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder)
                             errorCode = (int)ULErrors.BADCOUNTERTYPE;
                     }
@@ -321,9 +321,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Valid == true && channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Valid == true && channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder && 
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -355,9 +355,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder)
                             errorCode = (int)ULErrors.BADCOUNTERTYPE;
                     }
@@ -387,9 +387,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Valid == true && channelInfo.Type == ResourceType.CiChannel &&
+                        if (channelInfo.Valid == true && channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -422,9 +422,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder)
                             errorCode = (int)ULErrors.BADCOUNTERTYPE;
                     }
@@ -456,9 +456,9 @@ namespace EvbeTix
                 if ((m_ioTask.Controller.FunctionType == FunctionType.Ci ||
                     m_ioTask.Controller.FunctionType == FunctionType.Compi))
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Valid == true && channelInfo.Type == ResourceType.CiChannel && 
+                        if (channelInfo.Valid == true && channelInfo.Type == GalsarenDaq.ResourceType.CiChannel && 
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Encoder && 
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -879,7 +879,7 @@ namespace EvbeTix
 
                 // Both conditions must hold. A Co task using another rate generation type is
                 // treated the same as a wrong counter type.
-                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.FixedFrequency)
+                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.Frequency)
                     errorCode = m_ioTask.GetActiveChannelsProperty("ExtendedCoInfo", "Frequency", out propertyValue);
                 else
                     errorCode = (int)ULErrors.BADCOUNTERTYPE;
@@ -899,7 +899,7 @@ namespace EvbeTix
             {
                 int errorCode = (int)ULErrors.NOERRORS;
 
-                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.FixedFrequency)
+                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.Frequency)
                 {
                     errorCode = m_ioTask.SetActiveChannelsProperty("ExtendedCoInfo", "Frequency", value);
                     if (errorCode == (int)ULErrors.NOERRORS)
@@ -930,7 +930,7 @@ namespace EvbeTix
                 double value = 0.0;
                 object propertyValue = null;
 
-                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.FixedFrequency)
+                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.Frequency)
                     errorCode = m_ioTask.GetActiveChannelsProperty("ExtendedCoInfo", "PulseDutyCycle", out propertyValue);
                 else
                     errorCode = (int)ULErrors.BADCOUNTERTYPE;
@@ -950,7 +950,7 @@ namespace EvbeTix
             {
                 int errorCode = (int)ULErrors.NOERRORS;
 
-                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.FixedFrequency)
+                if (m_ioTask.Controller.FunctionType == FunctionType.Co && m_ioTask.Controller.RateGenerationType == RateGenerationType.Frequency)
                 {
                     errorCode = m_ioTask.SetActiveChannelsProperty("ExtendedCoInfo", "PulseDutyCycle", value);
                     if (errorCode == (int)ULErrors.NOERRORS)

@@ -87,7 +87,7 @@ namespace EvbeTix
 
         #endregion
 
-        internal OutputDaqController(int deviceID, MccDaq.FunctionType functionType)
+        internal OutputDaqController(int deviceID, GalsarenDaq.FunctionType functionType)
             : base(deviceID, functionType)
         {
             // Writes start out deferred. UpdateWriteBufferThread sets this back to true when it
@@ -344,7 +344,7 @@ namespace EvbeTix
                 this.UnderRun = false;
 
             //check to see if the user supplied data voltage is within the specified limits
-            if (this.functionType == MccDaq.FunctionType.Ao)
+            if (this.functionType == GalsarenDaq.FunctionType.Ao)
             {
                 for (int col = 0; col < arrayRows; col++)
                 {
@@ -355,7 +355,7 @@ namespace EvbeTix
                         {
                             // Reset the board
                             this.Stop();
-                            this.Status = MccDaq.Status.Error;
+                            this.Status = GalsarenDaq.Status.Error;
 
                             this.ErrorCode = (int)EvbeTixErrorInfo.ErrorCodeList.AOData_Overrange;
                             this.m_overrangeData = scanData[col, row];
@@ -429,7 +429,7 @@ namespace EvbeTix
                 this.UnderRun = false;
 
             //check to see if the user supplied data voltage is within the specified limits
-            if (this.functionType == MccDaq.FunctionType.Ao)
+            if (this.functionType == GalsarenDaq.FunctionType.Ao)
             {
                 for (int col = 0; col < arrayRows; col++)
                 {
@@ -440,7 +440,7 @@ namespace EvbeTix
                         {
                             // Reset the board
                             this.Stop();
-                            this.Status = MccDaq.Status.Error;
+                            this.Status = GalsarenDaq.Status.Error;
 
                             this.ErrorCode = (int)EvbeTixErrorInfo.ErrorCodeList.AOData_Overrange;
                             this.m_overrangeData = scanData[col, row];
@@ -513,7 +513,7 @@ namespace EvbeTix
                 this.UnderRun = false;
 
             //check to see if the user supplied data voltage is within the specified limits
-            if (this.functionType == MccDaq.FunctionType.Ao)
+            if (this.functionType == GalsarenDaq.FunctionType.Ao)
             {
                 for (int col = 0; col < arrayRows; col++)
                 {
@@ -524,7 +524,7 @@ namespace EvbeTix
                         {
                             // Reset the board
                             this.Stop();
-                            this.Status = MccDaq.Status.Error;
+                            this.Status = GalsarenDaq.Status.Error;
 
                             this.ErrorCode = (int)EvbeTixErrorInfo.ErrorCodeList.AOData_Overrange;
                             this.m_overrangeData = (float)scanData[col, row];
@@ -590,17 +590,17 @@ namespace EvbeTix
             do
             {
                 this.UpdateStatus();
-                if (!this.TaskRunning || this.ScanCount != 0 || this.Status != MccDaq.Status.Idle || this.ErrorCode != (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
+                if (!this.TaskRunning || this.ScanCount != 0 || this.Status != GalsarenDaq.Status.Idle || this.ErrorCode != (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
                     break;
             } while (this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors);
             
-            while (this.TaskRunning && this.Status == MccDaq.Status.Running && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
+            while (this.TaskRunning && this.Status == GalsarenDaq.Status.Running && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
             {
                 UpdateStatus();
 
                 // A finite scan run in Continuous mode has to be stopped here once ScanCount
                 // reaches numberOfScans, because the device would otherwise keep going.
-                if (this.m_finiteScan && (this.options & MccDaq.Options.Continuous) != 0 && this.ScanCount >= this.numberOfScans)
+                if (this.m_finiteScan && (this.options & GalsarenDaq.Options.Continuous) != 0 && this.ScanCount >= this.numberOfScans)
                 {
                     this.ulSynchronizer.StopBackground(this.deviceID, functionType);
                     break;
@@ -633,11 +633,11 @@ namespace EvbeTix
             do
             {
                 this.UpdateStatus();
-                if (!this.TaskRunning || this.ScanCount != 0 || this.Status != MccDaq.Status.Idle || this.ErrorCode != (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
+                if (!this.TaskRunning || this.ScanCount != 0 || this.Status != GalsarenDaq.Status.Idle || this.ErrorCode != (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
                     break;
             } while (this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors);
             
-            while (this.TaskRunning && this.Status == MccDaq.Status.Running && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
+            while (this.TaskRunning && this.Status == GalsarenDaq.Status.Running && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
             {
                 UpdateStatus();
 
@@ -702,7 +702,7 @@ namespace EvbeTix
                 do
                 {
                     UpdateStatus();
-                } while (this.TaskRunning && this.Status == MccDaq.Status.Idle && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors && (!this.m_finiteScan || this.currentCount != this.totalCount));
+                } while (this.TaskRunning && this.Status == GalsarenDaq.Status.Idle && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors && (!this.m_finiteScan || this.currentCount != this.totalCount));
 
 
                 ScanStarted = true;
@@ -715,7 +715,7 @@ namespace EvbeTix
 
                 int numTimes = 0;
 
-                while (this.TaskRunning && this.Status == MccDaq.Status.Running && this.UpdateWriteBuffer && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
+                while (this.TaskRunning && this.Status == GalsarenDaq.Status.Running && this.UpdateWriteBuffer && this.ErrorCode == (int)EvbeTixErrorInfo.ErrorCodeList.NoErrors)
                 {
                     UpdateStatus();
 
@@ -778,11 +778,11 @@ namespace EvbeTix
                         // A finite scan in Continuous mode is stopped by software after
                         // initialScanCount plus the requested samples have been output. The status
                         // is forced to Idle here so the loop exits on its next test.
-                        if (m_finiteScan && (this.options & MccDaq.Options.Continuous) != 0 && ULBufferChannelCount * this.ScanCount >= this.initialScanCount + this.m_numberOfRequestedSamples)
+                        if (m_finiteScan && (this.options & GalsarenDaq.Options.Continuous) != 0 && ULBufferChannelCount * this.ScanCount >= this.initialScanCount + this.m_numberOfRequestedSamples)
                         {
                             this.ulSynchronizer.StopBackground(this.deviceID, functionType);
-                            if (Status == MccDaq.Status.Running)
-                                this.Status = MccDaq.Status.Idle;
+                            if (Status == GalsarenDaq.Status.Running)
+                                this.Status = GalsarenDaq.Status.Idle;
                             this.TaskRunning = false;
                             this.AvailableSpace = 0;
                         }
@@ -887,7 +887,7 @@ namespace EvbeTix
             else
                 numSamplesPerChannel = channelCount * m_samplesToRegenPerChannel;
 
-            if (this.FunctionType == MccDaq.FunctionType.Do && this.digitalWidth == PortWidth.ThirtyTwoBits)
+            if (this.FunctionType == GalsarenDaq.FunctionType.Do && this.digitalWidth == PortWidth.ThirtyTwoBits)
                 numSamplesPerChannel = numSamplesPerChannel * 2;
 
             PreviousWritePosition = CurrentWritePosition;
@@ -982,7 +982,7 @@ namespace EvbeTix
                                 // CurrentWritePosition counts scans, so interleaved elements are
                                 // divided by the channel count. Compo divides by AO and DO
                                 // channels together.
-                                if (FunctionType == MccDaq.FunctionType.Do)
+                                if (FunctionType == GalsarenDaq.FunctionType.Do)
                                 {
                                     if (this.digitalWidth == PortWidth.SixteenBits && this.ChannelCodeList.Count == 2 ||
                                         this.digitalWidth == PortWidth.ThirtyTwoBits && this.ChannelCodeList.Count == 2)
@@ -992,7 +992,7 @@ namespace EvbeTix
                                     else
                                         CurrentWritePosition += sampsToWrite / (ChannelCodeList.Count);
                                 }
-                                else if (FunctionType == MccDaq.FunctionType.Compo)
+                                else if (FunctionType == GalsarenDaq.FunctionType.Compo)
                                 {
                                     CurrentWritePosition += (sampsToWrite) / (this.aoChannelCount + this.doChannelCount);
                                 }
@@ -1034,7 +1034,7 @@ namespace EvbeTix
                             Thread.Sleep(1);	// Used to avoid hogging CPU cycles (give this thread up to 1 ms to do somthing else if it needs to)
                     }	// Check Current Index Changed
 
-                } while (this.Status == MccDaq.Status.Running && this.TaskRunning && numSamplesPerChannel > 0 && !timedOut);
+                } while (this.Status == GalsarenDaq.Status.Running && this.TaskRunning && numSamplesPerChannel > 0 && !timedOut);
 
                 Monitor.Exit(m_regenMonitor);
             }// End: unsafe
@@ -1085,7 +1085,7 @@ namespace EvbeTix
                     ulStartIndex = ulStartIndex - this.totalCount;
 
                 samplesWritten = samplesWritten + numScans;
-                if (this.FunctionType == MccDaq.FunctionType.Do)
+                if (this.FunctionType == GalsarenDaq.FunctionType.Do)
                 {
                     if (this.digitalWidth == PortWidth.ThirtyTwoBits && this.supports32BitDioTransfers)
                         BufferWriteIndex = BufferWriteIndex + this.ULBufferChannelCount * numScans;
@@ -1099,7 +1099,7 @@ namespace EvbeTix
                 if (BufferWriteIndex >= this.totalCount)
                     BufferWriteIndex = BufferWriteIndex - this.totalCount;
 
-                if(FunctionType == MccDaq.FunctionType.Do)
+                if(FunctionType == GalsarenDaq.FunctionType.Do)
                 {
                     if (this.digitalWidth == PortWidth.ThirtyTwoBits && this.supports32BitDioTransfers)
                         this.CurrentWritePosition += numScans;
@@ -1200,7 +1200,7 @@ namespace EvbeTix
 
                 samplesWritten = samplesWritten + numScans;
 
-                if (this.FunctionType == MccDaq.FunctionType.Do)
+                if (this.FunctionType == GalsarenDaq.FunctionType.Do)
                 {
                     // Wide DIO transfers use two elements per sample, so the index advances twice
                     // as far.
@@ -1216,7 +1216,7 @@ namespace EvbeTix
                 if (BufferWriteIndex >= this.totalCount)
                     BufferWriteIndex = BufferWriteIndex - this.totalCount;
 
-                if (FunctionType == MccDaq.FunctionType.Do)
+                if (FunctionType == GalsarenDaq.FunctionType.Do)
                 {
                     if(this.digitalWidth == PortWidth.ThirtyTwoBits)
                         CurrentWritePosition += numScans;
@@ -1287,7 +1287,7 @@ namespace EvbeTix
 
                 samplesWritten = samplesWritten + numScans;
 
-                if (this.FunctionType == MccDaq.FunctionType.Do)
+                if (this.FunctionType == GalsarenDaq.FunctionType.Do)
                 {
                     if (this.digitalWidth == PortWidth.ThirtyTwoBits && this.supports32BitDioTransfers ||
                         this.digitalWidth == PortWidth.SixteenBits && this.supports16BitDioTransfers)
@@ -1301,7 +1301,7 @@ namespace EvbeTix
                 if (BufferWriteIndex >= this.totalCount)
                     BufferWriteIndex = BufferWriteIndex - this.totalCount;
 
-                if (FunctionType == MccDaq.FunctionType.Do)
+                if (FunctionType == GalsarenDaq.FunctionType.Do)
                 {
                     if (this.digitalWidth == PortWidth.ThirtyTwoBits)
                         CurrentWritePosition += numScans;
@@ -1702,13 +1702,13 @@ namespace EvbeTix
             this.CurrentWritePosition = 0;
             this.TotalSamplesPerChannelReceivedByDevice = 0;
 
-            this.Status = MccDaq.Status.Running;
+            this.Status = GalsarenDaq.Status.Running;
         }
 
         public override void EndSingleIO()
         {
             this.taskDone = true;
-            this.Status = MccDaq.Status.Idle;
+            this.Status = GalsarenDaq.Status.Idle;
         }
 
     }

@@ -36,14 +36,14 @@ namespace EvbeTix
 
                 // Only the Ci and Compi function types accept counter-input settings. Any other
                 // type records 10049 without reading a channel.
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
                     // One counter-input channel whose type is not Period fails the read. Other
                     // resource types are ignored, and an empty list skips validation.
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period)
                         {
                             errorCode = 10049;
@@ -88,14 +88,14 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
                         // GroupNumber must be a valid index into GroupInfoList for every
                         // counter-input channel.
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -137,12 +137,12 @@ namespace EvbeTix
                 double time = 0;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period)
                         {
                             errorCode = 10049;
@@ -183,12 +183,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -233,12 +233,12 @@ namespace EvbeTix
                 PeriodUnits periodUnits = PeriodUnits.Seconds;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period)
                         {
                             errorCode = 10049;
@@ -278,12 +278,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -325,12 +325,12 @@ namespace EvbeTix
                 bool invertGate = false;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period)
                         {
                             errorCode = 10049;
@@ -369,12 +369,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {
@@ -420,12 +420,12 @@ namespace EvbeTix
                 PeriodGateFunction periodGateFunction = PeriodGateFunction.Disabled;
                 object value = null;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                        || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                        || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period)
                         {
                             errorCode = 10049;
@@ -464,12 +464,12 @@ namespace EvbeTix
             {
                 int errorCode = 0;
 
-                if (m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Ci
-                    || m_ioTask.Controller.FunctionType == MccDaq.FunctionType.Compi)
+                if (m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Ci
+                    || m_ioTask.Controller.FunctionType == GalsarenDaq.FunctionType.Compi)
                 {
-                    foreach (MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+                    foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        if (channelInfo.Type == MccDaq.ResourceType.CiChannel &&
+                        if (channelInfo.Type == GalsarenDaq.ResourceType.CiChannel &&
                             channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Period &&
                             channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType)
                         {

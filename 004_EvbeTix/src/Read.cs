@@ -284,7 +284,7 @@ namespace EvbeTix
         public virtual int CreateChannels(string DevChanStr, AnalogMeasurementType MeasurementType,
             double MinVal, double MaxVal)
         {
-            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoError;
+            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoError;
             IOTaskType taskType = IOTaskType.AnalogInput;
             List<string> channelList = new List<string>();
             List<string> unvalidOverallChannels = new List<string>();
@@ -292,7 +292,7 @@ namespace EvbeTix
             int deviceNumber = 0;
 
             m_errorInfo.ErrorCode = GetDevNum(DevChanStr, out deviceNumber);
-            if (m_errorInfo.ErrorCode != (int)ErrorInfo.ErrorCode.NoError) return m_errorInfo.ErrorCode;
+            if (m_errorInfo.ErrorCode != (int)EvbeTix.ErrorInfo.ErrorCode.NoError) return m_errorInfo.ErrorCode;
 
             // The controller is created only on the first call; later calls add channels to the
             // same device controller.
@@ -305,15 +305,15 @@ namespace EvbeTix
             // check is the one returned.
             if (m_taskController != null && IsDeviceSupported(m_taskController.DeviceType) == false)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.CombinationInfoNotSpecified;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.CombinationInfoNotSpecified;
             }
 
             if (m_started)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.OperationNotAllowedBecauseTaskStarted;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.OperationNotAllowedBecauseTaskStarted;
             }
 
-            if (m_errorInfo.ErrorCode != (int)ErrorInfo.ErrorCode.NoError)
+            if (m_errorInfo.ErrorCode != (int)EvbeTix.ErrorInfo.ErrorCode.NoError)
             {
                 return m_errorInfo.ErrorCode;
             }
@@ -322,13 +322,13 @@ namespace EvbeTix
             // controller rejects. Channels are processed and ActiveChannels is updated only when
             // every channel was added.
             m_errorInfo.ErrorCode = ExpandChannels(DevChanStr, ref unvalidOverallChannels, ref channelList);
-            if (m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoError)
+            if (m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoError)
             {
                 // Add channels to the channel list
                 foreach (string name in channelList)
                 {
-                    MccDaq.ChannelInfo newChan = new MccDaq.ChannelInfo();
-                    newChan.Type = MccDaq.ResourceType.AiChannel;
+                    GalsarenDaq.ChannelInfo newChan = new GalsarenDaq.ChannelInfo();
+                    newChan.Type = GalsarenDaq.ResourceType.AiChannel;
                     newChan.DeviceID = deviceNumber;
                     newChan.Channel = -1;       // set the channel value now, but don't validate it.
                     newChan.ExtendedAioInfo.MeasurementType = MeasurementType;
@@ -343,15 +343,15 @@ namespace EvbeTix
                     switch (m_taskController.ErrorCode)
                     {
                         case (int)MccDaq.ErrorInfo.ErrorCode.ConfigCntChActivityDisabled:
-                            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.InvalidChannelNameOrNumber;
+                            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.InvalidChannelNameOrNumber;
                             m_errorInfo.ExtErrInfo.StrErr[0] = newChan.Name;
                             break;
                         case (int)MccDaq.ErrorInfo.ErrorCode.ConfigChMappingInconsistent:
-                            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.ChannelNotAvailableInThisTask;
+                            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.ChannelNotAvailableInThisTask;
                             m_errorInfo.ExtErrInfo.StrErr[0] = newChan.Name;
                             break;
                         case (int)MccDaq.ErrorInfo.ErrorCode.ConfigCntChNotOutputOnly:
-                            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.MeasModeOfChannelNotSupportedByMeasType;
+                            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.MeasModeOfChannelNotSupportedByMeasType;
                             m_errorInfo.ExtErrInfo.StrErr[0] = newChan.Name;
                             m_errorInfo.ExtErrInfo.StrErr[1] = MeasurementType.ToString();
                             // The third argument names the other measurement type, the one the
@@ -364,7 +364,7 @@ namespace EvbeTix
                         case (int)MccDaq.ErrorInfo.ErrorCode.BadDeviceIDError:
                             // Since this driver doesn't have a ControlDevice function, this error is not applicable.
                             // Using an error code that seems appropriate although not ideal because the control device field is not applicable.
-                            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.DAQSystemDoesNotContainSpecifiedChannel;
+                            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.DAQSystemDoesNotContainSpecifiedChannel;
                             m_errorInfo.ExtErrInfo.StrErr[0] = string.Empty;
                             break;
                         default:
@@ -378,7 +378,7 @@ namespace EvbeTix
                         break;
                     }
                 }
-                if (m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoError)
+                if (m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoError)
                 {
                     m_taskController.ProcessChannels(); ;
                     m_channel.ActiveChannels = DevChanStr;
@@ -402,7 +402,7 @@ namespace EvbeTix
         /// <returns>Int32:EvbeTixLV Error Code</returns>
         public int Read1Chan1SampF64(double Timeout, out double Data)
         {
-            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoError;
+            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoError;
             Data = 0.0;
             double[] aiDataArray = null;
             m_errorInfo.ErrorCode = Read1ChanNSamp1DF64(1, Timeout, out aiDataArray);
@@ -423,19 +423,19 @@ namespace EvbeTix
         /// <returns>Int32:EvbeTixLV Error Code</returns>
         public virtual int Read1ChanNSamp1DF64(int SamplesPerChannel, double Timeout, out double[] Data)
         {
-            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoError;
+            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoError;
             Data = null;
             // With no controller or no channels yet, this returns the "must be started" code.
             if (m_taskController == null || m_taskController.ChannelInfoList.Count < 1)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.TaskMustBeStartedBeforeInvokingFunction;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.TaskMustBeStartedBeforeInvokingFunction;
                 return m_errorInfo.ErrorCode;
             }
             // This call is only for single-channel tasks; more channels are refused before
             // reading.
             if (m_taskController.ChannelInfoList.Count > 1)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.SampsPerChanReadSingleNotEqualToOne;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.SampsPerChanReadSingleNotEqualToOne;
                 return m_errorInfo.ErrorCode;
             }
             m_errorInfo.ErrorCode = ReadNChanNSample(SamplesPerChannel, Timeout, out Data);
@@ -453,7 +453,7 @@ namespace EvbeTix
         /// <returns>Int32:EvbeTixLV Error Code</returns>
         public virtual int ReadNChan1Samp1DF64(double Timeout, out double[] Data)
         {
-            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoError;
+            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoError;
             Data = null;
             m_errorInfo.ErrorCode = ReadNChanNSample(1, Timeout, out Data);
             return m_errorInfo.ErrorCode;
@@ -627,10 +627,10 @@ namespace EvbeTix
             bool setStartTime = false;
             data = null;
 
-            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoError;
+            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoError;
             if (m_taskController == null || m_taskController.ChannelInfoList.Count < 1)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.TaskMustBeStartedBeforeInvokingFunction;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.TaskMustBeStartedBeforeInvokingFunction;
                 return m_errorInfo.ErrorCode;
             }
             // -1 means the configured samples per channel, or one sample when there is no clock.
@@ -649,14 +649,14 @@ namespace EvbeTix
                 }
                 else
                 {
-                    m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.OnlyPositiveOrAutoValAreAvailableOnSampsPerChanRead;
+                    m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.OnlyPositiveOrAutoValAreAvailableOnSampsPerChanRead;
                     return m_errorInfo.ErrorCode;
                 }
 
             // Values from -1 up to MAX_TIMEOUT pass, and only a positive timeout is ever timed.
             if (timeout < -1.0 || timeout > MAX_TIMEOUT)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.TimeoutValueInvalid;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.TimeoutValueInvalid;
                 return m_errorInfo.ErrorCode;
             }
             // Sized for the full request up front. The hardware-timed path may reallocate it after
@@ -754,7 +754,7 @@ namespace EvbeTix
                     // Without auto-start, a read is refused on a stopped task unless samples are
                     // still waiting in the buffer.
                     if (!m_started && Read.AvailableSamplePerChannel == 0)
-                        return m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.OperationNotAllowedBecauseTaskNotStarted;
+                        return m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.OperationNotAllowedBecauseTaskNotStarted;
                 }
 
                 //If sample mode is finite, we need to read as many samples as possible (or less if the user asked for less)
@@ -881,7 +881,7 @@ namespace EvbeTix
                         // gets the count actually copied.
                         if (isOverwrite && !this.Read.OverWrite)
                         {
-                            m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.OperationNotAllowedBecauseDriverWasOverwritten;
+                            m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.OperationNotAllowedBecauseDriverWasOverwritten;
                             if (offset >= aISPC)
                                 break;
                             data = ShiftData(data, m_taskController.ChannelInfoList.Count, offset);
@@ -903,7 +903,7 @@ namespace EvbeTix
                     }
 
                     // Task is done. with partial data available
-                    if (m_taskController.Status != MccDaq.Status.Running && aSPC == 0)
+                    if (m_taskController.Status != GalsarenDaq.Status.Running && aSPC == 0)
                     {
                         data = ShiftData(data, m_taskController.ChannelInfoList.Count, offset);
                         break;
@@ -920,7 +920,7 @@ namespace EvbeTix
             // Timeout happened        
             if (isTimeout == true)
             {
-                m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.TimeoutReadingData;
+                m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.TimeoutReadingData;
             }
             //if we were auto-started, reset task for finite sampling.
             if (m_startedFromRead && m_sampleMode == SampleMode.FiniteSamples && m_taskController.NumberOfScans == m_taskController.CurrentReadPosition)

@@ -27,14 +27,14 @@ namespace EvbeTix {
 				object outputData = null;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -63,14 +63,14 @@ namespace EvbeTix {
 				int errorCode = 0;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -102,14 +102,14 @@ namespace EvbeTix {
 				object outputData = null;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -133,14 +133,14 @@ namespace EvbeTix {
 				int errorCode = 0;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -172,14 +172,14 @@ namespace EvbeTix {
 				object outputData = null;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -204,14 +204,14 @@ namespace EvbeTix {
 				int errorCode = 0;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -242,14 +242,14 @@ namespace EvbeTix {
 				object outputData = null;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 
@@ -273,14 +273,14 @@ namespace EvbeTix {
 				int errorCode = 0;
 
 				//**  ERROR CHECK: To see if proper FunctionType  **
-				if((m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Ci) && 
-					(m_ioTask.Controller.FunctionType != MccDaq.FunctionType.Compi))
+				if((m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Ci) && 
+					(m_ioTask.Controller.FunctionType != GalsarenDaq.FunctionType.Compi))
 					errorCode = 10049;
 
 				//** ERROR CHECK: To see if proper Measurement Type **
 				if(errorCode == 0)
-					foreach(MccDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
-						if((channelInfo.Type == MccDaq.ResourceType.CiChannel) && 
+					foreach(GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
+						if((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) && 
 							(channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.CountEdges)) 
 							errorCode = 10049;
 

@@ -1,4 +1,4 @@
-using MccDaq;
+using static EvbeTix.GalsarenDaq;
 using System;
 using System.Collections.Generic;
 
@@ -36,7 +36,7 @@ namespace EvbeTix
         {
             // The reset is overwritten at once by GetDevNum, so every exit reports the result of
             // the latest step.
-            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.NoErrors;
+            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors;
 
             int board_num;
             this.m_errorInfo.ErrorCode = this.GetDevNum(DevChanStr, out board_num);
@@ -54,14 +54,14 @@ namespace EvbeTix
 
             if (this.m_taskController != null && !this.IsDeviceSupported(this.m_taskController.DeviceType))
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.DeviceNotSupported;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.DeviceNotSupported;
             }
 
             // AlreadyStarted is checked last, so it replaces DeviceNotSupported or a
             // controller-creation error when more than one applies.
             if (this.m_started)
             {
-                this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.AlreadyStarted;
+                this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.AlreadyStarted;
             }
 
             if (this.m_errorInfo.ErrorCode != 0)
@@ -75,12 +75,12 @@ namespace EvbeTix
             // Channels are added in sorted order; the unsorted list is filled but not used here.
             this.m_errorInfo.ErrorCode = this.ExpandChannels(DevChanStr, ref unsortedChanStrList, ref sortedChanStrList);
 
-            if (this.m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
+            if (this.m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors)
             {
                 foreach (string chanStr in sortedChanStrList)
                 {
                     ChannelInfo chanInfo = new ChannelInfo();
-                    chanInfo.Type = ResourceType.TiChannel;
+                    chanInfo.Type = GalsarenDaq.ResourceType.TiChannel;
                     chanInfo.DeviceID = board_num;
                     // The channel number is left at -1; the controller is expected to resolve it
                     // from Name.
@@ -95,12 +95,12 @@ namespace EvbeTix
                     switch (this.m_taskController.ErrorCode)
                     {
                         case (int)ULStat.DUPCHAN:
-                            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.DuplicateChannels;
+                            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.DuplicateChannels;
                             this.m_errorInfo.ExtErrInfo.StrErr[0] = chanStr;
                             break;
 
                         case (int)ULStat.BADCHANTYPE:
-                            this.m_errorInfo.ErrorCode = (int)ErrorInfo.ErrorCode.ChannelTypeMismatch;
+                            this.m_errorInfo.ErrorCode = (int)EvbeTix.ErrorInfo.ErrorCode.ChannelTypeMismatch;
                             this.m_errorInfo.ExtErrInfo.StrErr[0] = chanStr;
                             break;
 
@@ -119,7 +119,7 @@ namespace EvbeTix
 
                 // ProcessChannels and the ActiveChannels update run only when every channel was
                 // accepted.
-                if (this.m_errorInfo.ErrorCode == (int)ErrorInfo.ErrorCode.NoErrors)
+                if (this.m_errorInfo.ErrorCode == (int)EvbeTix.ErrorInfo.ErrorCode.NoErrors)
                 {
                     this.m_taskController.ProcessChannels();
                     this.m_channel.ActiveChannels = DevChanStr;

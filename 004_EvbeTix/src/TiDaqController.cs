@@ -20,7 +20,7 @@ namespace EvbeTix
         int totalSamples = 0;
         #endregion
         #region C style constructor
-        public TiDaqController(int deviceID) : base(deviceID, MccDaq.FunctionType.Ti)
+        public TiDaqController(int deviceID) : base(deviceID, GalsarenDaq.FunctionType.Ti)
         {
             if (ErrorCode == 0) // base class constructor found device in list
                 voltsSupported = DaqDevInfoApi.Instance.VoltsSupportedByTempDevice(deviceType);
@@ -228,7 +228,7 @@ namespace EvbeTix
             {
                 TaskRunning = false;
                 base.Stop();
-                Status = MccDaq.Status.Idle;
+                Status = GalsarenDaq.Status.Idle;
             }
             // Released even when no task was running, so Stop can be called after a failed Start.
             ReleaseTaskMutex(taskMutex);
@@ -246,9 +246,9 @@ namespace EvbeTix
             {
                 // A bad board status counts as running except inside the TracerDAQ application.
                 if (ErrorCode == 0 || (ErrorCode == (int)Errors.BADBOARDSTATUS && !IsTracerDAQApplication()))
-                    Status = TaskRunning ? MccDaq.Status.Running : MccDaq.Status.Idle;
+                    Status = TaskRunning ? GalsarenDaq.Status.Running : GalsarenDaq.Status.Idle;
                 else
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
 
                 base.UpdateStatus();
             }
@@ -383,17 +383,17 @@ namespace EvbeTix
                     // the loop.
                     if (ErrorCode != (int)Errors.BADBOARDSTATUS)
                     {
-                        Status = MccDaq.Status.Error;
+                        Status = GalsarenDaq.Status.Error;
                         break;
                     }
                     else
                     {
-                        Status = MccDaq.Status.Running;
+                        Status = GalsarenDaq.Status.Running;
                     }
                 }
                 else
                 {
-                    Status = MccDaq.Status.Running;
+                    Status = GalsarenDaq.Status.Running;
                 }
                 Thread.Sleep(pacerThreadSleepTime);
             }
@@ -495,12 +495,12 @@ namespace EvbeTix
                             if (ErrorCode != (int)Errors.BADBOARDSTATUS && ErrorCode != (int)Errors.TOOFEW)
                             {
                                 keepGoing = false;
-                                Status = MccDaq.Status.Error;
+                                Status = GalsarenDaq.Status.Error;
                                 break;
                             }
                             else
                             {
-                                Status = MccDaq.Status.Running;
+                                Status = GalsarenDaq.Status.Running;
                                 ScanCount++;
                                 // With numberOfScans 0 the scan runs until Stop.
                                 if (numberOfScans != 0 && ScanCount >= numberOfScans)
@@ -510,7 +510,7 @@ namespace EvbeTix
                         }
                         else
                         {
-                            Status = MccDaq.Status.Running;
+                            Status = GalsarenDaq.Status.Running;
                             ScanCount++;
                             if (numberOfScans != 0 && ScanCount >= numberOfScans)
                                 keepGoing = false;
@@ -563,7 +563,7 @@ namespace EvbeTix
                         }
                     }
                     // An error drops any owed scans so the loop can end.
-                    if (Status == MccDaq.Status.Error)
+                    if (Status == GalsarenDaq.Status.Error)
                         missedScans = 0;
                 }
 
@@ -594,7 +594,7 @@ namespace EvbeTix
             // A single read cannot run while a background scan holds the device.
             if (TaskRunning)
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
@@ -704,13 +704,13 @@ namespace EvbeTix
             m_sampleScanTime = ((decimal)DateTime.Now.Ticks) / 10000000; ;
             m_sampleScanTime -= lvDateTimeSeconds;
             if (ErrorCode != 0)
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
             else
-                Status = MccDaq.Status.Idle;
+                Status = GalsarenDaq.Status.Idle;
             ReleaseTaskMutex(taskMutex);
         }
 
-        public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+        public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
         {
             ErrorCode = 0;
 
@@ -718,36 +718,36 @@ namespace EvbeTix
             // after it.
             base.AddChannel(channelInfo);
 
-            if (!FunctionSupported(MccDaq.SupportMask.TiSupport))
+            if (!FunctionSupported(GalsarenDaq.SupportMask.TiSupport))
             {
                 ErrorCode = (int)Errors.BADBOARDTYPE;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!IsValidDevice(channelInfo.DeviceID))
             {
                 ErrorCode = (int)Errors.BADDEVNUM;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (!MccDaq.DeviceDetected(deviceID, false))
+            if (!GalsarenDaq.DeviceDetected(deviceID, false))
             {
                 ErrorCode = (int)Errors.NODEVICEFOUND;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (channelInfo.Type != MccDaq.ResourceType.TiChannel)
+            if (channelInfo.Type != GalsarenDaq.ResourceType.TiChannel)
             {
                 ErrorCode = (int)Errors.BADCHANNELTYPE;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
             if (!ValidateChannel(channelInfo))
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
@@ -760,7 +760,7 @@ namespace EvbeTix
                 if (channelInfoList[i].Channel == channelInfo.Channel && channelInfoList[i].Mask == channelInfo.Mask)
                 {
                     ErrorCode = (int)Errors.BADPARAMETER;
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     return;
                 }
             }
@@ -774,7 +774,7 @@ namespace EvbeTix
         }
 
         [Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
-        protected override bool ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+        protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
         {
             string value = channelInfo.Name;
             // Attempt to get the Channel value.

@@ -1002,4 +1002,20 @@ namespace EvbeTix
 		
 		#endregion
 	}
+
+    /// <summary>
+    /// The task's trigger node. The trigger settings themselves live on the controller
+    /// (BasicTrigger, GatedTrigger, CompositeTrigger) and are set through the task's
+    /// SetBasicTrigger..., SetGatedTrigger... and SetCompositeStart/StopTrigger... methods.
+    /// </summary>
+    [Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public class Trigger : TriggerBase
+	{
+		//Hiding the constrictor, so that the user is not able to create instand of thye objects.
+		protected Trigger() { }
+		internal Trigger(MccDaqController daqController)
+			: base(daqController)
+		{
+		}
+	}
 }

@@ -47,7 +47,7 @@ namespace EvbeTix
             return retVal;
         }
 
-        internal int AIn32(int deviceID, int channelNumber, int gain, out long value, MccDaq.Options options)
+        internal int AIn32(int deviceID, int channelNumber, int gain, out long value, GalsarenDaq.Options options)
         {
             int retVal = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             uint dataValue;
@@ -127,7 +127,7 @@ namespace EvbeTix
 			return errorCode;
 		}
         
-        internal int CiScan(int deviceID, int firstChannel, int lastChannel, int count, ref int daqScanRate, IntPtr memoryHandle, MccDaq.Options options)
+        internal int CiScan(int deviceID, int firstChannel, int lastChannel, int count, ref int daqScanRate, IntPtr memoryHandle, GalsarenDaq.Options options)
         {
 			int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             // Options are passed as uint here, while the other scan calls pass them as int. The
@@ -137,21 +137,21 @@ namespace EvbeTix
 			return errorCode;
         }
 
-        internal int TiScan(int deviceID, int firstChannel, int lastChannel, int scale, float[] values, MccDaq.TinOptions options)
+        internal int TiScan(int deviceID, int firstChannel, int lastChannel, int scale, float[] values, GalsarenDaq.TinOptions options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.TInScan(deviceID, firstChannel, lastChannel, scale, values, (int)options);
             return errorCode;
         }
 
-        internal int Tin(int deviceID, int channel, int scale, out float value, MccDaq.TinOptions options)
+        internal int Tin(int deviceID, int channel, int scale, out float value, GalsarenDaq.TinOptions options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.TIn(deviceID, channel, scale, out value, (int)options);
             return errorCode;
         }
 
-        internal int Vin(int deviceID, int channel, int scale, out float value, MccDaq.Options options)
+        internal int Vin(int deviceID, int channel, int scale, out float value, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             double voltageValue = 0;
@@ -162,14 +162,14 @@ namespace EvbeTix
             return errorCode;
         }
 
-        internal int DConfigPort(int deviceID, int port, MccDaq.Direction direction)
+        internal int DConfigPort(int deviceID, int port, GalsarenDaq.Direction direction)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.DConfigPort(deviceID, port, (int)direction);
             return errorCode;
         }
 
-        internal int DConfigBit(int deviceID, int port, int bit, MccDaq.Direction direction)
+        internal int DConfigBit(int deviceID, int port, int bit, GalsarenDaq.Direction direction)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.DConfigBit(deviceID, port, bit, (int)direction);
@@ -201,7 +201,7 @@ namespace EvbeTix
         /// daqScanRate is ref because the device may settle on a rate other than the one requested.
         /// The caller sees the adjusted value after return.
         /// </summary>
-        internal int AiScan(int deviceID, int firstChannel, int lastChannel, int count, ref int daqScanRate, int scale, IntPtr memoryHandle, MccDaq.Options options)
+        internal int AiScan(int deviceID, int firstChannel, int lastChannel, int count, ref int daqScanRate, int scale, IntPtr memoryHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.AInScan(deviceID, firstChannel, lastChannel, count, ref daqScanRate, scale, memoryHandle, (int)options);
@@ -212,14 +212,14 @@ namespace EvbeTix
         /// preTrigCount, totalCount and daqScanRate are passed by ref so the native call can write
         /// back the counts and rate it actually used. Read them after the call, not before.
         /// </summary>
-        internal int APretrig(int deviceID, int firstChannel, int lastChannel, ref int preTrigCount, ref int totalCount, ref int daqScanRate, int scale, IntPtr memoryHandle, MccDaq.Options options)
+        internal int APretrig(int deviceID, int firstChannel, int lastChannel, ref int preTrigCount, ref int totalCount, ref int daqScanRate, int scale, IntPtr memoryHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.APretrig(deviceID, firstChannel, lastChannel, ref preTrigCount, ref totalCount, ref daqScanRate, scale, memoryHandle, (int)options);
             return errorCode;
         }
 
-        internal int AoScan(int deviceID, int firstChannel, int lastChannel, int channelCount, ref int daqScanRate, int scale, IntPtr memoryHandle, MccDaq.Options options)
+        internal int AoScan(int deviceID, int firstChannel, int lastChannel, int channelCount, ref int daqScanRate, int scale, IntPtr memoryHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.AOutScan(deviceID, firstChannel, lastChannel, channelCount, ref daqScanRate, scale, memoryHandle, (int)options);
@@ -233,14 +233,14 @@ namespace EvbeTix
             return errorCode;
         }
 
-        internal int DiScan(int deviceID, int portNum, int count, ref int daqScanRate, IntPtr memoryHandle, MccDaq.Options options)
+        internal int DiScan(int deviceID, int portNum, int count, ref int daqScanRate, IntPtr memoryHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.DInScan(deviceID, portNum, count, ref daqScanRate, memoryHandle, (int)options);
             return errorCode;
         }
 
-        internal int DoScan(int deviceID, int portNum, int count, ref int daqScanRate, IntPtr memoryHandle, MccDaq.Options options)
+        internal int DoScan(int deviceID, int portNum, int count, ref int daqScanRate, IntPtr memoryHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.DOutScan(deviceID, portNum, count, ref daqScanRate, memoryHandle, (int)options);
@@ -251,7 +251,7 @@ namespace EvbeTix
         /// status, currentCount and currentIndex are all outputs of the native status query. Their
         /// values on entry are ignored.
         /// </summary>
-        internal int GetStatus(int deviceID, ref MccDaq.Status status, ref int currentCount, ref int currentIndex, MccDaq.FunctionType functionType)
+        internal int GetStatus(int deviceID, ref GalsarenDaq.Status status, ref int currentCount, ref int currentIndex, GalsarenDaq.FunctionType functionType)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.GetIOStatus(deviceID, ref status, ref currentCount, ref currentIndex, (int)functionType);
@@ -449,8 +449,8 @@ namespace EvbeTix
         }
 
         internal int SelectSignal(int deviceID,
-			[MarshalAs(UnmanagedType.I4)]MccDaq.Direction direction,
-			[MarshalAs(UnmanagedType.I4)]MccDaq.Signal signal, int connection,
+			[MarshalAs(UnmanagedType.I4)]GalsarenDaq.Direction direction,
+			[MarshalAs(UnmanagedType.I4)]GalsarenDaq.Signal signal, int connection,
 			int polarity)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
@@ -459,8 +459,8 @@ namespace EvbeTix
         }
 
         internal int GetSignal(int deviceID,
-			[MarshalAs(UnmanagedType.I4)]MccDaq.Direction direction,
-            [MarshalAs(UnmanagedType.I4)]MccDaq.Signal signal, int index, ref int connection, ref int polarity)
+			[MarshalAs(UnmanagedType.I4)]GalsarenDaq.Direction direction,
+            [MarshalAs(UnmanagedType.I4)]GalsarenDaq.Signal signal, int index, ref int connection, ref int polarity)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.GetSignal(deviceID, (int)direction, (int)signal, index, ref connection, ref polarity);
@@ -470,7 +470,7 @@ namespace EvbeTix
         /// <summary>
         /// functionType selects which background operation on the device is stopped.
         /// </summary>
-        internal int StopBackground(int deviceID, [MarshalAs(UnmanagedType.I4)] MccDaq.FunctionType functionType)
+        internal int StopBackground(int deviceID, [MarshalAs(UnmanagedType.I4)] GalsarenDaq.FunctionType functionType)
 		{
 			int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.StopIOBackground(deviceID, (int)functionType);
@@ -489,7 +489,7 @@ namespace EvbeTix
         /// all three must hold at least that many.
         /// </summary>
         internal int DaqInScan(int deviceID, short[] channelArray, short[] channelTypeArray, short[] channelGainArray,
-            int channelCount, ref int rate, ref int preTrigCount, ref int totalCount, IntPtr memHandle, MccDaq.Options options)
+            int channelCount, ref int rate, ref int preTrigCount, ref int totalCount, IntPtr memHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.DaqInScan(deviceID, channelArray, channelTypeArray,
@@ -499,7 +499,7 @@ namespace EvbeTix
         }
 
         internal int DaqOutScan(int deviceID, short[] channelArray, short[] channelTypeArray, short[] channelGainArray,
-            int channelCount, ref int rate, int totalCount, IntPtr memHandle, MccDaq.Options options)
+            int channelCount, ref int rate, int totalCount, IntPtr memHandle, GalsarenDaq.Options options)
         {
             int errorCode = (int)MccDaq.ErrorInfo.ErrorCode.NoErrors;
             errorCode = (int)CbwApi.Instance.DaqOutScan(deviceID, channelArray, channelTypeArray,

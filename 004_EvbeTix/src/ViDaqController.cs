@@ -17,7 +17,7 @@ namespace EvbeTix
         /// </summary>
         /// <param name="deviceID">The device ID.</param>
 		public ViDaqController(int deviceID)
-			: base(deviceID, MccDaq.FunctionType.Ai)
+			: base(deviceID, GalsarenDaq.FunctionType.Ai)
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace EvbeTix
 			{
 				this.TaskRunning = false;
 				base.Stop();
-				Status = MccDaq.Status.Idle;
+				Status = GalsarenDaq.Status.Idle;
 			}
 
 			// The device lock is released on every Stop, even when the task was not running.
@@ -155,9 +155,9 @@ namespace EvbeTix
 			if(this.m_softwarePacingMode == SoftwarePacingMode.NonBuffered)
 			{
 				if(ErrorCode != 0)
-					Status = MccDaq.Status.Error;
+					Status = GalsarenDaq.Status.Error;
 				else
-					Status = TaskRunning ? MccDaq.Status.Running : MccDaq.Status.Idle;
+					Status = TaskRunning ? GalsarenDaq.Status.Running : GalsarenDaq.Status.Idle;
 			}
 		
 			base.UpdateStatus();
@@ -262,15 +262,15 @@ namespace EvbeTix
 					// ends the thread.
 					if(ErrorCode != 145)
 					{
-						Status = MccDaq.Status.Error;
+						Status = GalsarenDaq.Status.Error;
 						break;
 					}
 					else
-						Status = MccDaq.Status.Running;
+						Status = GalsarenDaq.Status.Running;
 				}
 				else
 				{
-					Status = MccDaq.Status.Running;
+					Status = GalsarenDaq.Status.Running;
 				}
 
 				Thread.Sleep(pacerThreadSleepTime);				// average rate to guarantee at least half again faster than scanrate
@@ -318,12 +318,12 @@ namespace EvbeTix
 					{
 						if(ErrorCode != 145)
 						{
-							Status = MccDaq.Status.Error;
+							Status = GalsarenDaq.Status.Error;
 							break;
 						}
 						else
 						{
-							Status = MccDaq.Status.Running;
+							Status = GalsarenDaq.Status.Running;
 							// A code 145 scan is still counted, so finite acquisitions finish
 							// after numberOfScans scans.
 							ScanCount += 1;
@@ -335,7 +335,7 @@ namespace EvbeTix
 					}
 					else
 					{
-						Status = MccDaq.Status.Running;
+						Status = GalsarenDaq.Status.Running;
 						ScanCount += 1;
 						if(numberOfScans != 0 && ScanCount >= numberOfScans)
 							loopRunning = false;
@@ -429,7 +429,7 @@ namespace EvbeTix
             m_SingleIoStopWatch.Stop();
 
 			if(ErrorCode != 0)
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 			else
 			{
 				// Results reach the caller only if every channel read succeeded; a timeout still
@@ -438,7 +438,7 @@ namespace EvbeTix
 					scanData[channelInfoList[chanlistIndex].DataIndex] = singleScanData[chanlistIndex];
 
 				ScanCount = 1;
-				Status = MccDaq.Status.Idle;
+				Status = GalsarenDaq.Status.Idle;
 			}
 
 			ReleaseTaskMutex(taskMutex);
@@ -448,7 +448,7 @@ namespace EvbeTix
         /// This function adds an analog input channel.
         /// </summary>
         /// <param name="channelInfo">The channel to add to the task.</param>
-        public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+        public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
         {
             ErrorCode = 0;
 
@@ -456,37 +456,37 @@ namespace EvbeTix
 
             // The checks run in order and the first failure sets its code and stops. Nothing is
             // added to the list unless every check passes.
-            if (!this.FunctionSupported(MccDaq.SupportMask.AiSupport)) // this checks to see if the selected device supports the AiFunction
+            if (!this.FunctionSupported(GalsarenDaq.SupportMask.AiSupport)) // this checks to see if the selected device supports the AiFunction
             {
                 ErrorCode = 3008;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!IsValidDevice(channelInfo.DeviceID))
             {
                 ErrorCode = 3013;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (!MccDaq.DeviceDetected(deviceID, false)) // this checks to see if the selected device is installed in the system
+            if (!GalsarenDaq.DeviceDetected(deviceID, false)) // this checks to see if the selected device is installed in the system
             {
                 ErrorCode = 3000;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
-            if (channelInfo.Type != MccDaq.ResourceType.AiChannel)
+            if (channelInfo.Type != GalsarenDaq.ResourceType.AiChannel)
             {
                 ErrorCode = 3007;
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
             if (!this.ValidateChannel(channelInfo))
             {
-                Status = MccDaq.Status.Error;
+                Status = GalsarenDaq.Status.Error;
                 return;
             }
 
@@ -497,7 +497,7 @@ namespace EvbeTix
                 if (channelInfoList[channelIndex].Channel == channelInfo.Channel)
                 {
                     ErrorCode = 3002;
-                    Status = MccDaq.Status.Error;
+                    Status = GalsarenDaq.Status.Error;
                     return;
                 }
             }
@@ -508,7 +508,7 @@ namespace EvbeTix
         }
 
         [Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
-        protected override bool ValidateChannelType(MccDaq.ResourceType type, MccDaq.ChannelInfo channelInfo)
+        protected override bool ValidateChannelType(GalsarenDaq.ResourceType type, GalsarenDaq.ChannelInfo channelInfo)
         {
             string chanName = channelInfo.Name;
             try

@@ -24,7 +24,7 @@ namespace EvbeTix
 		/// </summary>
 		/// <param name="deviceID">The device ID.</param>
 		public ViTiDaqController(int deviceID)
-			: base(deviceID, MccDaq.FunctionType.Ai)
+			: base(deviceID, GalsarenDaq.FunctionType.Ai)
 		{
 			// Child controllers are created only if the base constructor left no error, so every
 			// later method assumes both exist whenever ErrorCode started at zero.
@@ -45,14 +45,14 @@ namespace EvbeTix
 		/// This function adds an analog input channel.
 		/// </summary>
 		/// <param name="channelInfo">The channel to add to the task.</param>
-		public override void AddChannel(MccDaq.ChannelInfo channelInfo)
+		public override void AddChannel(GalsarenDaq.ChannelInfo channelInfo)
 		{
 			// DataIndex is the position in the caller's combined scan array, counted across both
 			// children. With two voltage and one temperature channel already added, the next
 			// channel gets index 3.
 			int currentChanCount = m_viDaqController.ChannelInfoList.Count + m_tiDaqController.ChannelInfoList.Count;
 
-			if(channelInfo.Type == MccDaq.ResourceType.AiChannel)
+			if(channelInfo.Type == GalsarenDaq.ResourceType.AiChannel)
 			{
 				m_viDaqController.AddChannel(channelInfo);
 				this.channelInfoList.Add(channelInfo);
@@ -67,7 +67,7 @@ namespace EvbeTix
 					return;
 				}
 			}
-			else if (channelInfo.Type == MccDaq.ResourceType.TiChannel)
+			else if (channelInfo.Type == GalsarenDaq.ResourceType.TiChannel)
 			{
 				m_tiDaqController.AddChannel(channelInfo);			// makes sure none of channels are already added
 				this.channelInfoList.Add(channelInfo);
@@ -83,7 +83,7 @@ namespace EvbeTix
 			{
 				// Channels of any other type are refused without reaching either child.
 				this.ErrorCode = 3007;
-				Status = MccDaq.Status.Error;
+				Status = GalsarenDaq.Status.Error;
 			}
 		}
 
@@ -222,7 +222,7 @@ namespace EvbeTix
 		/// </summary>
 		public override void  UpdateStatus()
 		{
-			MccDaq.Status status = MccDaq.Status.Running;
+			GalsarenDaq.Status status = GalsarenDaq.Status.Running;
 			bool error = false;
 			bool something_is_idle = false;
 			MccDaqController task = null;
@@ -238,7 +238,7 @@ namespace EvbeTix
 				if(task.ChannelInfoList.Count > 0)
 				{
 					task.UpdateStatus();
-					if(task.Status == MccDaq.Status.Error)
+					if(task.Status == GalsarenDaq.Status.Error)
 					{
 						// Code 145 is recorded only when no error is held yet, so it never hides
 						// another error already kept.
@@ -249,7 +249,7 @@ namespace EvbeTix
 						}
 					}
 
-					if(task.Status == MccDaq.Status.Idle)
+					if(task.Status == GalsarenDaq.Status.Idle)
 						something_is_idle = true;
 
 					if(this.ScanCount > task.ScanCount)
@@ -267,9 +267,9 @@ namespace EvbeTix
 			// Error takes precedence over Idle, and Running is reported only when every active
 			// child is running.
 			if(error)
-				status = MccDaq.Status.Error;
+				status = GalsarenDaq.Status.Error;
 			else if(something_is_idle)
-				status = MccDaq.Status.Idle;
+				status = GalsarenDaq.Status.Idle;
 
 			Status = status;
 
