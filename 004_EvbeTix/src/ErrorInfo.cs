@@ -323,7 +323,7 @@ namespace EvbeTix
             // without a task.
             if (task != null)
             {
-                MccDaq.ChannelInfo chanInfo;
+                GalsarenDaq.ChannelInfo chanInfo;
 
                 // Codes handled here must also be filled into StrErr by the caller beforehand
                 // whenever their case reads StrErr. The indexes used go from 0 to 2.
@@ -415,7 +415,7 @@ namespace EvbeTix
                     case 10047  :
                         // Counter output tasks get no list of trigger types, so the extended text
                         // stays empty for them.
-                        if (task.Controller.FunctionType == MccDaq.FunctionType.Co)
+                        if (task.Controller.FunctionType == GalsarenDaq.FunctionType.Co)
                         {
                             extMsg = string.Empty ;
                            
@@ -525,7 +525,7 @@ namespace EvbeTix
                     case 10157:
                         // The two option values are printed through the enum's ToString, so their
                         // names appear in the text.
-                        extMsg = "\n\n<B>Valid rate generation Options:</B> " + MccDaq.Options.ExtTrigger + " and " + MccDaq.Options.Retrigger + "\n";
+                        extMsg = "\n\n<B>Valid rate generation Options:</B> " + GalsarenDaq.Options.ExtTrigger + " and " + GalsarenDaq.Options.Retrigger + "\n";
                         break;
                     case 20005:
                         // StrErr[0] is the current output buffer size and StrErr[1] is the minimum
@@ -541,6 +541,171 @@ namespace EvbeTix
                 }
             }
             return extMsg;
+        }
+
+        /// <summary>
+        /// The codes that tasks and controllers set by name. A task hands its code to the caller,
+        /// so those names stand for the task codes of ErrorCodes, whose messages FillErrMsgs holds.
+        /// A controller's code is translated by IOTask.TranslateEvbeTixErrorCodes, so those names
+        /// stand for DaqControllerErrorCodes, the 2000-range codes or the driver's own codes.
+        /// </summary>
+        internal static class ErrorCode
+        {
+            internal const int NoError = (int)ErrorCodes.NoError;
+            internal const int NoErrors = (int)ErrorCodes.NoError;
+
+            // Task codes.
+            internal const int AlreadyStarted = (int)ErrorCodes.TaskIsRunning;
+            internal const int TaskIsStarted = (int)ErrorCodes.TaskIsRunning;
+            internal const int OperationNotAllowedBecauseTaskStarted = (int)ErrorCodes.TaskIsRunning;
+            internal const int DeviceNotSupported = (int)ErrorCodes.DeviceNotSupported;
+            internal const int CombinationInfoNotSpecified = (int)ErrorCodes.DeviceNotSupported;
+            internal const int DuplicateChannels = (int)ErrorCodes.DuplicateChannel;
+            internal const int ChannelTypeMismatch = (int)ErrorCodes.InvalidChannelType;
+            internal const int ChannelNotAvailableInThisTask = (int)ErrorCodes.InvalidChannelType;
+            internal const int DaqCounterChansExceed = (int)ErrorCodes.InvalidChannelType;
+            internal const int DaqCounterChanNumber = (int)ErrorCodes.InvalidChannel;
+            internal const int InvalidChannelNameOrNumber = (int)ErrorCodes.InvalidChannel;
+            internal const int DAQSystemDoesNotContainSpecifiedChannel = (int)ErrorCodes.InvalidChannel;
+            internal const int BadAnalogMeasurementType = (int)ErrorCodes.InvalidOutputMeasurementType;
+            internal const int MeasModeOfChannelNotSupportedByMeasType = (int)ErrorCodes.InvalidInputMeasurementType;
+            internal const int ChannelMeasurementTypeInvalid = (int)ErrorCodes.IncompatibleCounterInputType;
+            internal const int NoChanAdded = (int)ErrorCodes.EmptyDaqController;
+            internal const int NoChannelsPresent = (int)ErrorCodes.EmptyDaqController;
+            internal const int NoData = (int)ErrorCodes.OutputBufferIsEmpty;
+            internal const int DataSizeMismatch = (int)ErrorCodes.WriteChanCountMismatch;
+            internal const int BadTimeout = (int)ErrorCodes.InvalidTimeout;
+            internal const int TimeoutValueInvalid = (int)ErrorCodes.InvalidTimeout;
+            internal const int CanNotSetTiming = (int)ErrorCodes.AutoStartNeededForNoClock;
+            internal const int SampPerChanInvalid = (int)ErrorCodes.InvalidSampleCountForFiniteMode;
+            internal const int BufferOverrun = (int)ErrorCodes.BufferUnderrun;
+            internal const int InspficientWriteBufferData = (int)ErrorCodes.InitialWriteSizeTooSmall;
+            internal const int TimeOut = (int)ErrorCodes.WriteTimeout;
+            internal const int TimeoutError = (int)ErrorCodes.ReadTimedout;
+            internal const int TimeoutReadingData = (int)ErrorCodes.ReadTimedout;
+            internal const int UnsupportedTiming = (int)ErrorCodes.MeasurementTypeNotSupportedWithTimingVI;
+            internal const int InvalidTimingInfo = (int)ErrorCodes.HWPacerRequiredForEncoderMode;
+            internal const int ImplicitTimingNotSupported = (int)ErrorCodes.InvalidTimingType;
+            internal const int NumPerTrigger = (int)ErrorCodes.InvalidSampleCount;
+            internal const int NumberOfChannelsInvalid = (int)ErrorCodes.InvalidRead;
+            internal const int SampsPerChanReadSingleNotEqualToOne = (int)ErrorCodes.InvalidRead;
+            internal const int DaqCounterInternalMeasurement = (int)ErrorCodes.MeasurementTimeTooSmall;
+            internal const int NumberOfSamples = (int)ErrorCodes.InvalidSampleCountToRead;
+            internal const int OnlyPositiveOrAutoValAreAvailableOnSampsPerChanRead = (int)ErrorCodes.InvalidSampleCountToRead;
+            internal const int ScanNotStarted = (int)ErrorCodes.TaskIsNotRunningOrNoAutoStart;
+            internal const int OperationNotAllowedBecauseTaskNotStarted = (int)ErrorCodes.TaskIsNotRunningOrNoAutoStart;
+            internal const int TaskMustBeStartedBeforeInvokingFunction = (int)ErrorCodes.TaskIsNotRunningOrNoAutoStart;
+            internal const int ScanIsFinished = (int)ErrorCodes.FinalSampleAlreadyRead;
+            internal const int DataOverwritten = (int)ErrorCodes.BufferOverRun;
+            internal const int OperationNotAllowedBecauseDriverWasOverwritten = (int)ErrorCodes.BufferOverRun;
+            // These two pass the driver's code on, with the driver's message.
+            internal const int SampleTriggerNotReceived = (int)MccDaq.ErrorInfo.ErrorCode.SampleTriggerNotReceived;
+            internal const int ScanRateNotSupported = (int)MccDaq.ErrorInfo.ErrorCode.ScanRateNotSupported;
+
+            // Controller codes, the same that the other controllers set by number.
+            internal const int NotDaqDevice = (int)DaqControllerErrorCodes.DeviceNotDetected;
+            internal const int BadConfigMemory = (int)DaqControllerErrorCodes.DeviceNotDetected;
+            internal const int DiscoveredDeviceNotInUse = (int)DaqControllerErrorCodes.DeviceNotDetected;
+            internal const int BadChannel = (int)DaqControllerErrorCodes.DuplicateChannel;
+            internal const int AlreadyInList = (int)DaqControllerErrorCodes.DuplicateChannel;
+            internal const int ChannelInUse = (int)DaqControllerErrorCodes.DuplicateChannel;
+            internal const int BadAChan = (int)DaqControllerErrorCodes.NonContiguousChannels;
+            internal const int BadDataRange = (int)DaqControllerErrorCodes.InconsistentGains;
+            internal const int BoardIsNotAnalog = (int)DaqControllerErrorCodes.InvalidChannelForOperation;
+            internal const int IncorrectResourceType = (int)DaqControllerErrorCodes.InvalidChannelForOperation;
+            internal const int ItemNotSupportedInThisRelease = (int)DaqControllerErrorCodes.InvalidChannelForOperation;
+            internal const int FunctionNotSupported = (int)DaqControllerErrorCodes.InvalidOperationForDevice;
+            internal const int NotSupported = (int)DaqControllerErrorCodes.InvalidMeasurementTypeForDevice;
+            internal const int RateTooFast = (int)DaqControllerErrorCodes.MaxScanRateExceeded;
+            internal const int BadDevNum = (int)DaqControllerErrorCodes.DisimilarDeviceNumberSpecified;
+            internal const int InvalidDevice = (int)DaqControllerErrorCodes.DisimilarDeviceNumberSpecified;
+            internal const int NotValidForDevice = (int)DaqControllerErrorCodes.DisimilarDeviceNumberSpecified;
+            internal const int BadTriggerChan = (int)DaqControllerErrorCodes.InvalidTriggerType;
+            internal const int InvalidTriggerMode = (int)DaqControllerErrorCodes.InvalidTriggerType;
+            internal const int NotPortConfPermitted = (int)DaqControllerErrorCodes.InvalidChannelForSpecifiedGrouping;
+            internal const int WrongGroupMemberCountOrPos = (int)DaqControllerErrorCodes.InvalidGroupNumber;
+            internal const int GroupNumberNotSequential = (int)DaqControllerErrorCodes.NonContiguousGroupNumbers;
+            internal const int NoContAInPretrig = (int)DaqControllerErrorCodes.InvalidScanCountForPretriggerMode;
+            internal const int BadChanType = (int)DaqControllerErrorCodes.InvalidValueForTriggerChannel;
+            internal const int ChannelInTrigRange = (int)DaqControllerErrorCodes.TriggerChannelNotInChannelList;
+            internal const int StopIsCurrentlyPending = (int)DaqControllerErrorCodes.CantWriteMoreDataWhileIdle;
+            internal const int OutputBufferNotReady = (int)DaqControllerErrorCodes.OutputOperationStartedWithEmptyBuffer;
+            internal const int APITimedOut = (int)DaqControllerErrorCodes.OperationDidNotComplete;
+            internal const int ChannelCountMismatch = (int)DaqControllerErrorCodes.ChannelCountArrayDimensionMismatch;
+            internal const int TooFewResources = (int)DaqControllerErrorCodes.BlockIONotSupportedForNonBufferedAcquistion;
+            internal const int InitialBufferNotSufficentForSpeed = (int)DaqControllerErrorCodes.InitialWriteSizeTooSmall;
+            internal const int ChannelsNotContiguous = (int)DaqControllerErrorCodes.QueueRequiresContiguousChannels;
+            internal const int ScanRunning = (int)DaqConfigErrorCodes.HardwareResourceAlreadyInUse;
+            internal const int UnAllocatedMemory = (int)DaqConfigErrorCodes.HardwareResourceAlreadyInUse;
+            internal const int HARDWARECONFLICT = (int)InstrumentErrorCodes.NoDataSpecified;
+
+            // The driver's codes.
+            internal const int Overrun = (int)ULSpecialCaseErrorCodes.DataOverrun;
+            internal const int DaqAborted = (int)MccDaq.ErrorInfo.ErrorCode.StopByCallerError;
+            internal const int AnalogRegenMemTooSmall = (int)MccDaq.ErrorInfo.ErrorCode.BadUlBufferSize;
+            internal const int UnsupportedAiAmpGain = 401;
+            internal const int UnsupportedChanTypeSetting = 402;
+            internal const int BadChannelCount = 403;
+            internal const int OptionNotSupported = 404;
+            internal const int NotHardwarePacedPeriod = 405;
+            internal const int TooSmall = 406;
+            internal const int BadBlockSize = 407;
+        }
+
+        /// <summary>
+        /// The codes of the counter property nodes (PulseWidth, TimingMode). They are the codes
+        /// that IOTask's Get/SetActiveChannelsProperty return: a property that does not apply to
+        /// the channels, one whose channels differ, one that refuses the value.
+        /// </summary>
+        internal static class FunctionError
+        {
+            internal const int NOERRORS = (int)ErrorCodes.NoError;
+            internal const int MEASUREMENT_TYPE_MISMATCH = (int)ErrorCodes.InvalidProperty;
+            internal const int MIXED_PROPERTY_VALUES_IN_ACTIVE_CHANS = (int)ErrorCodes.DifferentPropertyValues;
+            internal const int PARAMETER_READ_ONLY = (int)ErrorCodes.InvalidValueForProperty;
+        }
+
+        /// <summary>
+        /// Temperature scales, numbered as the driver's temperature units.
+        /// </summary>
+        internal static class TemperatureScale
+        {
+            internal const int CELSIUS = (int)GalsarenDaq.TemperatureInputUnits.DegC;
+            internal const int FAHRENHEIT = (int)GalsarenDaq.TemperatureInputUnits.DegF;
+            internal const int KELVIN = (int)GalsarenDaq.TemperatureInputUnits.Kelvins;
+        }
+
+        /// <summary>
+        /// The trigger types that AiDaqController hands to the driver's SetTrigger.
+        /// </summary>
+        internal static class Action
+        {
+            internal const int TrigAbove = (int)ULTriggerTypes.TriggerAbove;
+            internal const int TrigBelow = (int)ULTriggerTypes.TriggerBelow;
+            internal const int TrigGateNeg = (int)ULTriggerTypes.GateNegativeHysteresis;
+            internal const int TrigGatePos = (int)ULTriggerTypes.GatePositiveHysteresis;
+            internal const int GateAbove = (int)ULTriggerTypes.GateAbove;
+            internal const int GateBelow = (int)ULTriggerTypes.GateBelow;
+            internal const int TrigWinIn = (int)ULTriggerTypes.GateInWindow;
+            internal const int TrigWinOut = (int)ULTriggerTypes.GateOutWindow;
+            internal const int GateHigh = (int)ULTriggerTypes.GateHigh;
+            internal const int GateLow = (int)ULTriggerTypes.GateLow;
+            internal const int TrigHigh = (int)ULTriggerTypes.TriggerHigh;
+            internal const int TrigLow = (int)ULTriggerTypes.TriggerLow;
+            internal const int TrigRising = (int)ULTriggerTypes.TriggerPositiveEdge;
+            internal const int TrigFalling = (int)ULTriggerTypes.TriggerNegativeEdge;
+            internal const int TrigAboveAmp = (int)ULTriggerTypes.TriggerRising;
+            internal const int TrigBelowAmp = (int)ULTriggerTypes.TriggerFalling;
+        }
+
+        /// <summary>
+        /// The controller codes that COTask tells apart after AddChannel, as CITask does.
+        /// </summary>
+        internal static class EvbeTixErrorCode
+        {
+            internal const int NoError = (int)DaqControllerErrorCodes.NoErrors;
+            internal const int CounterChannelsExceedMaximum = (int)DaqControllerErrorCodes.InvalidChannel;
+            internal const int S_deActiveChanUnAvail = (int)DaqControllerErrorCodes.InvalidChannelForOperation;
         }
     }
 }
