@@ -1813,7 +1813,7 @@ namespace EvbeTix
                 string sn = new string('\0', 256);
                 if (m_taskController != null)
                 {
-                    MccDaqController.GetSerialNumber(m_taskController.DeviceID, ref sn);
+                    GalsarenDaq.GetSerialNumber(m_taskController.DeviceID, ref sn);
                 }
                 return sn;
             }
