@@ -58,6 +58,7 @@ namespace Tests
         {
             Process.Start("kill", "-TERM " + process.Id).WaitForExit();
             process.WaitForExit(10000);
+            Directory.Delete(RunDir, true);
         }
 
         public HttpWebRequest Request(string path)
