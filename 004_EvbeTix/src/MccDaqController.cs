@@ -383,6 +383,7 @@ namespace EvbeTix
                 }
                 catch (Exception)
                 {
+                    // A driver that cannot be reached has nothing left running.
                 }
             }
 
@@ -396,6 +397,7 @@ namespace EvbeTix
                 }
                 catch (Exception)
                 {
+                    // Without the device-info library there is no buffer to free.
                 }
             }
 
@@ -2690,9 +2692,52 @@ namespace EvbeTix
             return (row, scan) => (ushort)scanData[row, scan];
         }
 
-        private static RawSample DigitalSamples(uint[,] scanData)
+        /// <summary>
+        /// Digital data comes one row per channel; when the driver buffer holds one sample per
+        /// port instead, the rows become the port words (DigitalRows tells how many).
+        /// </summary>
+        private bool DigitalDataByChannel(uint[,] scanData)
         {
+            return scanData.GetLength(0) == channelInfoList.Count && channelCodeList.Count > 0
+                && ULBufferChannelCount != channelInfoList.Count;
+        }
+
+        private int DigitalRows(uint[,] scanData)
+        {
+            return DigitalDataByChannel(scanData) ? ULBufferChannelCount : scanData.GetLength(0);
+        }
+
+        private RawSample DigitalSamples(uint[,] scanData)
+        {
+            if (DigitalDataByChannel(scanData))
+                return (slot, scan) => (ushort)PortWord(scanData, slot, scan);
             return (row, scan) => (ushort)scanData[row, scan];
+        }
+
+        /// <summary>
+        /// The value of a sample slot of the digital scan, made of the channels of its port (or of
+        /// all ports when one slot carries them, each at its starting bit): a port channel gives its
+        /// lines, a line is on when its bit or the value 1 is set.
+        /// </summary>
+        private uint PortWord(uint[,] scanData, int slot, int scan)
+        {
+            bool onePort = ULBufferChannelCount == channelCodeList.Count;
+            int firstStart;
+            portInfoList.TryGetValue(channelCodeList[0], out firstStart);
+            uint word = 0;
+            for (int i = 0; i < channelInfoList.Count; i++)
+            {
+                GalsarenDaq.ChannelInfo channel = channelInfoList[i];
+                if (onePort && (slot >= channelCodeList.Count || channel.Channel != channelCodeList[slot]))
+                    continue;
+                uint value = scanData[i, scan];
+                uint mask = (uint)channel.Mask;
+                uint lines = IsPort(channel.Mask) ? value & mask : (((value & mask) != 0 || value == 1) ? mask : 0u);
+                int start;
+                portInfoList.TryGetValue(channel.Channel, out start);
+                word |= onePort ? lines : lines << Math.Max(0, start - firstStart);
+            }
+            return word;
         }
 
         /// <summary>
@@ -2745,8 +2790,8 @@ namespace EvbeTix
         /// Writes a block while the output runs, as the device frees room: the free scans are the
         /// buffer's scans less those written and not yet taken. It waits up to timeOutValue
         /// milliseconds for room (0 or less waits as long as the output runs) and returns the
-        /// scans written. A block larger than the buffer gives 140; a stopped output that has no
-        /// room gives 3100.
+        /// scans written. A block larger than the buffer gives 140; an output that is not running
+        /// and has no room gives 3100.
         /// </summary>
         private int WriteWhileRunning(int rows, int scans, double timeOutValue, out bool timedOut, RawSample raw)
         {
@@ -2782,8 +2827,9 @@ namespace EvbeTix
                     written += block;
                     continue;
                 }
-                if (!TaskRunning)
+                if (!TaskRunning || Status != GalsarenDaq.Status.Running)
                 {
+                    // Nothing takes data out of the buffer, so no room will come.
                     ErrorCode = (int)DaqControllerErrorCodes.CantWriteMoreDataWhileIdle;
                     break;
                 }
@@ -2812,7 +2858,7 @@ namespace EvbeTix
 
         protected virtual int WriteToBufferOnRestart(uint[,] scanData)
         {
-            return WriteOnRestart(scanData.GetLength(0), scanData.GetLength(1), DigitalSamples(scanData));
+            return WriteOnRestart(DigitalRows(scanData), scanData.GetLength(1), DigitalSamples(scanData));
         }
 
         protected virtual int WriteToBufferWhileIdle(double[,] scanData)
@@ -2827,7 +2873,7 @@ namespace EvbeTix
 
         protected virtual int WriteToBufferWhileIdle(uint[,] scanData)
         {
-            return WriteWhileIdle(scanData.GetLength(0), scanData.GetLength(1), scanData.Length, DigitalSamples(scanData));
+            return WriteWhileIdle(DigitalRows(scanData), scanData.GetLength(1), DigitalRows(scanData) * scanData.GetLength(1), DigitalSamples(scanData));
         }
 
         protected virtual int WriteToBufferWhileRunning(double[,] scanData, double timeOutValue, out bool timedOut)
@@ -2842,7 +2888,7 @@ namespace EvbeTix
 
         protected virtual int WriteToBufferWhileRunning(uint[,] scanData, double timeOutValue, out bool timedOut)
         {
-            return WriteWhileRunning(scanData.GetLength(0), scanData.GetLength(1), timeOutValue, out timedOut, DigitalSamples(scanData));
+            return WriteWhileRunning(DigitalRows(scanData), scanData.GetLength(1), timeOutValue, out timedOut, DigitalSamples(scanData));
         }
 
         #endregion Output buffer
@@ -2954,6 +3000,7 @@ namespace EvbeTix
             }
             catch (Exception)
             {
+                // A thread that has ended in between cannot be aborted.
             }
             // An aborted loop may have held the data lock, which is then abandoned.
             m_swPacedDataMutex = new Mutex();
