@@ -10,7 +10,8 @@
  * Wiring inside each simulated board:
  *  - analog input k reads analog output k mod (number of outputs); temperature input k is a
  *    sensor of 100 degC per volt on the same analog output;
- *  - a digital port reads back its own output latch (the value last written to it);
+ *  - a digital port reads back its own output latch (the value last written to it); paced scans
+ *    of FirstPortA with the word option move FirstPortA and FirstPortB as one 16-bit value;
  *  - counter k counts the pulses of pulse output k where there is one, otherwise lines
  *    2j and 2j+1 of FirstPortB (j = k - number of pulse outputs) as edge input and
  *    quadrature A/B; the external trigger input is line 7 of FirstPortB. */
@@ -817,7 +818,9 @@ static int dio_scan(int bd, int f, int portType, int count, int *rate, void *mem
     int p = port_index(b, portType);
     if (p < 0) LEAVE(BADCHAN);
     o.input = f == FT_DI;
-    o.nch = 1; o.kind[0] = o.input ? K_PORT : K_DO; o.num[0] = p;
+    /* The word option (256, WordXfer) moves this port and the next as one value, this the low byte. */
+    o.nch = 1; o.kind[0] = o.input ? (options & O_CTR32 ? K_PORT16 : K_PORT) : (options & O_CTR32 ? K_DO16 : K_DO);
+    o.num[0] = p;
     o.width = options & O_DWORD ? 4 : 2;
     LEAVE(start_op(b, f, &o, count, rate, mem, options, 10000));
 }
@@ -1271,6 +1274,7 @@ API void StdBufFree(void *mem)
 static const Model *model_of_type(int type) { return model_by(NULL, type); }
 
 API unsigned char SupportsHardwareCounterMeasurements(int type) { return model_of_type(type) != NULL; }
+API unsigned char Supports16BitDioTransfers(int type) { return model_of_type(type) != NULL; }
 API unsigned char VoltsSupportedByTempDevice(int type) { return model_of_type(type) != NULL; }
 API unsigned char RequiresScanRateCalculation(int type) { return 0; }
 API unsigned char RequiresScanRateLimitLookUpTable(int type) { return 0; }
