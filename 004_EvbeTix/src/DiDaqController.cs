@@ -835,8 +835,8 @@ namespace EvbeTix
 					channelNumbers[i] = channelInfoList[i].Channel;
 					// For a single-bit mask this gives the bit position, e.g. mask 0x10 gives 4.
 					// It is used only for channels that are not whole ports, so each line comes
-					// back as 0 or 1.
-					channelBit[i] = (int)Math.Log(channelInfoList[i].Mask, 2);
+					// back as 0 or 1 when bit values are asked for, else weighted by its mask.
+					channelBit[i] = useBitValue ? (int)Math.Log(channelInfoList[i].Mask, 2) : 0;
 
 				}
 
