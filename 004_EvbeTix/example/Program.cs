@@ -14,6 +14,10 @@ namespace EvbeTixExample
             {
                 case "devices":
                     return Devices();
+                case "do":
+                    return DigitalOut(args);
+                case "di":
+                    return DigitalIn(args);
                 default:
                     Console.Error.WriteLine("usage: mono example.exe devices");
                     return 2;
@@ -52,6 +56,274 @@ namespace EvbeTixExample
                 List<string> parts = types.ConvertAll(type => counts[type] + " " + type);
                 Console.WriteLine("{0} (type {1}): {2}", device, device.code, string.Join(", ", parts));
             }
+            return 0;
+        }
+
+        /// <summary>
+        /// The pattern argument of the digital commands: a byte, decimal or 0x-hexadecimal.
+        /// </summary>
+        private static bool Pattern(string[] args, out byte pattern)
+        {
+            pattern = 0;
+            string text = args.Length > 1 ? args[1].Trim() : string.Empty;
+            bool hex = text.StartsWith("0x", StringComparison.OrdinalIgnoreCase);
+            if (byte.TryParse(hex ? text.Substring(2) : text, hex ? System.Globalization.NumberStyles.HexNumber : System.Globalization.NumberStyles.None, null, out pattern))
+                return true;
+            Console.Error.WriteLine("usage: mono example.exe {0} <pattern 0-255, e.g. 0xA5>", args[0]);
+            return false;
+        }
+
+        /// <summary>
+        /// Prints a failed call's error number and the library's message for it; true when it failed.
+        /// </summary>
+        private static bool Failed(string call, int code, IOTask task)
+        {
+            if (code != 0)
+                Console.WriteLine("{0}: error {1}: {2}", call, code, task.GetErrorMessage(code));
+            return code != 0;
+        }
+
+        private static string Lines(bool[] bits)
+        {
+            return string.Concat(Array.ConvertAll(bits, bit => bit ? "1" : "0"));
+        }
+
+        /// <summary>
+        /// A port's value, read back unclocked through a digital input task.
+        /// </summary>
+        private static string PortValue(string ports)
+        {
+            DITask task = new DITask();
+            uint value;
+            if (Failed("CreateChannels", task.CreateChannels(ports, LineGroupingType.OneChannelForAllLines), task)
+                || Failed("Read1Chan1SampU32Port", task.Read1Chan1SampU32Port(1, out value), task))
+                return "?";
+            return "0x" + value.ToString(ports.Contains(",") ? "X4" : "X2");
+        }
+
+        /// <summary>
+        /// Writes values computed from the pattern through each write form of a DO task, each read
+        /// back through a DI task: lines as booleans (one channel for all lines, one channel per
+        /// line), ports as U8, U16 and U32 words, a clocked digital waveform; then the mistake of
+        /// adding one line twice.
+        /// </summary>
+        private static int DigitalOut(string[] args)
+        {
+            byte p;
+            if (!Pattern(args, out p))
+                return 2;
+            byte inverse = (byte)~p;
+            uint written;
+
+            DOTask lines = new DOTask();
+            bool[,] all = new bool[1, 8];
+            for (int line = 0; line < 8; line++)
+                all[0, line] = (p >> line & 1) != 0;
+            if (Failed("CreateChannels", lines.CreateChannels("Dev0/FirstPortA/Do0:7", LineGroupingType.OneChannelForAllLines), lines)
+                || Failed("WriteNChan1SampNLine2DBool", lines.WriteNChan1SampNLine2DBool(1, true, all, out written), lines))
+                return 1;
+            Console.WriteLine("WriteNChan1SampNLine2DBool  Dev0/FirstPortA/Do0:7, one channel   [1,8] line 0 first {0} -> FirstPortA reads {1}",
+                Lines(Row(all, 0, 8)), PortValue("Dev0/FirstPortA"));
+
+            DOTask each = new DOTask();
+            bool[,] perLine = new bool[8, 1];
+            for (int line = 0; line < 8; line++)
+                perLine[line, 0] = (inverse >> line & 1) != 0;
+            if (Failed("CreateChannels", each.CreateChannels("Dev0/FirstPortB/Do0:7", LineGroupingType.OneChannelForEachLine), each)
+                || Failed("WriteNChan1SampNLine2DBool", each.WriteNChan1SampNLine2DBool(1, true, perLine, out written), each))
+                return 1;
+            Console.WriteLine("WriteNChan1SampNLine2DBool  Dev0/FirstPortB/Do0:7, one per line  [8,1] line 0 first {0} -> FirstPortB reads {1}",
+                Lines(Column(perLine)), PortValue("Dev0/FirstPortB"));
+
+            DOTask port = new DOTask();
+            byte rotated = (byte)(p << 1 | p >> 7);
+            if (Failed("CreateChannels", port.CreateChannels("Dev0/FirstPortA", LineGroupingType.OneChannelForAllLines), port)
+                || Failed("WriteNChanNSamp2DU8Port", port.WriteNChanNSamp2DU8Port(1, true, new byte[,] { { rotated } }, out written), port))
+                return 1;
+            Console.WriteLine("WriteNChanNSamp2DU8Port     Dev0/FirstPortA                    0x{0:X2} (pattern rotated left) -> FirstPortA reads {1}",
+                rotated, PortValue("Dev0/FirstPortA"));
+
+            DOTask ports = new DOTask();
+            ushort word = (ushort)(inverse << 8 | p);
+            uint swapped = (uint)(p << 8 | inverse);
+            if (Failed("CreateChannels", ports.CreateChannels("Dev0/FirstPortA,Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines), ports)
+                || Failed("WriteNChanNSamp2DU16Port", ports.WriteNChanNSamp2DU16Port(1, true, new ushort[,] { { word } }, out written), ports))
+                return 1;
+            Console.WriteLine("WriteNChanNSamp2DU16Port    Dev0/FirstPortA,Dev0/FirstPortB    0x{0:X4} -> FirstPortA,FirstPortB read {1}",
+                word, PortValue("Dev0/FirstPortA,Dev0/FirstPortB"));
+            if (Failed("WriteNChanNSamp2DU32Port", ports.WriteNChanNSamp2DU32Port(1, true, new uint[,] { { swapped } }, out written), ports))
+                return 1;
+            Console.WriteLine("WriteNChanNSamp2DU32Port    Dev0/FirstPortA,Dev0/FirstPortB    0x{0:X4} -> FirstPortA,FirstPortB read {1}",
+                swapped, PortValue("Dev0/FirstPortA,Dev0/FirstPortB"));
+
+            // A clocked waveform on FirstPortA lines 0-3: the pattern's low nibble shifted one line
+            // further each sample, read by a faster clocked input started first.
+            byte[] samples = { (byte)(p & 0xF), (byte)(p >> 1 & 0xF), (byte)(p >> 2 & 0xF), (byte)(p >> 3 & 0xF) };
+            DOTask wave = new DOTask();
+            DITask input = new DITask();
+            DigWfmDataList waveform = wave.CreateDigWfwDataList();
+            byte[,] lineValues = new byte[samples.Length, 4];
+            for (int sample = 0; sample < samples.Length; sample++)
+                for (int line = 0; line < 4; line++)
+                    lineValues[sample, 3 - line] = (byte)(samples[sample] >> line & 1);   // line 3 in column 0
+            waveform.AddItem(lineValues);
+            byte[] read;
+            if (Failed("CreateChannels", wave.CreateChannels("Dev0/FirstPortA/Do0:3", LineGroupingType.OneChannelForAllLines), wave)
+                || Failed("SetTiming", wave.SetTiming(SampleMode.FiniteSamples, samples.Length, 20, ClockSource.OnboardClock), wave)
+                || Failed("CreateChannels", input.CreateChannels("Dev0/FirstPortA/Di0:3", LineGroupingType.OneChannelForAllLines), input)
+                || Failed("SetTiming", input.SetTiming(SampleMode.FiniteSamples, 500, 250, ClockSource.OnboardClock), input)
+                || Failed("Start", input.Start(), input)
+                || Failed("WriteNChanNSamp1DDigWfm", wave.WriteNChanNSamp1DDigWfm(10, true, waveform, out written), wave)
+                || Failed("Read1ChanNSampU8Port", input.Read1ChanNSampU8Port(500, 10, out read), input))
+                return 1;
+            wave.Stop();
+            input.Stop();
+            Console.WriteLine("WriteNChanNSamp1DDigWfm     Dev0/FirstPortA/Do0:3 at 20 Hz     {0} samples 0x{1} -> FirstPortA/Di0:3 at 250 Hz reads 0x{2}",
+                written, string.Join(" 0x", Array.ConvertAll(samples, v => v.ToString("X"))), string.Join(" 0x", Changes(read)));
+
+            DOTask twice = new DOTask();
+            int code = twice.CreateChannels("Dev0/FirstPortA/Do1,Dev0/FirstPortA/Do1", LineGroupingType.OneChannelForEachLine);
+            Console.WriteLine("CreateChannels              Dev0/FirstPortA/Do1,Dev0/FirstPortA/Do1 -> error {0}: {1}", code, twice.GetErrorMessage(code));
+            return 0;
+        }
+
+        private static bool[] Row(bool[,] data, int row, int count)
+        {
+            bool[] values = new bool[count];
+            for (int i = 0; i < count; i++)
+                values[i] = data[row, i];
+            return values;
+        }
+
+        private static bool[] Column(bool[,] data)
+        {
+            bool[] values = new bool[data.GetLength(0)];
+            for (int i = 0; i < values.Length; i++)
+                values[i] = data[i, 0];
+            return values;
+        }
+
+        /// <summary>
+        /// The values of a clocked read in order, each run of equal samples once.
+        /// </summary>
+        private static List<string> Changes(byte[] samples)
+        {
+            List<string> values = new List<string>();
+            for (int i = 0; i < samples.Length; i++)
+                if (i == 0 || samples[i] != samples[i - 1])
+                    values.Add(samples[i].ToString("X"));
+            return values;
+        }
+
+        /// <summary>
+        /// A DO task puts the pattern on FirstPortA and its inverse on FirstPortB; DI tasks read
+        /// them back through each read form: lines as booleans, ports as U8, U16 and U32 values,
+        /// clocked reads with word transfer and a digital waveform; then the mistake of reading
+        /// before creating channels.
+        /// </summary>
+        private static int DigitalIn(string[] args)
+        {
+            byte p;
+            if (!Pattern(args, out p))
+                return 2;
+            uint written;
+            DOTask output = new DOTask();
+            ushort word = (ushort)((byte)~p << 8 | p);
+            if (Failed("CreateChannels", output.CreateChannels("Dev0/FirstPortA,Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines), output)
+                || Failed("WriteNChanNSamp2DU16Port", output.WriteNChanNSamp2DU16Port(1, true, new ushort[,] { { word } }, out written), output))
+                return 1;
+            Console.WriteLine("DO wrote 0x{0:X4}: FirstPortA 0x{1:X2}, FirstPortB 0x{2:X2}", word, p, (byte)~p);
+
+            DITask line = new DITask();
+            bool bit;
+            if (Failed("CreateChannels", line.CreateChannels("Dev0/FirstPortA/Di7", LineGroupingType.OneChannelForAllLines), line)
+                || Failed("Read1Chan1Samp1BitBool", line.Read1Chan1Samp1BitBool(1, out bit), line))
+                return 1;
+            Console.WriteLine("Read1Chan1Samp1BitBool    Dev0/FirstPortA/Di7                     {0}", bit);
+
+            DITask lines = new DITask();
+            bool[] bits;
+            if (Failed("CreateChannels", lines.CreateChannels("Dev0/FirstPortA/Di0:7", LineGroupingType.OneChannelForAllLines), lines)
+                || Failed("Read1Chan1SampNBit1DBool", lines.Read1Chan1SampNBit1DBool(1, out bits), lines))
+                return 1;
+            Console.WriteLine("Read1Chan1SampNBit1DBool  Dev0/FirstPortA/Di0:7, one channel      line 0 first {0}", Lines(bits));
+
+            DITask each = new DITask();
+            if (Failed("CreateChannels", each.CreateChannels("Dev0/FirstPortB/Di0:7", LineGroupingType.OneChannelForEachLine), each)
+                || Failed("ReadNChan1Samp1Bit1DBool", each.ReadNChan1Samp1Bit1DBool(1, out bits), each))
+                return 1;
+            Console.WriteLine("ReadNChan1Samp1Bit1DBool  Dev0/FirstPortB/Di0:7, one per line     line 0 first {0}", Lines(bits));
+
+            DITask mixed = new DITask();
+            bool[,] table;
+            if (Failed("CreateChannels", mixed.CreateChannels("Dev0/FirstPortA/Di0:3", LineGroupingType.OneChannelForAllLines), mixed)
+                || Failed("CreateChannels", mixed.CreateChannels("Dev0/FirstPortB/Di0:1", LineGroupingType.OneChannelForEachLine), mixed)
+                || Failed("ReadNChan1SampNBit2DBool", mixed.ReadNChan1SampNBit2DBool(1, out table), mixed))
+                return 1;
+            List<string> rows = new List<string>();
+            for (int row = 0; row < table.GetLength(0); row++)
+                rows.Add(Lines(Row(table, row, table.GetLength(1))));
+            Console.WriteLine("ReadNChan1SampNBit2DBool  Dev0/FirstPortA/Di0:3 + FirstPortB/Di0:1 each  rows {0}", string.Join(" ", rows));
+
+            DITask port = new DITask();
+            byte u8;
+            if (Failed("CreateChannels", port.CreateChannels("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines), port)
+                || Failed("Read1Chan1SampU8Port", port.Read1Chan1SampU8Port(1, out u8), port))
+                return 1;
+            Console.WriteLine("Read1Chan1SampU8Port      Dev0/FirstPortB                         0x{0:X2}", u8);
+
+            DITask two = new DITask();
+            byte[] perPort;
+            if (Failed("CreateChannels", two.CreateChannels("Dev0/FirstPortA", LineGroupingType.OneChannelForAllLines), two)
+                || Failed("CreateChannels", two.CreateChannels("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines), two)
+                || Failed("ReadNChan1Samp1DU8Port", two.ReadNChan1Samp1DU8Port(1, out perPort), two))
+                return 1;
+            Console.WriteLine("ReadNChan1Samp1DU8Port    Dev0/FirstPortA; Dev0/FirstPortB        0x{0}", string.Join(", 0x", Array.ConvertAll(perPort, v => v.ToString("X2"))));
+
+            DITask wordTask = new DITask();
+            ushort[] words;
+            if (Failed("CreateChannels", wordTask.CreateChannels("Dev0/FirstPortA", LineGroupingType.OneChannelForAllLines), wordTask)
+                || Failed("SetTiming", wordTask.SetTiming(SampleMode.FiniteSamples, 4, 1000, ClockSource.OnboardClock), wordTask))
+                return 1;
+            wordTask.Timing.DI.WordTransfer = true;
+            if (Failed("Read1ChanNSampU16Port", wordTask.Read1ChanNSampU16Port(4, 10, out words), wordTask))
+                return 1;
+            wordTask.Stop();
+            Console.WriteLine("Read1ChanNSampU16Port     Dev0/FirstPortA, word transfer, 1 kHz   0x{0}", string.Join(" 0x", Array.ConvertAll(words, v => v.ToString("X4"))));
+
+            DITask clocked = new DITask();
+            uint[] values;
+            int channels, perChannel;
+            if (Failed("CreateChannels", clocked.CreateChannels("Dev0/FirstPortA,Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines), clocked)
+                || Failed("SetTiming", clocked.SetTiming(SampleMode.FiniteSamples, 3, 500, ClockSource.OnboardClock), clocked)
+                || Failed("ReadNChanNSamp1DU32Port", clocked.ReadNChanNSamp1DU32Port(3, 10, out values, out channels, out perChannel), clocked))
+                return 1;
+            clocked.Stop();
+            Console.WriteLine("ReadNChanNSamp1DU32Port   Dev0/FirstPortA,Dev0/FirstPortB, 500 Hz {0} channel x {1} samples 0x{2}", channels, perChannel,
+                string.Join(" 0x", Array.ConvertAll(values, v => v.ToString("X4"))));
+
+            DITask wave = new DITask();
+            decimal start;
+            double interval;
+            byte[,] waveform;
+            if (Failed("CreateChannels", wave.CreateChannels("Dev0/FirstPortA/Di4:7", LineGroupingType.OneChannelForAllLines), wave)
+                || Failed("SetTiming", wave.SetTiming(SampleMode.FiniteSamples, 2, 100, ClockSource.OnboardClock), wave)
+                || Failed("Read1ChanNSampDigWfm", wave.Read1ChanNSampDigWfm(2, 10, out start, out interval, out waveform), wave))
+                return 1;
+            wave.Stop();
+            rows.Clear();
+            for (int sample = 0; sample < waveform.GetLength(0); sample++)
+            {
+                string text = string.Empty;
+                for (int column = 0; column < waveform.GetLength(1); column++)
+                    text += waveform[sample, column];
+                rows.Add(text);
+            }
+            Console.WriteLine("Read1ChanNSampDigWfm      Dev0/FirstPortA/Di4:7, 100 Hz           interval {0} s, samples Di7 first {1}", interval, string.Join(" ", rows));
+
+            DITask empty = new DITask();
+            int code = empty.Read1Chan1SampU8Port(1, out u8);
+            Console.WriteLine("Read1Chan1SampU8Port      before CreateChannels -> error {0}: {1}", code, empty.GetErrorMessage(code));
             return 0;
         }
     }
