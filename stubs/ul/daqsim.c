@@ -1194,7 +1194,7 @@ static void fill_function(const Model *m, int ft, FunctionInfo *fi)
     memset(fi, 0, sizeof *fi);
     if (!m) return;
     uint8_t *f = fi->flag;
-    int n = ft == FT_AI ? m->nai : ft == FT_AO ? m->nao : ft == FT_DI || ft == FT_DO ? m->nports
+    int n = ft == FT_AI ? m->nai : ft == FT_AO ? m->nao : ft == FT_DI || ft == FT_DO ? 8 * m->nports
         : ft == FT_CI ? m->nci : ft == FT_CO ? m->nco : ft == FT_TI ? m->nti
         : m->composite ? (ft == FT_COMPI ? m->nai + m->nti + m->nports + m->nci : ft == FT_COMPO ? m->nao + m->nports : 0) : 0;
     if (!n) return;
