@@ -144,6 +144,8 @@ namespace EvbeTix
         {
             string deviceName = string.Empty;
             //check to see if this device supports the Presto composite interface
+            if (string.IsNullOrEmpty(ULPropsInfo.companyName))
+                ULPropsInfo.ReadULPropsFile();
             string strCompany = ULPropsInfo.companyName;
             // Trims the company name the same way LoadConfig does, but the per-device key is read
             // from HKEY_CURRENT_USER, not the local machine.
@@ -186,6 +188,8 @@ namespace EvbeTix
         {
             string deviceName = string.Empty;
             //check to see if this device supports the Presto composite interface
+            if (string.IsNullOrEmpty(ULPropsInfo.companyName))
+                ULPropsInfo.ReadULPropsFile();
             string strCompany = ULPropsInfo.companyName;
             if (strCompany.Contains("Measurement Computing") &&
                 strCompany.Contains("Corporation"))
