@@ -531,15 +531,18 @@ namespace EvbeTix
         [Obfuscation(Exclude = false, Feature = "default", StripAfterObfuscation = false)]
         internal double[,] ConvertFromPortU32Array (UInt32[,] Data)
         {
+              // One row per digital channel, line or port (the controller's DoChannelCount counts
+              // the ports of its scan).
+              int doChannels = m_taskController.ChannelInfoList.FindAll(c => c.Type == GalsarenDaq.ResourceType.DoChannel || c.Type == GalsarenDaq.ResourceType.DoPort).Count;
               // A null buffer gives an array with one row per digital channel and zero samples, so
               // the controller still receives an array with the expected row count.
               if (Data == null)
-                  return new double[m_taskController.DoChannelCount, 0];
+                  return new double[doChannels, 0];
 
               // The second dimension of Data is the sample index; every group row is read at the
               // same sample j.
               int numSamples = Data.GetLength(1);
-              double[,] convData = new double[m_taskController.DoChannelCount, numSamples];
+              double[,] convData = new double[doChannels, numSamples];
 
               UInt32 dataVal = 0;
 
@@ -572,7 +575,7 @@ namespace EvbeTix
                               if (m_taskController.ChannelInfoList[channel].ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForAllLines)
                               {
                                   //the group index is changing, so increment at this point.
-                                  if (index != m_taskController.DoChannelCount - 1 && GetNextDigitalChanGroupNum(channel + 1) != -1 && m_taskController.ChannelInfoList[channel].GroupNumber != GetNextDigitalChanGroupNum(channel + 1))
+                                  if (index != doChannels - 1 && GetNextDigitalChanGroupNum(channel + 1) != -1 && m_taskController.ChannelInfoList[channel].GroupNumber != GetNextDigitalChanGroupNum(channel + 1))
                                   {
                                       ++array2ndIndex;
                                   }
