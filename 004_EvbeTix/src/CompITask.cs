@@ -1304,10 +1304,11 @@ namespace EvbeTix
                     // advance indx.
                     if (m_taskController.ChannelInfoList[i].ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForAllLines)
                     {
-                        // The line value is shifted to its bit position within the group word.
-                        // Lines of one group accumulate into tempData until the group changes or
-                        // the last digital line is reached.
-                        tempData |= Convert.ToUInt32(Data[indx]) << m_taskController.ChannelInfoList[i].ExtendedDioInfo.ShiftIndex;
+                        // The line value is shifted to its bit position within the group word: a
+                        // line's state (0 or 1) goes to its bit through its mask, and its port to the
+                        // port's ShiftIndex. Lines of one group accumulate into tempData until the
+                        // group changes or the last digital line is reached.
+                        tempData |= Convert.ToUInt32(Data[indx]) * (m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel ? (uint)m_taskController.ChannelInfoList[i].Mask : 1u) << m_taskController.ChannelInfoList[i].ExtendedDioInfo.ShiftIndex;
                         // A group word is emitted when this is the last digital line, or when the
                         // next digital channel in the list belongs to a different group. A return
                         // of -1 from the lookup (no further digital channel) also closes the word.
