@@ -1466,6 +1466,19 @@ namespace EvbeTix
                     return;
                 }
                 ciInfo.Configured = true;
+
+                // As a single read does when it sets a counter up itself: the counter starts from
+                // zero and the channel's count from its initial count.
+                if (m_virtualCount == null || m_virtualCount.Length != channelInfoList.Count)
+                {
+                    m_virtualCount = new long[channelInfoList.Count];
+                    m_currentULCount = new int[channelInfoList.Count];
+                    m_previousULCount = new int[channelInfoList.Count];
+                }
+                int index = channelInfoList.IndexOf(listed);
+                m_virtualCount[index] = ciInfo.InitialCount;
+                m_currentULCount[index] = m_previousULCount[index] = 0;
+                ulSynchronizer.CClear(deviceID, listed.Channel);
             }
         }
 
