@@ -1050,9 +1050,10 @@ namespace EvbeTix
                                 {
                                     if (m_taskController.ChannelInfoList[channelNumber].Valid)
                                     {
-                                        // Other devices look up the output position by list
-                                        // position and read the scan row by DataIndex.
-                                        int newChannelNumber = channelOrderArray[channelNumber];
+                                        // Other devices look up the output position by the
+                                        // channel's number, as CreateChannels recorded it, and
+                                        // read the scan row by DataIndex.
+                                        int newChannelNumber = channelOrderArray[m_taskController.ChannelInfoList[channelNumber].Channel - m_taskController.FirstCounterIndex];
                                         
                                         Data[sampleNumber + samplesReadCounter + newChannelNumber * numberOfSamplesToRead] =
                                     	    tempData2[m_taskController.ChannelInfoList[channelNumber].DataIndex, sampleNumber];
