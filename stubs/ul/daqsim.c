@@ -85,7 +85,7 @@ enum { H_ABOVE, H_BELOW, H_RISE, H_FALL, H_HIGH, H_LOW, H_EQ, H_NE, H_IN, H_OUT,
 
 typedef struct { int src, num, how, gate; double lo, hi, last; unsigned mask; int open; } Trig;
 typedef struct { int on; double t0, toff, freq, duty, delay; unsigned count; } Pulse;
-typedef struct { int mode, edge, tick, q; int64_t count; double tsync; } Counter;
+typedef struct { int mode, edge, q; int64_t count; double tsync; } Counter;
 typedef struct {
     int state;                  /* 0 idle, 1 waiting for the start trigger, 2 running */
     int input, nch, total, cont, width, scaled, pretrig;
@@ -326,26 +326,14 @@ static int quad_divisor(int mode)
     return 4 >> ((mode & 3) > 2 ? 2 : (mode & 3));
 }
 
-static double tick_seconds(int tick)
-{
-    if (tick >= 0 && tick <= 3) return 20.8333e-9 * pow(10, tick);
-    if (tick >= 10 && tick <= 13) return 20e-9 * pow(10, tick - 10);
-    return 20e-6;
-}
-
-/* The counter's value at t. Mode (CConfigScan): bits 8-10 choose the measurement, 0 counts edges,
- * 1 period, 2 pulse width, 3 timing (the high time), 5 encoder (then bits 0-1 give X1/X2/X4);
- * bit 5 counts down. Measurements are in ticks of the tick size given to CConfigScan. */
+/* The counter's value at t. Mode (CConfigScan) as the library's GetScanCounterConfigMode builds it
+ * from CounterMode: EncoderEnabled (0x500) makes it an encoder (then bits 0-1 give X1/X2/X4),
+ * otherwise it counts edges, down with DecrementOn (32), cleared on each read with ClearOnRead (1). */
 static int64_t ctr_at(Board *b, int k, double t)
 {
     Counter *c = &b->ctr[k];
-    int meas = (c->mode >> 8) & 7, pk = ctr_pulse(b, k);
-    if (meas >= 1 && meas <= 3) {
-        Pulse *p = pk >= 0 ? &b->co[pk] : NULL;
-        if (!p || !p->on || p->freq <= 0 || (p->count && edges(p, t, 1) >= (int64_t)p->count)) return 0;
-        return llround((meas == 1 ? 1.0 : p->duty) / p->freq / tick_seconds(c->tick));
-    }
-    if (meas == 5) return c->q / quad_divisor(c->mode);
+    int pk = ctr_pulse(b, k);
+    if (((c->mode >> 8) & 7) == 5) return c->q / quad_divisor(c->mode);
     int64_t v = c->count;
     if (pk >= 0) {
         int64_t n = edges(&b->co[pk], t, c->edge == 1) - edges(&b->co[pk], c->tsync, c->edge == 1);
@@ -847,7 +835,7 @@ API int CConfigScan(int bd, int ctr, int mode, int debounceTime, int debounceMod
     ctr_commit(b, ctr, t);
     Counter *c = &b->ctr[ctr];
     if (((mode >> 8) & 7) != ((c->mode >> 8) & 7)) { c->count = 0; c->q = 0; }
-    c->mode = mode; c->edge = edge; c->tick = tickSize;
+    c->mode = mode; c->edge = edge;
     LEAVE(NOERRORS);
 }
 
@@ -1270,7 +1258,11 @@ API void StdBufFree(void *mem)
 
 static const Model *model_of_type(int type) { return model_by(NULL, type); }
 
-API unsigned char SupportsHardwareCounterMeasurements(int type) { return model_of_type(type) != NULL; }
+/* The simulated counters count edges and quadrature steps (the measurement CConfigScan's mode
+ * selects: the encoder, else counting); they time nothing themselves, so frequency and period are
+ * the library's own measurements of their counts. */
+API unsigned char SupportsHardwareCounterMeasurements(int type) { return 0; }
+API unsigned char SupportsEncoders(int type) { return model_of_type(type) != NULL; }
 API unsigned char VoltsSupportedByTempDevice(int type) { return model_of_type(type) != NULL; }
 API unsigned char RequiresScanRateCalculation(int type) { return 0; }
 API unsigned char RequiresScanRateLimitLookUpTable(int type) { return 0; }
