@@ -123,11 +123,12 @@ namespace EvbeTixExample
         }
 
         /// <summary>
-        /// ci edges N: writes N pulses on line 0 of Dev0/FirstPortB, and Dev0/Ci1 (wired to that
-        /// line) counts them. ci frequency HZ | ci period HZ: starts pulses at HZ on Dev0/Co0, and
-        /// Dev0/Ci0 measures them five times. ci encoder STEPS: turns an encoder on lines 0 (A) and 1
-        /// (B) of Dev0/FirstPortB by STEPS quadrature steps (backwards when negative) while Dev0/Ci1
-        /// scans it as an angular encoder (X4, 100 pulses per revolution); prints the angle.
+        /// ci edges N [COUNTER]: writes N pulses on line 0 of Dev0/FirstPortB, and COUNTER (Dev0/Ci1,
+        /// wired to that line) counts them. ci encoder STEPS [COUNTER]: turns an encoder on lines 0
+        /// (A) and 1 (B) of Dev0/FirstPortB by STEPS quadrature steps (backwards when negative) while
+        /// COUNTER scans it as an angular encoder (X4, 100 pulses per revolution); prints the angle.
+        /// ci frequency|period HZ [MEASUREMENT_TIME]: starts pulses at HZ on Dev0/Co0, and Dev0/Ci0
+        /// measures them five times.
         /// </summary>
         private static int Ci(string[] args)
         {
@@ -140,10 +141,11 @@ namespace EvbeTixExample
             DOTask port = new DOTask();
             CITask ci = new CITask();
             int steps = (int)value;
+            string counter = args.Length > 3 ? args[3] : "Dev0/Ci1";
             int err = port.CreateChannels("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines);
             if (err != 0)
                 return Fail(port, err);
-            err = ci.CreateChannels("Dev0/Ci1", measurement == "encoder" ? CounterMeasurement.Encoder : CounterMeasurement.CountEdges);
+            err = ci.CreateChannels(counter, measurement == "encoder" ? CounterMeasurement.Encoder : CounterMeasurement.CountEdges);
             if (err == 0 && measurement == "encoder")
             {
                 ci.Channel.CI.AngularEncoder.DecodingType = QuadratureDecodingType.X4;
@@ -175,9 +177,9 @@ namespace EvbeTixExample
             if (err != 0)
                 return Fail(ci, err);
             if (measurement == "encoder")
-                Console.WriteLine("Dev0/Ci1: {0} steps on Dev0/FirstPortB lines 0/1, angle {1} degrees", steps, data[data.Length - 1]);
+                Console.WriteLine("{0}: {1} steps on Dev0/FirstPortB lines 0/1, angle {2} degrees", counter, steps, data[data.Length - 1]);
             else
-                Console.WriteLine("Dev0/Ci1: {0} pulses on Dev0/FirstPortB line 0, {1} edges counted", steps, data[0]);
+                Console.WriteLine("{0}: {1} pulses on Dev0/FirstPortB line 0, {2} edges counted", counter, steps, data[0]);
             ci.ClearTask();
             port.ClearTask();
             return 0;
