@@ -858,7 +858,8 @@ API int CIn64(int bd, int ctr, int64_t *v)
     ENTER(bd);
     if (ctr < 0 || ctr >= b->m->nci) LEAVE(BADCHAN);
     *v = ctr_at(b, ctr, t);
-    if (b->ctr[ctr].mode & 1) { ctr_commit(b, ctr, t); b->ctr[ctr].count = 0; b->ctr[ctr].q = 0; }
+    /* ClearOnRead (bit 0) of a counting counter; an encoder's bit 0 is its X2 decoding. */
+    if ((b->ctr[ctr].mode & 1) && ((b->ctr[ctr].mode >> 8) & 7) != 5) { ctr_commit(b, ctr, t); b->ctr[ctr].count = 0; }
     LEAVE(NOERRORS);
 }
 
