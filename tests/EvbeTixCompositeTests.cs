@@ -10,6 +10,7 @@ namespace Tests
     /// the library does them, through CompITask and CompOTask over the device stand-in (stubs/ul),
     /// whose composite device Dev1 reads its analog and digital outputs back on its inputs.
     /// </summary>
+    [Collection("EvbeTix device")]
     public class EvbeTixCompositeTests
     {
         /// <summary>

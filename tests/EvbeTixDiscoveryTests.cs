@@ -8,6 +8,7 @@ namespace Tests
     /// Device discovery of 004_EvbeTix (job 16), as a program that loads the library does it, over
     /// the device stand-in (stubs/ul) with the installation data the build lays out.
     /// </summary>
+    [Collection("EvbeTix device")]
     public class EvbeTixDiscoveryTests
     {
         private static int Count(GalsarenDaq.ResourceInfo[] resources, int device, GalsarenDaq.ResourceType type)
