@@ -513,7 +513,7 @@ namespace EvbeTix
                 this.UnderRun = false;
 
             //check to see if the user supplied data voltage is within the specified limits
-            if (this.functionType == GalsarenDaq.FunctionType.Ao)
+            if (this.functionType == GalsarenDaq.FunctionType.Ao && this.dataFormat == DataFormat.Scaled)
             {
                 for (int col = 0; col < arrayRows; col++)
                 {
