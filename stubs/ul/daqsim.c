@@ -265,7 +265,7 @@ static unsigned op_raw(const Op *o, int64_t idx)
 static int64_t out_index(const Op *o, int j, double t)
 {
     if (o->state != 2 || o->input || t < o->t0) return -1;
-    int64_t scans = o->total / o->nch, k = (int64_t)floor((t - o->t0) * o->rate);
+    int64_t scans = o->total / o->nch, k = (int64_t)floor((t - o->t0) * o->rate + 1e-6);
     if (!o->cont && k >= scans) k = scans - 1;
     return k * o->nch + j;
 }
