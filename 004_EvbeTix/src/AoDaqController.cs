@@ -1358,6 +1358,7 @@ namespace EvbeTix
             m_underRun = false;
 
             m_firstWriteBlockSize = 0;
+            m_idleWriteCount = 0;
 
             m_totalNumberOfSamplesWritten = 0;
             m_useStartBuffer = true;
