@@ -18,13 +18,13 @@ namespace EvbeTixExample
                 case "devices":
                     return Devices();
                 case "ai":
-                    return Ai(args);
+                    return Ai(args) == 0 ? 0 : 1;
                 case "ai-trigger":
-                    return AiTrigger(args);
+                    return AiTrigger(args) == 0 ? 0 : 1;
                 case "ao":
-                    return Ao(args);
+                    return Ao(args) == 0 ? 0 : 1;
                 case "ti":
-                    return Ti(args);
+                    return Ti(args) == 0 ? 0 : 1;
                 default:
                     Console.Error.WriteLine("usage: mono example.exe devices");
                     return 2;
@@ -299,7 +299,7 @@ namespace EvbeTixExample
         /// <summary>
         /// ai-trigger LEVEL: Dev0/Ao0 regenerates a ramp from -5 V to 5 V each second; Dev0/Ai0
         /// (reading it) takes 100 samples at 1000 Hz after an analog edge trigger rising through
-        /// LEVEL, then while gated above LEVEL, then after a digital rising edge on the external
+        /// LEVEL, then 500 while gated above LEVEL, then 500 after a digital rising edge on the external
         /// trigger input (Dev0/FirstPortB line 7, driven by a digital output task).
         /// </summary>
         private static int AiTrigger(string[] args)
@@ -326,7 +326,9 @@ namespace EvbeTixExample
                 ai.Stop();
                 Console.WriteLine("analog edge rising through {0}: first samples {1}", Values(new[] { level }).Trim(), Values(data.Take(3)));
 
-                if ((err = Failed(ai, ai.SetGatedTriggerAnalogLevel(Position.GateAbove, level))) != 0
+                // 500 samples need 0.5 s of open gate: the ramp is above LEVEL only part of each second.
+                if ((err = Failed(ai, ai.SetTiming(SampleMode.FiniteSamples, 500, 1000, ClockSource.OnboardClock))) != 0
+                    || (err = Failed(ai, ai.SetGatedTriggerAnalogLevel(Position.GateAbove, level))) != 0
                     || (err = Failed(ai, ai.Read1ChanNSamp1DF64(-1, 10, out data))) != 0)
                     return err;
                 ai.Stop();
