@@ -5,6 +5,9 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 
+// The tests of the controllers' rules (tests/) reach their internal members.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace EvbeTix
 {
     /// <summary>
