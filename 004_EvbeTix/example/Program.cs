@@ -367,11 +367,11 @@ namespace EvbeTixExample
             }
             CompOTask task = new CompOTask();
             uint written;
-            if (Failed(task, task.CreateAOChannels("Dev1/Ao0:1", AnalogMeasurementType.Voltage, -10, 10), "CreateAOChannels")
-                || Failed(task, task.CreateDOChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), "CreateDOChannels")
-                || Failed(task, task.SetTiming(SampleMode.FiniteSamples, n, 1000, ClockSource.OnboardClock), "SetTiming")
-                || Failed(task, task.WriteNChanNSamp1DWfm(10, true, ao, dout, new int[] { 8 }, out written), "WriteNChanNSamp1DWfm")
-                || Failed(task, task.WaitUntilDone(10), "WaitUntilDone"))
+            if (Failed("CreateAOChannels", task.CreateAOChannels("Dev1/Ao0:1", AnalogMeasurementType.Voltage, -10, 10), task)
+                || Failed("CreateDOChannels", task.CreateDOChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), task)
+                || Failed("SetTiming", task.SetTiming(SampleMode.FiniteSamples, n, 1000, ClockSource.OnboardClock), task)
+                || Failed("WriteNChanNSamp1DWfm", task.WriteNChanNSamp1DWfm(10, true, ao, dout, new int[] { 8 }, out written), task)
+                || Failed("WaitUntilDone", task.WaitUntilDone(10), task))
                 return 1;
             task.ClearTask();
             Console.WriteLine("wrote {0} samples per channel: Ao0 0 -> {1} V, Ao1 {2} V, FirstPortA 0x{3:X2}", written, Fmt(volts), Fmt(-volts), pattern);
@@ -380,11 +380,11 @@ namespace EvbeTixExample
             double[] ai, ci;
             uint[] di;
             int aiCount, diCount, ciCount, read;
-            if (Failed(back, back.CreateAIChannels("Dev1/Ai0:1", AnalogMeasurementType.Voltage, -10, 10), "CreateAIChannels")
-                || Failed(back, back.CreateDIChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), "CreateDIChannels")
-                || Failed(back, back.SetTiming(SampleMode.FiniteSamples, 10, 1000, ClockSource.OnboardClock), "SetTiming")
-                || Failed(back, back.Start(), "Start")
-                || Failed(back, back.ReadNChanNSamp1D(10, 10, out ai, out aiCount, out di, out diCount, out ci, out ciCount, out read), "ReadNChanNSamp1D"))
+            if (Failed("CreateAIChannels", back.CreateAIChannels("Dev1/Ai0:1", AnalogMeasurementType.Voltage, -10, 10), back)
+                || Failed("CreateDIChannels", back.CreateDIChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), back)
+                || Failed("SetTiming", back.SetTiming(SampleMode.FiniteSamples, 10, 1000, ClockSource.OnboardClock), back)
+                || Failed("Start", back.Start(), back)
+                || Failed("ReadNChanNSamp1D", back.ReadNChanNSamp1D(10, 10, out ai, out aiCount, out di, out diCount, out ci, out ciCount, out read), back))
                 return 1;
             back.ClearTask();
             Console.WriteLine("read back {0} samples: Ai0 {1} V, Ai1 {2} V, FirstPortA 0x{3:X2}",
@@ -409,14 +409,14 @@ namespace EvbeTixExample
                 return 1;
 
             CompITask task = new CompITask();
-            if (Failed(task, task.CreateAIChannels("Dev1/Ai0", AnalogMeasurementType.Voltage, -10, 10), "CreateAIChannels")
-                || Failed(task, task.CreateDIChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), "CreateDIChannels")
-                || Failed(task, task.CreateCIChannels("Dev1/Ci0", CounterMeasurement.CountEdges), "CreateCIChannels")
-                || Failed(task, task.CreateTIChannels("Dev1/Ti0"), "CreateTIChannels")
-                || Failed(task, task.SetTiming(SampleMode.FiniteSamples, 100000, 1000, ClockSource.OnboardClock), "SetTiming")
-                || Failed(task, task.SetCompositeStartTriggerDigitalPattern("Dev1/FirstPortA", DigitalPatternTriggerSense.EqualPattern, pattern, 0, 0), "SetCompositeStartTriggerDigitalPattern")
-                || Failed(task, task.SetCompositeStopTriggerDigitalPattern("Dev1/FirstPortA", DigitalPatternTriggerSense.NotEqualPattern, pattern, 0), "SetCompositeStopTriggerDigitalPattern")
-                || Failed(task, task.Start(), "Start"))
+            if (Failed("CreateAIChannels", task.CreateAIChannels("Dev1/Ai0", AnalogMeasurementType.Voltage, -10, 10), task)
+                || Failed("CreateDIChannels", task.CreateDIChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), task)
+                || Failed("CreateCIChannels", task.CreateCIChannels("Dev1/Ci0", CounterMeasurement.CountEdges), task)
+                || Failed("CreateTIChannels", task.CreateTIChannels("Dev1/Ti0"), task)
+                || Failed("SetTiming", task.SetTiming(SampleMode.FiniteSamples, 100000, 1000, ClockSource.OnboardClock), task)
+                || Failed("SetCompositeStartTriggerDigitalPattern", task.SetCompositeStartTriggerDigitalPattern("Dev1/FirstPortA", DigitalPatternTriggerSense.EqualPattern, pattern, 0, 0), task)
+                || Failed("SetCompositeStopTriggerDigitalPattern", task.SetCompositeStopTriggerDigitalPattern("Dev1/FirstPortA", DigitalPatternTriggerSense.NotEqualPattern, pattern, 0), task)
+                || Failed("Start", task.Start(), task))
                 return 1;
             Thread.Sleep(100);
             Console.WriteLine("scans before FirstPortA shows 0x{0:X2}: {1}", pattern, task.Read.AvailableSamplePerChannel);
@@ -426,14 +426,14 @@ namespace EvbeTixExample
             Thread.Sleep(50);
             DOTask line = new DOTask();
             uint written;
-            if (Failed(line, line.CreateChannels("Dev1/FirstPortB/Do0", LineGroupingType.OneChannelForAllLines), "CreateChannels"))
+            if (Failed("CreateChannels", line.CreateChannels("Dev1/FirstPortB/Do0", LineGroupingType.OneChannelForAllLines), line))
                 return 1;
             for (int i = 0; i < 2 * pulses; i++)
-                if (Failed(line, line.WriteNChan1SampNLine2DBool(10, true, new bool[,] { { i % 2 == 0 } }, out written), "WriteNChan1SampNLine2DBool"))
+                if (Failed("WriteNChan1SampNLine2DBool", line.WriteNChan1SampNLine2DBool(10, true, new bool[,] { { i % 2 == 0 } }, out written), line))
                     return 1;
             line.ClearTask();
             Thread.Sleep(50);
-            if (!SetOutputs(volts, pattern == 0 ? 1u : 0u) || Failed(task, task.WaitUntilDone(10), "WaitUntilDone"))
+            if (!SetOutputs(volts, pattern == 0 ? 1u : 0u) || Failed("WaitUntilDone", task.WaitUntilDone(10), task))
                 return 1;
 
             decimal start;
@@ -444,8 +444,8 @@ namespace EvbeTixExample
             int[] widths;
             int aiCount, diCount, ciCount, read;
             task.Read.ReadAllAvailableData = true;
-            if (Failed(task, task.ReadNChanNSamp1DWfm(-1, 10, out start, out interval, out ai, out aiCount, out aiNames,
-                    out di, out diCount, out widths, out ci, out ciCount, out ciNames, out read), "ReadNChanNSamp1DWfm"))
+            if (Failed("ReadNChanNSamp1DWfm", task.ReadNChanNSamp1DWfm(-1, 10, out start, out interval, out ai, out aiCount, out aiNames,
+                    out di, out diCount, out widths, out ci, out ciCount, out ciNames, out read), task))
                 return 1;
             task.ClearTask();
             Console.WriteLine("read {0} scans, {1} s apart, until FirstPortA changed", read, Fmt(interval));
@@ -464,11 +464,11 @@ namespace EvbeTixExample
         {
             CompOTask task = new CompOTask();
             uint written;
-            bool ok = !Failed(task, task.CreateAOChannels("Dev1/Ao0", AnalogMeasurementType.Voltage, -10, 10), "CreateAOChannels")
-                && !Failed(task, task.CreateDOChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), "CreateDOChannels")
-                && !Failed(task, task.SetTiming(SampleMode.FiniteSamples, 2, 1000, ClockSource.OnboardClock), "SetTiming")
-                && !Failed(task, task.WriteNChanNSamp2D(10, true, new double[,] { { volts, volts } }, new uint[,] { { pattern, pattern } }, out written), "WriteNChanNSamp2D")
-                && !Failed(task, task.WaitUntilDone(10), "WaitUntilDone");
+            bool ok = !Failed("CreateAOChannels", task.CreateAOChannels("Dev1/Ao0", AnalogMeasurementType.Voltage, -10, 10), task)
+                && !Failed("CreateDOChannels", task.CreateDOChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines), task)
+                && !Failed("SetTiming", task.SetTiming(SampleMode.FiniteSamples, 2, 1000, ClockSource.OnboardClock), task)
+                && !Failed("WriteNChanNSamp2D", task.WriteNChanNSamp2D(10, true, new double[,] { { volts, volts } }, new uint[,] { { pattern, pattern } }, out written), task)
+                && !Failed("WaitUntilDone", task.WaitUntilDone(10), task);
             task.ClearTask();
             return ok;
         }
@@ -481,14 +481,6 @@ namespace EvbeTixExample
                 if (!values.Contains(data[c * samples + i]))
                     values.Add(data[c * samples + i]);
             return values.ToArray();
-        }
-
-        /// <summary>Writes the call's error number and message; true when the call failed.</summary>
-        private static bool Failed(IOTask task, int code, string call)
-        {
-            if (code != 0)
-                Console.Error.WriteLine("{0}: error {1}: {2}", call, code, task.GetErrorMessage(code));
-            return code != 0;
         }
 
         /// <summary>The mean of channel c's samples in a channel-major array.</summary>
