@@ -2,14 +2,17 @@
 // in a 32-bit one. Each method returns the driver's int error code (0 = no error), except InByte,
 // which returns the register value. The native exports return int and take C types: ref/out and
 // arrays are pointers, IntPtr a buffer from DaqDevInfoApi.StdBufAlloc, StringBuilder a char buffer
-// that the driver fills with a NUL-terminated text, GalsarenDaq.Status a short. Exports:
-//   AConvertPretrigData_noncls, AIn, AIn32, AInScan, ALoadQueue, AOut, AOutScan, APretrig,
-//   C7266Config, C9513Config, CClear, CConfigScan, CFreqIn, CIn32, CIn64, CInScan, CLoad, CLoad32,
-//   CStatus, DBitIn, DBitOut, DConfigBit, DConfigPort, DIn, DIn32, DInScan, DOut, DOut32, DOutScan,
-//   DaqInScan, DaqOutScan, DaqSetTrigger, GetConfig, GetConfigString, GetErrMsg, GetIOStatus,
-//   GetSignal, GetTCValues, InByte, LoadConfig, OutByte, PulseOutStart, PulseOutStop, SelectSignal,
-//   SetConfig, SetTrigger, StopIOBackground, TIn, TInScan, TimerOutStart, TimerOutStop, VIn32,
-//   WinBufToArray_noncls
+// that the driver fills with a NUL-terminated text, GalsarenDaq.Status a short. Each binds the
+// driver's C name, "cb" plus the method's name (without "_noncls", which only marks the managed
+// ushort[] overloads). Exports:
+//   cbAConvertPretrigData, cbAIn, cbAIn32, cbAInScan, cbALoadQueue, cbAOut, cbAOutScan, cbAPretrig,
+//   cbC7266Config, cbC9513Config, cbCClear, cbCConfigScan, cbCFreqIn, cbCIn32, cbCIn64, cbCInScan,
+//   cbCLoad, cbCLoad32, cbCStatus, cbDBitIn, cbDBitOut, cbDConfigBit, cbDConfigPort, cbDIn, cbDIn32,
+//   cbDInScan, cbDOut, cbDOut32, cbDOutScan, cbDaqInScan, cbDaqOutScan, cbDaqSetTrigger,
+//   cbGetConfig, cbGetConfigString, cbGetErrMsg, cbGetIOStatus, cbGetSignal, cbGetTCValues,
+//   cbInByte, cbLoadConfig, cbOutByte, cbPulseOutStart, cbPulseOutStop, cbSelectSignal,
+//   cbSetConfig, cbSetTrigger, cbStopIOBackground, cbTIn, cbTInScan, cbTimerOutStart,
+//   cbTimerOutStop, cbVIn32, cbWinBufToArray
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -327,163 +330,163 @@ namespace EvbeTix
 		{
 			private const string DllName = "cbw64.dll";
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAConvertPretrigData")]
 			internal static extern int AConvertPretrigData_noncls(int boardNum, int preTrigCount, int totalCount, [In, Out] ushort[] adData, [In, Out] ushort[] chanTags);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAIn")]
 			internal static extern int AIn(int boardNum, int chan, int range, out ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAIn32")]
 			internal static extern int AIn32(int boardNum, int chan, int range, out uint dataValue, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAInScan")]
 			internal static extern int AInScan(int boardNum, int lowChan, int highChan, int count, ref int rate, int range, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbALoadQueue")]
 			internal static extern int ALoadQueue(int boardNum, short[] chanArray, short[] gainArray, int count);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAOut")]
 			internal static extern int AOut(int boardNum, int chan, int range, ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAOutScan")]
 			internal static extern int AOutScan(int boardNum, int lowChan, int highChan, int count, ref int rate, int range, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAPretrig")]
 			internal static extern int APretrig(int boardNum, int lowChan, int highChan, ref int preTrigCount, ref int totalCount, ref int rate, int range, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbC7266Config")]
 			internal static extern int C7266Config(int boardNum, int counterNum, int quadrature, int countingMode, int dataEncoding, int indexMode, int invertIndex, int flagPins, int gating);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbC9513Config")]
 			internal static extern int C9513Config(int boardNum, int counterNum, int gateControl, int counterEdge, int countSource, int specialGate, int reload, int recycleMode, int bcdMode, int countDirection, int outputControl);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCClear")]
 			internal static extern int CClear(int boardNum, int counterNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCConfigScan")]
 			internal static extern int CConfigScan(int boardNum, int counterNum, int mode, int debounceTime, int debounceMode, int edgeDetection, int tickSize, int mapCounter);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCFreqIn")]
 			internal static extern int CFreqIn(int boardNum, int sigSource, int gateInterval, out ushort count, out int freq);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCIn32")]
 			internal static extern int CIn32(int boardNum, int counterNum, out int count);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCIn64")]
 			internal static extern int CIn64(int boardNum, int counterNum, out long count);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCInScan")]
 			internal static extern int CInScan(int boardNum, int firstCtr, int lastCtr, int count, ref int rate, IntPtr memHandle, uint options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCLoad")]
 			internal static extern int CLoad(int boardNum, int regNum, uint loadValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCLoad32")]
 			internal static extern int CLoad32(int boardNum, int regNum, uint loadValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCStatus")]
 			internal static extern int CStatus(int boardNum, int counterNum, ref uint statusBits);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDBitIn")]
 			internal static extern int DBitIn(int boardNum, int portType, int bitNum, ref ushort bitValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDBitOut")]
 			internal static extern int DBitOut(int boardNum, int portType, int bitNum, ushort bitValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDConfigBit")]
 			internal static extern int DConfigBit(int boardNum, int portType, int bitNum, int direction);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDConfigPort")]
 			internal static extern int DConfigPort(int boardNum, int portType, int direction);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDIn")]
 			internal static extern int DIn(int boardNum, int portType, ref ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDIn32")]
 			internal static extern int DIn32(int boardNum, int portType, ref uint dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDInScan")]
 			internal static extern int DInScan(int boardNum, int portType, int count, ref int rate, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDOut")]
 			internal static extern int DOut(int boardNum, int portType, ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDOut32")]
 			internal static extern int DOut32(int boardNum, int portType, uint dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDOutScan")]
 			internal static extern int DOutScan(int boardNum, int portType, int count, ref int rate, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDaqInScan")]
 			internal static extern int DaqInScan(int boardNum, short[] chanArray, short[] chanTypeArray, short[] gainArray, int chanCount, ref int rate, ref int preTrigCount, ref int totalCount, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDaqOutScan")]
 			internal static extern int DaqOutScan(int boardNum, short[] chanArray, short[] chanTypeArray, short[] gainArray, int chanCount, ref int rate, int count, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDaqSetTrigger")]
 			internal static extern int DaqSetTrigger(int boardNum, int trigSource, int trigSense, int trigChan, int chanType, int gain, float level, float variance, int trigEvent);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetConfig")]
 			internal static extern int GetConfig(int infoType, int boardNum, int devNum, int configItem, ref int configVal);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetConfigString")]
 			internal static extern int GetConfigString(int infoType, int boardNum, int devNum, int configItem, StringBuilder configVal, ref int maxConfigLen);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetErrMsg")]
 			internal static extern int GetErrMsg(int errCode, StringBuilder errMsg);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetIOStatus")]
 			internal static extern int GetIOStatus(int boardNum, ref GalsarenDaq.Status status, ref int curCount, ref int curIndex, int functionType);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetSignal")]
 			internal static extern int GetSignal(int boardNum, int direction, int signal, int index, ref int connection, ref int polarity);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetTCValues")]
 			internal static extern int GetTCValues(int boardNum, short[] chanArray, short[] chanTypeArray, int chanCount, IntPtr memHandle, int firstPoint, int count, int scale, [In, Out] float[] tempValArray);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbInByte")]
 			internal static extern int InByte(int boardNum, int portNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbLoadConfig")]
 			internal static extern int LoadConfig([MarshalAs(UnmanagedType.LPStr)] string cfgFileName);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbOutByte")]
 			internal static extern int OutByte(int boardNum, int portNum, int portVal);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbPulseOutStart")]
 			internal static extern int PulseOutStart(int boardNum, int timerNum, ref double frequency, ref double dutyCycle, uint pulseCount, ref double initialDelay, int idleState, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbPulseOutStop")]
 			internal static extern int PulseOutStop(int boardNum, int timerNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbSelectSignal")]
 			internal static extern int SelectSignal(int boardNum, int direction, int signal, int connection, int polarity);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbSetConfig")]
 			internal static extern int SetConfig(int infoType, int boardNum, int devNum, int configItem, int configVal);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbSetTrigger")]
 			internal static extern int SetTrigger(int boardNum, int trigType, ushort lowThreshold, ushort highThreshold);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbStopIOBackground")]
 			internal static extern int StopIOBackground(int boardNum, int functionType);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTIn")]
 			internal static extern int TIn(int boardNum, int chan, int scale, out float tempValue, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTInScan")]
 			internal static extern int TInScan(int boardNum, int lowChan, int highChan, int scale, [In, Out] float[] dataBuffer, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTimerOutStart")]
 			internal static extern int TimerOutStart(int boardNum, int timerNum, ref double frequency);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTimerOutStop")]
 			internal static extern int TimerOutStop(int boardNum, int timerNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbVIn32")]
 			internal static extern int VIn32(int boardNum, int chan, int range, out double dataValue, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbWinBufToArray")]
 			internal static extern int WinBufToArray_noncls(IntPtr memHandle, [In, Out] ushort[] dataArray, int firstPoint, int count);
 		}
 
@@ -491,163 +494,163 @@ namespace EvbeTix
 		{
 			private const string DllName = "cbw32.dll";
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAConvertPretrigData")]
 			internal static extern int AConvertPretrigData_noncls(int boardNum, int preTrigCount, int totalCount, [In, Out] ushort[] adData, [In, Out] ushort[] chanTags);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAIn")]
 			internal static extern int AIn(int boardNum, int chan, int range, out ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAIn32")]
 			internal static extern int AIn32(int boardNum, int chan, int range, out uint dataValue, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAInScan")]
 			internal static extern int AInScan(int boardNum, int lowChan, int highChan, int count, ref int rate, int range, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbALoadQueue")]
 			internal static extern int ALoadQueue(int boardNum, short[] chanArray, short[] gainArray, int count);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAOut")]
 			internal static extern int AOut(int boardNum, int chan, int range, ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAOutScan")]
 			internal static extern int AOutScan(int boardNum, int lowChan, int highChan, int count, ref int rate, int range, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbAPretrig")]
 			internal static extern int APretrig(int boardNum, int lowChan, int highChan, ref int preTrigCount, ref int totalCount, ref int rate, int range, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbC7266Config")]
 			internal static extern int C7266Config(int boardNum, int counterNum, int quadrature, int countingMode, int dataEncoding, int indexMode, int invertIndex, int flagPins, int gating);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbC9513Config")]
 			internal static extern int C9513Config(int boardNum, int counterNum, int gateControl, int counterEdge, int countSource, int specialGate, int reload, int recycleMode, int bcdMode, int countDirection, int outputControl);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCClear")]
 			internal static extern int CClear(int boardNum, int counterNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCConfigScan")]
 			internal static extern int CConfigScan(int boardNum, int counterNum, int mode, int debounceTime, int debounceMode, int edgeDetection, int tickSize, int mapCounter);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCFreqIn")]
 			internal static extern int CFreqIn(int boardNum, int sigSource, int gateInterval, out ushort count, out int freq);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCIn32")]
 			internal static extern int CIn32(int boardNum, int counterNum, out int count);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCIn64")]
 			internal static extern int CIn64(int boardNum, int counterNum, out long count);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCInScan")]
 			internal static extern int CInScan(int boardNum, int firstCtr, int lastCtr, int count, ref int rate, IntPtr memHandle, uint options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCLoad")]
 			internal static extern int CLoad(int boardNum, int regNum, uint loadValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCLoad32")]
 			internal static extern int CLoad32(int boardNum, int regNum, uint loadValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbCStatus")]
 			internal static extern int CStatus(int boardNum, int counterNum, ref uint statusBits);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDBitIn")]
 			internal static extern int DBitIn(int boardNum, int portType, int bitNum, ref ushort bitValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDBitOut")]
 			internal static extern int DBitOut(int boardNum, int portType, int bitNum, ushort bitValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDConfigBit")]
 			internal static extern int DConfigBit(int boardNum, int portType, int bitNum, int direction);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDConfigPort")]
 			internal static extern int DConfigPort(int boardNum, int portType, int direction);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDIn")]
 			internal static extern int DIn(int boardNum, int portType, ref ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDIn32")]
 			internal static extern int DIn32(int boardNum, int portType, ref uint dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDInScan")]
 			internal static extern int DInScan(int boardNum, int portType, int count, ref int rate, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDOut")]
 			internal static extern int DOut(int boardNum, int portType, ushort dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDOut32")]
 			internal static extern int DOut32(int boardNum, int portType, uint dataValue);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDOutScan")]
 			internal static extern int DOutScan(int boardNum, int portType, int count, ref int rate, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDaqInScan")]
 			internal static extern int DaqInScan(int boardNum, short[] chanArray, short[] chanTypeArray, short[] gainArray, int chanCount, ref int rate, ref int preTrigCount, ref int totalCount, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDaqOutScan")]
 			internal static extern int DaqOutScan(int boardNum, short[] chanArray, short[] chanTypeArray, short[] gainArray, int chanCount, ref int rate, int count, IntPtr memHandle, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbDaqSetTrigger")]
 			internal static extern int DaqSetTrigger(int boardNum, int trigSource, int trigSense, int trigChan, int chanType, int gain, float level, float variance, int trigEvent);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetConfig")]
 			internal static extern int GetConfig(int infoType, int boardNum, int devNum, int configItem, ref int configVal);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetConfigString")]
 			internal static extern int GetConfigString(int infoType, int boardNum, int devNum, int configItem, StringBuilder configVal, ref int maxConfigLen);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetErrMsg")]
 			internal static extern int GetErrMsg(int errCode, StringBuilder errMsg);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetIOStatus")]
 			internal static extern int GetIOStatus(int boardNum, ref GalsarenDaq.Status status, ref int curCount, ref int curIndex, int functionType);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetSignal")]
 			internal static extern int GetSignal(int boardNum, int direction, int signal, int index, ref int connection, ref int polarity);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbGetTCValues")]
 			internal static extern int GetTCValues(int boardNum, short[] chanArray, short[] chanTypeArray, int chanCount, IntPtr memHandle, int firstPoint, int count, int scale, [In, Out] float[] tempValArray);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbInByte")]
 			internal static extern int InByte(int boardNum, int portNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbLoadConfig")]
 			internal static extern int LoadConfig([MarshalAs(UnmanagedType.LPStr)] string cfgFileName);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbOutByte")]
 			internal static extern int OutByte(int boardNum, int portNum, int portVal);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbPulseOutStart")]
 			internal static extern int PulseOutStart(int boardNum, int timerNum, ref double frequency, ref double dutyCycle, uint pulseCount, ref double initialDelay, int idleState, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbPulseOutStop")]
 			internal static extern int PulseOutStop(int boardNum, int timerNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbSelectSignal")]
 			internal static extern int SelectSignal(int boardNum, int direction, int signal, int connection, int polarity);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbSetConfig")]
 			internal static extern int SetConfig(int infoType, int boardNum, int devNum, int configItem, int configVal);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbSetTrigger")]
 			internal static extern int SetTrigger(int boardNum, int trigType, ushort lowThreshold, ushort highThreshold);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbStopIOBackground")]
 			internal static extern int StopIOBackground(int boardNum, int functionType);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTIn")]
 			internal static extern int TIn(int boardNum, int chan, int scale, out float tempValue, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTInScan")]
 			internal static extern int TInScan(int boardNum, int lowChan, int highChan, int scale, [In, Out] float[] dataBuffer, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTimerOutStart")]
 			internal static extern int TimerOutStart(int boardNum, int timerNum, ref double frequency);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbTimerOutStop")]
 			internal static extern int TimerOutStop(int boardNum, int timerNum);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbVIn32")]
 			internal static extern int VIn32(int boardNum, int chan, int range, out double dataValue, int options);
 
-			[DllImport(DllName)]
+			[DllImport(DllName, EntryPoint = "cbWinBufToArray")]
 			internal static extern int WinBufToArray_noncls(IntPtr memHandle, [In, Out] ushort[] dataArray, int firstPoint, int count);
 		}
 	}

@@ -1,6 +1,7 @@
 /* Stand-in for the DAQ device maker's two native libraries that 004_EvbeTix reaches:
- *  - the driver library (cbw64.dll / cbw32.dll): the exports CbwApi.cs P/Invokes, named as its
- *    methods, each returning the driver's int error code;
+ *  - the driver library (cbw64.dll / cbw32.dll): the exports CbwApi.cs P/Invokes, under the
+ *    driver's C names (cb plus the method's name, without _noncls), each returning the driver's
+ *    int error code;
  *  - the device-info library (daqdevinfo64.dll / daqdevinfo.dll): the exports DaqDevInfoApi.cs
  *    binds through LoadLibrary/GetProcAddress (kernel32.c maps those names to this library).
  * Written from how the project's code calls them, over simulated devices (the models below). The
@@ -600,7 +601,7 @@ static int port_index(Board *b, int portType)
 
 /* ==== driver library (cbw64.dll / cbw32.dll) ==== */
 
-API int AIn(int bd, int ch, int range, uint16_t *v)
+API int cbAIn(int bd, int ch, int range, uint16_t *v)
 {
     ENTER(bd);
     int err = check_ai(b, ch, range);
@@ -608,7 +609,7 @@ API int AIn(int bd, int ch, int range, uint16_t *v)
     LEAVE(err);
 }
 
-API int AIn32(int bd, int ch, int range, uint32_t *v, int options)
+API int cbAIn32(int bd, int ch, int range, uint32_t *v, int options)
 {
     ENTER(bd);
     int err = check_ai(b, ch, range);
@@ -616,7 +617,7 @@ API int AIn32(int bd, int ch, int range, uint32_t *v, int options)
     LEAVE(err);
 }
 
-API int VIn32(int bd, int ch, int range, double *v, int options)
+API int cbVIn32(int bd, int ch, int range, double *v, int options)
 {
     ENTER(bd);
     int err = check_ai(b, ch, range);
@@ -624,7 +625,7 @@ API int VIn32(int bd, int ch, int range, double *v, int options)
     LEAVE(err);
 }
 
-API int ALoadQueue(int bd, short *chans, short *gains, int count)
+API int cbALoadQueue(int bd, short *chans, short *gains, int count)
 {
     ENTER(bd);
     if (count < 0 || count > MAXQ || (count && (!chans || !gains))) LEAVE(BADCOUNT);
@@ -652,7 +653,7 @@ static int ai_op(Board *b, Op *o, int lo, int hi, int range, int options)
     return NOERRORS;
 }
 
-API int AInScan(int bd, int lo, int hi, int count, int *rate, int range, void *mem, int options)
+API int cbAInScan(int bd, int lo, int hi, int count, int *rate, int range, void *mem, int options)
 {
     ENTER(bd);
     Op o;
@@ -660,7 +661,7 @@ API int AInScan(int bd, int lo, int hi, int count, int *rate, int range, void *m
     LEAVE(err ? err : start_op(b, FT_AI, &o, count, rate, mem, options, 100000));
 }
 
-API int APretrig(int bd, int lo, int hi, int *pretrig, int *total, int *rate, int range, void *mem, int options)
+API int cbAPretrig(int bd, int lo, int hi, int *pretrig, int *total, int *rate, int range, void *mem, int options)
 {
     ENTER(bd);
     Op o;
@@ -670,20 +671,20 @@ API int APretrig(int bd, int lo, int hi, int *pretrig, int *total, int *rate, in
     LEAVE(err ? err : start_op(b, FT_AI, &o, *total, rate, mem, options | O_EXTTRIGGER, 100000));
 }
 
-API int AConvertPretrigData_noncls(int bd, int pretrig, int total, uint16_t *data, uint16_t *tags)
+API int cbAConvertPretrigData(int bd, int pretrig, int total, uint16_t *data, uint16_t *tags)
 {
     ENTER(bd);   /* APretrig's buffer is already in order, oldest sample first */
     LEAVE(NOERRORS);
 }
 
-API int WinBufToArray_noncls(void *mem, uint16_t *data, int first, int count)
+API int cbWinBufToArray(void *mem, uint16_t *data, int first, int count)
 {
     if (!mem || !data || first < 0 || count < 0) return BADBUFFER;
     memcpy(data, (uint16_t *)mem + first, (size_t)count * 2);
     return NOERRORS;
 }
 
-API int AOut(int bd, int ch, int range, uint16_t v)
+API int cbAOut(int bd, int ch, int range, uint16_t v)
 {
     ENTER(bd);
     if (ch < 0 || ch >= b->m->nao) LEAVE(BADCHAN);
@@ -692,7 +693,7 @@ API int AOut(int bd, int ch, int range, uint16_t v)
     LEAVE(NOERRORS);
 }
 
-API int AOutScan(int bd, int lo, int hi, int count, int *rate, int range, void *mem, int options)
+API int cbAOutScan(int bd, int lo, int hi, int count, int *rate, int range, void *mem, int options)
 {
     ENTER(bd);
     Op o;
@@ -706,7 +707,7 @@ API int AOutScan(int bd, int lo, int hi, int count, int *rate, int range, void *
     LEAVE(start_op(b, FT_AO, &o, count, rate, mem, options, 10000 * 2));
 }
 
-API int TIn(int bd, int ch, int scale, float *v, int options)
+API int cbTIn(int bd, int ch, int scale, float *v, int options)
 {
     ENTER(bd);
     if (ch < 0 || ch >= b->m->nti) LEAVE(BADCHAN);
@@ -715,11 +716,11 @@ API int TIn(int bd, int ch, int scale, float *v, int options)
     LEAVE(NOERRORS);
 }
 
-API int TInScan(int bd, int lo, int hi, int scale, float *data, int options)
+API int cbTInScan(int bd, int lo, int hi, int scale, float *data, int options)
 {
     if (lo < 0 || hi < lo) return BADCHAN;
     for (int ch = lo; ch <= hi; ch++) {
-        int err = TIn(bd, ch, scale, data + (ch - lo), options);
+        int err = cbTIn(bd, ch, scale, data + (ch - lo), options);
         if (err) return err;
     }
     return NOERRORS;
@@ -731,13 +732,13 @@ static int bad_direction(int direction)
     return direction != 1 && direction != 2 && direction != 4;
 }
 
-API int DConfigPort(int bd, int portType, int direction)
+API int cbDConfigPort(int bd, int portType, int direction)
 {
     ENTER(bd);
     LEAVE(port_index(b, portType) < 0 ? BADCHAN : bad_direction(direction) ? NOTSUPPORTED : NOERRORS);
 }
 
-API int DConfigBit(int bd, int portType, int bit, int direction)
+API int cbDConfigBit(int bd, int portType, int bit, int direction)
 {
     ENTER(bd);
     int p = port_index(b, portType);
@@ -745,7 +746,7 @@ API int DConfigBit(int bd, int portType, int bit, int direction)
         : bad_direction(direction) ? NOTSUPPORTED : NOERRORS);
 }
 
-API int DIn(int bd, int portType, uint16_t *v)
+API int cbDIn(int bd, int portType, uint16_t *v)
 {
     ENTER(bd);
     int p = port_index(b, portType);
@@ -754,7 +755,7 @@ API int DIn(int bd, int portType, uint16_t *v)
     LEAVE(NOERRORS);
 }
 
-API int DIn32(int bd, int portType, uint32_t *v)
+API int cbDIn32(int bd, int portType, uint32_t *v)
 {
     ENTER(bd);
     int p = port_index(b, portType);
@@ -763,7 +764,7 @@ API int DIn32(int bd, int portType, uint32_t *v)
     LEAVE(NOERRORS);
 }
 
-API int DBitIn(int bd, int portType, int bit, uint16_t *v)
+API int cbDBitIn(int bd, int portType, int bit, uint16_t *v)
 {
     ENTER(bd);
     int p = port_index(b, portType);
@@ -773,7 +774,7 @@ API int DBitIn(int bd, int portType, int bit, uint16_t *v)
     LEAVE(NOERRORS);
 }
 
-API int DOut(int bd, int portType, uint16_t v)
+API int cbDOut(int bd, int portType, uint16_t v)
 {
     ENTER(bd);
     int p = port_index(b, portType);
@@ -782,12 +783,12 @@ API int DOut(int bd, int portType, uint16_t v)
     LEAVE(NOERRORS);
 }
 
-API int DOut32(int bd, int portType, uint32_t v)
+API int cbDOut32(int bd, int portType, uint32_t v)
 {
-    return DOut(bd, portType, (uint16_t)(v & 0xFF));
+    return cbDOut(bd, portType, (uint16_t)(v & 0xFF));
 }
 
-API int DBitOut(int bd, int portType, int bit, uint16_t v)
+API int cbDBitOut(int bd, int portType, int bit, uint16_t v)
 {
     ENTER(bd);
     int p = port_index(b, portType);
@@ -813,17 +814,17 @@ static int dio_scan(int bd, int f, int portType, int count, int *rate, void *mem
     LEAVE(start_op(b, f, &o, count, rate, mem, options, 10000));
 }
 
-API int DInScan(int bd, int portType, int count, int *rate, void *mem, int options)
+API int cbDInScan(int bd, int portType, int count, int *rate, void *mem, int options)
 {
     return dio_scan(bd, FT_DI, portType, count, rate, mem, options);
 }
 
-API int DOutScan(int bd, int portType, int count, int *rate, void *mem, int options)
+API int cbDOutScan(int bd, int portType, int count, int *rate, void *mem, int options)
 {
     return dio_scan(bd, FT_DO, portType, count, rate, mem, options);
 }
 
-API int CClear(int bd, int ctr)
+API int cbCClear(int bd, int ctr)
 {
     ENTER(bd);
     if (ctr < 0 || ctr >= b->m->nci) LEAVE(BADCHAN);
@@ -831,7 +832,7 @@ API int CClear(int bd, int ctr)
     LEAVE(NOERRORS);
 }
 
-API int CConfigScan(int bd, int ctr, int mode, int debounceTime, int debounceMode, int edge, int tickSize, int mapCounter)
+API int cbCConfigScan(int bd, int ctr, int mode, int debounceTime, int debounceMode, int edge, int tickSize, int mapCounter)
 {
     ENTER(bd);
     if (ctr < 0 || ctr >= b->m->nci) LEAVE(BADCHAN);
@@ -853,10 +854,10 @@ static int cload(int bd, int reg, uint32_t v)
     LEAVE(NOERRORS);
 }
 
-API int CLoad(int bd, int reg, uint32_t v) { return cload(bd, reg, v); }
-API int CLoad32(int bd, int reg, uint32_t v) { return cload(bd, reg, v); }
+API int cbCLoad(int bd, int reg, uint32_t v) { return cload(bd, reg, v); }
+API int cbCLoad32(int bd, int reg, uint32_t v) { return cload(bd, reg, v); }
 
-API int CIn64(int bd, int ctr, int64_t *v)
+API int cbCIn64(int bd, int ctr, int64_t *v)
 {
     ENTER(bd);
     if (ctr < 0 || ctr >= b->m->nci) LEAVE(BADCHAN);
@@ -866,15 +867,15 @@ API int CIn64(int bd, int ctr, int64_t *v)
     LEAVE(NOERRORS);
 }
 
-API int CIn32(int bd, int ctr, int *v)
+API int cbCIn32(int bd, int ctr, int *v)
 {
     int64_t v64 = 0;
-    int err = CIn64(bd, ctr, &v64);
+    int err = cbCIn64(bd, ctr, &v64);
     *v = (int)(uint32_t)v64;
     return err;
 }
 
-API int CStatus(int bd, int ctr, uint32_t *bits)
+API int cbCStatus(int bd, int ctr, uint32_t *bits)
 {
     ENTER(bd);
     if (ctr < 0 || ctr >= b->m->nci) LEAVE(BADCHAN);
@@ -882,7 +883,7 @@ API int CStatus(int bd, int ctr, uint32_t *bits)
     LEAVE(NOERRORS);
 }
 
-API int CInScan(int bd, int first, int last, int count, int *rate, void *mem, unsigned options)
+API int cbCInScan(int bd, int first, int last, int count, int *rate, void *mem, unsigned options)
 {
     ENTER(bd);
     Op o;
@@ -894,7 +895,7 @@ API int CInScan(int bd, int first, int last, int count, int *rate, void *mem, un
     LEAVE(start_op(b, FT_CI, &o, count, rate, mem, (int)options, 10000 * MAXCH));
 }
 
-API int CFreqIn(int bd, int source, int gateInterval, uint16_t *count, int *freq)
+API int cbCFreqIn(int bd, int source, int gateInterval, uint16_t *count, int *freq)
 {
     ENTER(bd);   /* source n is counter n - 1; the frequency of its pulse input over the gate */
     int k = source - 1, pk;
@@ -906,13 +907,13 @@ API int CFreqIn(int bd, int source, int gateInterval, uint16_t *count, int *freq
     LEAVE(NOERRORS);
 }
 
-API int C9513Config(int bd, int ctr, int a, int b_, int c, int d, int e, int f, int g, int h, int i)
+API int cbC9513Config(int bd, int ctr, int a, int b_, int c, int d, int e, int f, int g, int h, int i)
 {
     ENTER(bd);
     LEAVE(NOTSUPPORTED);
 }
 
-API int C7266Config(int bd, int ctr, int a, int b_, int c, int d, int e, int f, int g)
+API int cbC7266Config(int bd, int ctr, int a, int b_, int c, int d, int e, int f, int g)
 {
     ENTER(bd);
     LEAVE(NOTSUPPORTED);
@@ -940,22 +941,22 @@ static int pulse_stop(int bd, int timer)
     LEAVE(NOERRORS);
 }
 
-API int PulseOutStart(int bd, int timer, double *freq, double *duty, uint32_t count, double *delay, int idle, int options)
+API int cbPulseOutStart(int bd, int timer, double *freq, double *duty, uint32_t count, double *delay, int idle, int options)
 {
     return pulse_start(bd, timer, freq, duty, count, delay, idle);
 }
 
-API int PulseOutStop(int bd, int timer) { return pulse_stop(bd, timer); }
+API int cbPulseOutStop(int bd, int timer) { return pulse_stop(bd, timer); }
 
-API int TimerOutStart(int bd, int timer, double *freq)
+API int cbTimerOutStart(int bd, int timer, double *freq)
 {
     double duty = 0.5, delay = 0;
     return pulse_start(bd, timer, freq, &duty, 0, &delay, 0);
 }
 
-API int TimerOutStop(int bd, int timer) { return pulse_stop(bd, timer); }
+API int cbTimerOutStop(int bd, int timer) { return pulse_stop(bd, timer); }
 
-API int SetTrigger(int bd, int type, uint16_t lo, uint16_t hi)
+API int cbSetTrigger(int bd, int type, uint16_t lo, uint16_t hi)
 {
     ENTER(bd);
     if (type < 0 || type > 19) LEAVE(BADTRIGTYPE);
@@ -963,7 +964,7 @@ API int SetTrigger(int bd, int type, uint16_t lo, uint16_t hi)
     LEAVE(NOERRORS);
 }
 
-API int DaqSetTrigger(int bd, int source, int sense, int chan, int chanType, int gain, float level, float variance, int event)
+API int cbDaqSetTrigger(int bd, int source, int sense, int chan, int chanType, int gain, float level, float variance, int event)
 {
     ENTER(bd);
     if (event != 0 && event != 1) LEAVE(BADTRIGTYPE);
@@ -977,7 +978,7 @@ API int DaqSetTrigger(int bd, int source, int sense, int chan, int chanType, int
  * 1 port, 2 two ports, 7 nibble, 8 and 13 a counter's low 16 bits, 9 and 11 the low word and 10
  * and 12 the high word of a 32-bit counter, 5 and 6 a temperature in 1/100 degC + 32768, the
  * channel of a 5 being that of the 6 after it). */
-API int DaqInScan(int bd, short *chans, short *types, short *gains, int n, int *rate, int *pretrig, int *total, void *mem, int options)
+API int cbDaqInScan(int bd, short *chans, short *types, short *gains, int n, int *rate, int *pretrig, int *total, void *mem, int options)
 {
     ENTER(bd);
     static const signed char kinds[14] = { K_AI, K_PORT, K_PORT16, K_AI, K_AI, K_TEMP, K_TEMP, K_NIBBLE,
@@ -1007,7 +1008,7 @@ API int DaqInScan(int bd, short *chans, short *types, short *gains, int n, int *
     LEAVE(start_op(b, FT_COMPI, &o, *total, rate, mem, options, 100000));
 }
 
-API int DaqOutScan(int bd, short *chans, short *types, short *gains, int n, int *rate, int count, void *mem, int options)
+API int cbDaqOutScan(int bd, short *chans, short *types, short *gains, int n, int *rate, int count, void *mem, int options)
 {
     ENTER(bd);
     Op o;
@@ -1031,7 +1032,7 @@ API int DaqOutScan(int bd, short *chans, short *types, short *gains, int n, int 
     LEAVE(start_op(b, FT_COMPO, &o, count, rate, mem, options, 10000 * MAXCH));
 }
 
-API int GetTCValues(int bd, short *chans, short *types, int n, void *mem, int first, int count, int scale, float *temps)
+API int cbGetTCValues(int bd, short *chans, short *types, int n, void *mem, int first, int count, int scale, float *temps)
 {
     ENTER(bd);   /* one value per temperature channel (a type 5 entry) and scan, scan by scan */
     if (!mem || !temps || n <= 0 || first < 0 || count < 0) LEAVE(BADBUFFER);
@@ -1046,7 +1047,7 @@ API int GetTCValues(int bd, short *chans, short *types, int n, void *mem, int fi
 }
 
 /* Functions without background operations (counter output, temperature input) are idle. */
-API int GetIOStatus(int bd, short *status, int *count, int *index, int function)
+API int cbGetIOStatus(int bd, short *status, int *count, int *index, int function)
 {
     ENTER(bd);
     static Op none;
@@ -1061,7 +1062,7 @@ API int GetIOStatus(int bd, short *status, int *count, int *index, int function)
     LEAVE(NOERRORS);
 }
 
-API int StopIOBackground(int bd, int function)
+API int cbStopIOBackground(int bd, int function)
 {
     ENTER(bd);
     if (function < FT_AI || function > FT_TI) LEAVE(NOTSUPPORTED);
@@ -1071,7 +1072,7 @@ API int StopIOBackground(int bd, int function)
 
 /* Board configuration items: 209 analog trigger source (1024 = first channel of the scan), 166
  * rate divisor (1), 270 rate setting (1); any other item keeps what SetConfig stored (0). */
-API int GetConfig(int infoType, int bd, int dev, int item, int *v)
+API int cbGetConfig(int infoType, int bd, int dev, int item, int *v)
 {
     ENTER(bd);
     if (infoType != 2) LEAVE(BADCONFIGITEM);
@@ -1080,7 +1081,7 @@ API int GetConfig(int infoType, int bd, int dev, int item, int *v)
     LEAVE(NOERRORS);
 }
 
-API int SetConfig(int infoType, int bd, int dev, int item, int v)
+API int cbSetConfig(int infoType, int bd, int dev, int item, int v)
 {
     ENTER(bd);
     if (infoType != 2) LEAVE(BADCONFIGITEM);
@@ -1093,7 +1094,7 @@ API int SetConfig(int infoType, int bd, int dev, int item, int v)
 }
 
 /* Item 272 is the serial number, made of the device type and board number. */
-API int GetConfigString(int infoType, int bd, int dev, int item, char *v, int *maxLen)
+API int cbGetConfigString(int infoType, int bd, int dev, int item, char *v, int *maxLen)
 {
     ENTER(bd);
     if (infoType != 2 || item != 272) LEAVE(BADCONFIGITEM);
@@ -1104,7 +1105,7 @@ API int GetConfigString(int infoType, int bd, int dev, int item, char *v, int *m
     LEAVE(NOERRORS);
 }
 
-API int GetErrMsg(int code, char *msg)
+API int cbGetErrMsg(int code, char *msg)
 {
     const char *text = "Unknown error.";
     for (size_t i = 0; i < sizeof messages / sizeof *messages; i++)
@@ -1113,27 +1114,28 @@ API int GetErrMsg(int code, char *msg)
     return NOERRORS;
 }
 
-API int GetSignal(int bd, int direction, int signal, int index, int *connection, int *polarity)
+API int cbGetSignal(int bd, int direction, int signal, int index, int *connection, int *polarity)
 {
     ENTER(bd);
     LEAVE(NOTSUPPORTED);
 }
 
-API int SelectSignal(int bd, int direction, int signal, int connection, int polarity)
+API int cbSelectSignal(int bd, int direction, int signal, int connection, int polarity)
 {
     ENTER(bd);
     LEAVE(NOTSUPPORTED);
 }
 
-API int InByte(int bd, int reg) { return 0; }
+API int cbInByte(int bd, int reg) { return 0; }
 
-API int OutByte(int bd, int reg, int v)
+API int cbOutByte(int bd, int reg, int v)
 {
     ENTER(bd);
     LEAVE(NOTSUPPORTED);
 }
 
-/* LoadConfig is an export of both libraries (the same arguments and result). */
+/* LoadConfig is an export of both libraries (the same arguments and result): the device-info
+ * library's LoadConfig, the driver's cbLoadConfig. */
 API int LoadConfig(const char *path)
 {
     pthread_mutex_lock(&mu);
@@ -1142,6 +1144,8 @@ API int LoadConfig(const char *path)
     pthread_mutex_unlock(&mu);
     return err;
 }
+
+API int cbLoadConfig(const char *path) { return LoadConfig(path); }
 
 /* ==== device-info library (daqdevinfo64.dll / daqdevinfo.dll) ==== */
 
