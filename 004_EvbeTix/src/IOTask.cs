@@ -1813,7 +1813,7 @@ namespace EvbeTix
                 string sn = new string('\0', 256);
                 if (m_taskController != null)
                 {
-                    GalsarenDaq.GetSerialNumber(m_taskController.DeviceID, ref sn);
+                    MccDaqController.GetSerialNumber(m_taskController.DeviceID, ref sn);
                 }
                 return sn;
             }
