@@ -92,8 +92,9 @@ namespace EvbeTix
     }
 
     /// <summary>
-    /// Device types. USB3101 and USB3102 are the types that CompiDaqController names; the others
-    /// are the types the device-info library gives those models.
+    /// Device types. USB3101 and USB3102 are the types that CompiDaqController names. No file
+    /// gives the others' numbers: they are placeholders, apart from those and from the simulated
+    /// devices' types, so no device here matches them.
     /// </summary>
     [Obfuscation(Exclude = true)]
     internal enum DaqDeviceId
