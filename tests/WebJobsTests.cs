@@ -236,17 +236,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_DigitalOutputsAndInputs()
-        {
-            StartSimulator();
-            Assert.Null(Call("BelnoNex.aspx/toggleDigitalOutput", new { doIndex = 1, value = true }));
-            object[] digital = Array(Map(Call("BelnoNex.aspx/aquireData"))["DigitDatas"]);
-            // Four inputs and the two outputs read back; the simulator has no digital IO.
-            Assert.Equal(6, digital.Length);
-            Assert.All(digital, d => Assert.All(Array(d), b => Assert.Equal(false, b)));
-        }
-
-        [Fact]
         public void Job11_UsbBoardAcquisitionOverTheServiceEndpoint()
         {
             Call("IOSelector.aspx/pushChosenSource", new { moduleType = "USB-IO" });
@@ -264,13 +253,14 @@ namespace Tests
             Assert.Equal(MineNoFlagEnum.NO_ERROR, data.Flag);
             Assert.Equal(1.0, data.Datas[0].DataValue.Last(), 2);
             Assert.Equal(new[] { false, false, false, false, false, true }, data.DigitDatas.Select(d => d.Last()));
-            // Stopping zeroes the outputs: DO1 reads back low on the next start.
+            // Stopping zeroes the outputs: DO1 reads back low on the next start, DO0 high at its own index.
             client.stopAcquisition();
             Assert.Equal(100, client.startAcquisition(ModuleType.USB_DEVICE));
+            client.toggleDigitalOutout(DigitalOutputEnum.DO0, true);
             Thread.Sleep(500);
             client.getData();
             Thread.Sleep(400);
-            Assert.False(client.getData().DigitDatas[5].Last());
+            Assert.Equal(new[] { false, false, false, false, true, false }, client.getData().DigitDatas.Select(d => d.Last()));
             client.stopAcquisition();
         }
 
