@@ -158,6 +158,8 @@ namespace SyteTia
                     if (!DERIVATIVEACTION && !ACTION)
                         derivative = tuneProp * tuneDeriv * (process - oldprocess) / (speed_up_fact * interval_time / 1000.0f);
                 }
+                else
+                    derivative = 0;
                 proportional = tuneProp * error;
                 controlleroutput = proportional + integral + derivative;
                 olderror = error;
