@@ -46,6 +46,9 @@ namespace BelnoNex
             int primaryPID
         )
         {
+            if (srvc == null) {
+                return;
+            }
             if (!isCascade && !isManual)
             {
                 srvc.setSimParams(
@@ -109,14 +112,23 @@ namespace BelnoNex
         }
         [WebMethod]
         public static void setCascadeMode(bool isCascade) {
+            if (srvc == null) {
+                return;
+            }
             srvc.setSimulatorCascadeMode(isCascade);
         }
         [WebMethod]
         public static void setDisturbanceMan(bool isManual) {
+            if (srvc == null) {
+                return;
+            }
             srvc.setSimulatorManualMode(isManual);
         }
         [WebMethod]
         public static void setPrimaryPID(PIDControllerEnum primaryPID) {
+            if (srvc == null) {
+                return;
+            }
             srvc.setSimPrimaryPID(primaryPID);
         }
     }
