@@ -276,11 +276,10 @@ namespace EvbeTix
                         {
                             Int64 currentTime = DateTime.Now.Ticks;
                             // This measures time since the write began, not since the previous
-                            // sample, so subtracting it on every pass shrinks remainingTime faster
-                            // than the real elapsed time. For example, samples at 100 ms and 200
-                            // ms remove 300 ms in total.
+                            // sample, so remainingTime is taken from the whole budget on every
+                            // pass.
                             msSinceLastCall = (int)((currentTime - startTime) / TimeSpan.TicksPerMillisecond);
-                            remainingTime -= msSinceLastCall;
+                            remainingTime = elapsedTimeMS - msSinceLastCall;
 
                             // Running out of time after the last sample is not reported as a
                             // timeout; a timeout is set only if samples are still left to write.
