@@ -223,6 +223,7 @@ namespace EvbeTix
          {
             pacerOverride = true;
             scanRate = (float)(1.0 / (2.0 * channelInfoList[0].ExtendedCiInfo.MeasurementTime));
+            this.scanRate = scanRate;
          }
          else if (functionInfo.pacerSupport && !pacerOverride)
          {
@@ -433,7 +434,7 @@ namespace EvbeTix
          }
          else if (channelInfo.Mask == (int)GalsarenDaq.CounterType.Ctr7266)
          {
-            ConfigureQuadCounterForQuadratureDecoding(counterNumber);
+            ConfigureQuadCounterForQuadratureDecoding(index);
          }
 
          // Encoders are excluded because their position is not loaded with maxCount, so waiting
@@ -768,13 +769,12 @@ namespace EvbeTix
                         else if (channelInfoList[channelInfoListIndex].ExtendedCiInfo.EncoderUnits == EncoderUnits.Degrees ||
                             channelInfoList[channelInfoListIndex].ExtendedCiInfo.EncoderUnits == EncoderUnits.Radians)
                         {
-                            // The angle and distance use the 32-bit reading, not the widened
-                            // 64-bit one.
-                            measurement = GetEncoderAngle(channelInfoList[channelInfoListIndex], m_encoderAngleReference[channelInfoListIndex], currentCount);
+                            // The angle and distance use the reading as a 32-bit value.
+                            measurement = GetEncoderAngle(channelInfoList[channelInfoListIndex], m_encoderAngleReference[channelInfoListIndex], (int)currentCount64);
                         }// end rotary
                         else // linear
                         {
-                            measurement = GetEncoderLinearDistance(channelInfoList[channelInfoListIndex], currentCount);
+                            measurement = GetEncoderLinearDistance(channelInfoList[channelInfoListIndex], (int)currentCount64);
                         } // end linear 
                         
 
@@ -817,9 +817,8 @@ namespace EvbeTix
 
                swPacerStopWatch.Stop();
 
-               // With the -1 timeout used by the loop callers, any positive elapsed time sets
-               // timedOut. Those callers pass a throwaway flag.
-               if (timeEllapsed > timeOut)
+               // A timeout of zero or less never times out, as in the loop above.
+               if ((timeOut > 0) && (timeEllapsed > timeOut))
                    timedOut = true;
 
                // Keeps the stopwatch reading at the end of this measurement, so the next call
@@ -1276,11 +1275,12 @@ namespace EvbeTix
                           if (channelInfoList[i].ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hz)
                           {
                               // Frequency in Hz is the inverse of the measured time: ticks times
-                              // the tick size. Any other unit leaves temp at 0, giving an infinite
-                              // value.
+                              // the tick size. Tick units return the raw tick count.
                               temp = (float)(localMemBuffer[j * channelCount + i] * tickSize);
+                              scanData[i, j] = 1 / temp;
                           }
-                          scanData[i, j] = 1 / temp;
+                          else
+                              scanData[i, j] = localMemBuffer[j * channelCount + i];
                        }
                        else if (counterMeasurement == CounterMeasurement.Period)
                        {
@@ -1371,8 +1371,10 @@ namespace EvbeTix
                           if (channelInfoList[i].ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hz)
                           {
                               temp = localMemBuffer[j * channelCount + i] * tickSize;
+                              scanData[i, j] = 1 / temp;
                           }
-                          scanData[i, j] = 1 / temp;
+                          else
+                              scanData[i, j] = localMemBuffer[j * channelCount + i];
                       }
                       else if (counterMeasurement == CounterMeasurement.Period)
                       {
@@ -2011,8 +2013,13 @@ namespace EvbeTix
                         CbwApi.Instance.CLoad32(deviceID, loadRegister + channelInfoList[i].Channel, (uint)channelInfoList[i].ExtendedCiInfo.InitialCount);
                     }
                 }
-                // Set even when configuration failed. The error code is then returned by the
-                // measurement loop below.
+                // Left unset when configuration failed, so a later call retries it. The error
+                // code is returned at once.
+                if (ErrorCode != ERRORCODE.NoErrors)
+                {
+                    Status = GalsarenDaq.Status.Error;
+                    return;
+                }
                 channelInfoList[i].ExtendedCiInfo.Configured = true;
             }
         }
@@ -2049,7 +2056,7 @@ namespace EvbeTix
                   CheckMeasurementTime(j);
                   if (ErrorCode == ERRORCODE.NoErrors)
                   {
-                      countOut = (float)(GetCounterMeasurement(j, -1, ref timedOut));
+                      countOut = (float)(GetCounterMeasurement(j, timeOutValue, ref timedOut));
                   }
               }
            }
@@ -2366,7 +2373,7 @@ namespace EvbeTix
                      countOut = GetCounterMeasurement(j, timeOutValue, ref timedOut);
 
                      // the measurement is returned in Hz, so invert it for seconds
-                     if (channelInfoList[0].ExtendedCiInfo.PeriodUnits == PeriodUnits.Seconds && countOut > 0)
+                     if (channelInfoList[j].ExtendedCiInfo.PeriodUnits == PeriodUnits.Seconds && countOut > 0)
                         countOut = (double)1 / countOut;
                }
            }
