@@ -250,9 +250,9 @@ namespace EvbeTix
             }
             catch (Exception e)
             {
-                // Any exception here is swallowed, and 0 (success) is returned.
+                // Any exception here is passed on to the caller.
                 string _ = e.Message;
-                return 0;
+                throw;
             }
         }
 
@@ -690,7 +690,7 @@ namespace EvbeTix
                 // available count, and scan blocks only grow.
                 if (((SamplesPerChannel == -1) && ((m_sampleMode == SampleMode.ContinuousSamples) || (m_sampleMode == SampleMode.FiniteSamples &&
                     (this.Read.ReadAllAvailableData))))
-                    || (m_errorInfo.ErrorCode == -10002 && (availableSamples < (SamplesPerChannelToRead - cnt))))
+                    || (m_errorInfo.ErrorCode == -10002 && cnt == 0 && (availableSamples < (SamplesPerChannelToRead - cnt))))
                 {
                     // This reassignment changes the loop's target, so the do/while ends after this
                     // one block.
@@ -721,9 +721,9 @@ namespace EvbeTix
                         }
                     }
                 }
-                else if (availableSamples > (SamplesPerChannelToRead - cnt))
+                else if (availableSamples > (SamplesPerChannelToRead - cnt) || m_errorInfo.ErrorCode == -10002)
                 {
-                    availableSamples = (uint)(SamplesPerChannelToRead - cnt);
+                    availableSamples = Math.Min(availableSamples, (uint)(SamplesPerChannelToRead - cnt));
                     tempScanBlockSize = (int)availableSamples;
 
                     if (AIScanBlock != null && AIScanBlock.GetLength(1) < tempScanBlockSize)
@@ -757,6 +757,9 @@ namespace EvbeTix
                     {
                         CIData = new uint[m_taskController.CiChannelCount * availableSamples];
                     }
+                    SamplesPerChannelToRead = (int)availableSamples;
+                    if (tempScanBlockSize > availableSamples)
+                        tempScanBlockSize = (int)availableSamples;
                     TimeoutOccurred = true;
                 }
             
@@ -1092,7 +1095,7 @@ namespace EvbeTix
 
                 if (((SamplesPerChannel == -1) && ((m_sampleMode == SampleMode.ContinuousSamples) || (m_sampleMode == SampleMode.FiniteSamples &&
                     (this.Read.ReadAllAvailableData))))
-                    || (m_errorInfo.ErrorCode == -10002 && (availableSamples < (SamplesPerChannelToRead - cnt))))
+                    || (m_errorInfo.ErrorCode == -10002 && cnt == 0 && (availableSamples < (SamplesPerChannelToRead - cnt))))
                 {
                     SamplesPerChannelToRead = (int)availableSamples;
                     tempScanBlockSize = SamplesPerChannelToRead;
@@ -1121,9 +1124,9 @@ namespace EvbeTix
                         }
                     }
                 }
-                else if (availableSamples > (SamplesPerChannelToRead - cnt))
+                else if (availableSamples > (SamplesPerChannelToRead - cnt) || m_errorInfo.ErrorCode == -10002)
                 {
-                    availableSamples = (uint)(SamplesPerChannelToRead - cnt);
+                    availableSamples = Math.Min(availableSamples, (uint)(SamplesPerChannelToRead - cnt));
                     tempScanBlockSize = (int)availableSamples;
 
                     if (AIScanBlock != null && AIScanBlock.GetLength(1) < tempScanBlockSize)
@@ -1154,6 +1157,9 @@ namespace EvbeTix
                     {
                         CIData = new double[m_taskController.CiChannelCount * availableSamples];
                     }
+                    SamplesPerChannelToRead = (int)availableSamples;
+                    if (tempScanBlockSize > availableSamples)
+                        tempScanBlockSize = (int)availableSamples;
                     TimeoutOccurred = true;
                 }
 
