@@ -1194,6 +1194,8 @@ namespace EvbeTix
                         if (availScanCount > (SamplesPerScanRead - loop))
                         {
                             availScanCount = (uint)(SamplesPerScanRead - loop);    //  Read all Remaining Samples left
+                            if (internalBufferSize > (int)availScanCount)
+                                internalBufferSize = (int)availScanCount;
                         }
                     }
                     // With a zero timeout the waveforms are truncated to what is available now,
