@@ -183,6 +183,7 @@ namespace EvbeTix
             if(m_taskController == null)
             {
                 m_errorInfo.ErrorCode = 10031;
+                return m_errorInfo.ErrorCode;
             }
 
             // Word transfer is only accepted with a sample clock and a single multi-bit channel in
@@ -331,10 +332,10 @@ namespace EvbeTix
                 Int64 batchCount = 0;
 
                 // The bit write always sends one sample per channel, so the flat array is reshaped
-                // into a single row for the scan call.
-                uint[,] samples2D = new uint[1, samples.GetLength(0)];
+                // into one row per channel with a single sample column for the scan call.
+                uint[,] samples2D = new uint[samples.GetLength(0), 1];
                 for (int i = 0; i < samples.GetLength(0); i++)
-                    samples2D[0, i] = samples[i];
+                    samples2D[i, 0] = samples[i];
 
                 m_taskController.SetNextScanData(samples2D, dTminTimeout, out timedOut, out bufferOverwrite, out batchCount);
 
@@ -1351,6 +1352,7 @@ namespace EvbeTix
                         byteVal = 0;
                         bitPos = origBitPos;
                     }
+                    bitPos = origBitPos - m_taskController.ChannelInfoList[channelNum].ExtendedDioInfo.BitCount;
                 }
             }
             return samples;
