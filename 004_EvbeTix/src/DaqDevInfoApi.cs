@@ -369,11 +369,15 @@ namespace EvbeTix
 		}
 
 		/// <summary>
-		/// This has no null check, unlike the other optional exports. If the library lacks
-		/// CreateDaqDevice, _CreateDaqDevice is null at this point.
+		/// Returns 0 when the loaded library does not export CreateDaqDevice, as
+		/// GetDeviceInventory does.
 		/// </summary>
 		public int CreateDaqDevice(int boardNumber, DaqDeviceDescriptor descriptor)
 		{
+			if (_CreateDaqDevice == null)
+			{
+				return 0;
+			}
 			return _CreateDaqDevice(boardNumber, descriptor);
 		}
 
