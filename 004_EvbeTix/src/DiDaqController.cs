@@ -184,7 +184,10 @@ namespace EvbeTix
             foreach (KeyValuePair<string, TaskMutex> mutexInfo in taskMutexList)
             {
                 if (! AcquireTaskMutex(mutexInfo.Value))
+                {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
+                }
             }
 
 			if (canUsePacer)
@@ -196,8 +199,7 @@ namespace EvbeTix
             // with a floor of 1. Example: 10.5 goes to the hardware as 10500, then back to 10.5.
             if ((this.scanRate % 1.0 > 0) && (functionInfo.supportsHiResRate))
                 hiResRateAvailable = true;
-            else
-                daqScanRate = Math.Max((int)Math.Truncate(this.scanRate), 1);
+            daqScanRate = Math.Max((int)Math.Truncate(this.scanRate), 1);
 
             // 16- and 32-bit port widths need hardware pacing; without it the call fails with
             // 3014.
@@ -206,6 +208,7 @@ namespace EvbeTix
                 ErrorCode = 3014;
                 Status = GalsarenDaq.Status.Error;
                 ReleaseTaskMutexesFromList(taskMutexList);
+                return;
             }
             else
             {
@@ -1515,12 +1518,15 @@ namespace EvbeTix
 				ErrorCode = 2007;
 				return;
 			}
-            // If any port mutex cannot be acquired the method returns, and mutexes already taken
-            // in this loop are not released here.
+            // If any port mutex cannot be acquired the method releases the port mutexes and
+            // returns.
             foreach (KeyValuePair<string, TaskMutex> mutexInfo in taskMutexList)
             {
                 if (!AcquireTaskMutex(mutexInfo.Value))
+                {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
+                }
             }
 
             //set up the array to hold the tempData
@@ -1701,7 +1707,10 @@ namespace EvbeTix
             foreach (KeyValuePair<string, TaskMutex> mutexInfo in taskMutexList)
             {
                 if (!AcquireTaskMutex(mutexInfo.Value))
+                {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
+                }
             }
 
             //set up the array to hold the tempData
