@@ -242,11 +242,13 @@ namespace EvbeTix
                 }
             }
             // Every port mutex must be acquired before the ports are touched. If any acquisition
-            // fails, the method returns without configuring or starting anything.
+            // fails, the method gives back those it took and returns without configuring or
+            // starting anything.
             foreach (KeyValuePair<string, TaskMutex> m in taskMutexList)
             {
                 if (!AcquireTaskMutex(m.Value))
                 {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
             }
@@ -267,16 +269,6 @@ namespace EvbeTix
                 daqScanRate = Math.Max((int)Math.Truncate(this.scanRate), 1);
             }
 
-            if (UnderRun)
-            {
-                try
-                {
-                    ReleaseTaskMutexesFromList(taskMutexList);
-                }
-                catch (Exception e)
-                {
-                }
-            }
             //----------------------------------------------------------------------------------
             //Enable ports
             for (int i = 0; i < channelCodeList.Count; i++)
@@ -444,6 +436,8 @@ namespace EvbeTix
                 if (!m_finiteScan && m_minimumInitialWriteCount > 0 && m_firstWriteBlockSize < m_minimumInitialWriteCount)
                 {
                     ErrorCode = (int)ErrorInfo.ErrorCode.InitialBufferNotSufficentForSpeed;
+                    nonStreamedIO = useNSIO;
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
 
@@ -539,6 +533,7 @@ namespace EvbeTix
                 {
                     Status = GalsarenDaq.Status.Error;
                     ErrorCode = (int)ErrorInfo.ErrorCode.HARDWARECONFLICT;
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
 
@@ -1564,6 +1559,7 @@ namespace EvbeTix
                     if (!readAlphaBuffer && !BetaEmpty)
                     {
                         scanIndex = 0;
+                        swPacerStopWatch.Start();
                         for (int j1 = 0; j1 < swPacedBlockSize && continueScan != false; j1++)
                         {
                             for (int i2 = 0; i2 < channelCount; i2++)
@@ -1664,7 +1660,7 @@ namespace EvbeTix
                     else
                     {
                         scanIndex = 0;
-                        // The pacing stopwatch only starts on the alpha pass. Starting it again
+                        // The pacing stopwatch starts on whichever pass runs first. Starting it again
                         // while it runs has no effect.
                         swPacerStopWatch.Start();
 
@@ -1798,6 +1794,7 @@ namespace EvbeTix
             {
                 if (!AcquireTaskMutex(m.Value))
                 {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
             }
@@ -1903,6 +1900,7 @@ namespace EvbeTix
             {
                 if (!AcquireTaskMutex(m.Value))
                 {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
             }
@@ -2005,6 +2003,7 @@ namespace EvbeTix
             {
                 if (!AcquireTaskMutex(m.Value))
                 {
+                    ReleaseTaskMutexesFromList(taskMutexList);
                     return;
                 }
             }
@@ -2242,9 +2241,10 @@ namespace EvbeTix
             m_timeOutStopwatch.Reset();
             m_timeOutStopwatch.Start();
 
-            if (m_regenerateBuffer == null || m_regenerateBuffer.Length < scanData.Length)
+            int regenLength = (digitalWidth == PortWidth.ThirtyTwoBits) ? scanData.Length * 2 : scanData.Length;
+            if (m_regenerateBuffer == null || m_regenerateBuffer.Length < regenLength)
             {
-                m_regenerateBuffer = new ushort[scanData.Length];
+                m_regenerateBuffer = new ushort[regenLength];
             }
 
             m_samplesToRegenPerChannel = scanData.GetLength(1);
