@@ -172,6 +172,9 @@ namespace EvbeTix
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(
                     "SOFTWARE\\" + strCompany + "\\Daq Device\\Hardware Info\\" + deviceName);
 
+                if (key == null)
+                    return false;
+
                 // The value is read as a byte array, and only its first byte decides the result:
                 // any nonzero byte gives true.
                 byte[] temp = (byte[])key.GetValue("compositeInputSupport");
@@ -213,6 +216,9 @@ namespace EvbeTix
                 //using device name to search the registry
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(
                     "SOFTWARE\\" + strCompany + "\\Daq Device\\Hardware Info\\" + deviceName);
+
+                if (key == null)
+                    return false;
 
                 // Only the first byte decides the result, as in the input check.
                 byte[] temp = (byte[])key.GetValue("compositeOutputSupport");
