@@ -79,7 +79,7 @@ namespace Tests
             COTask co = new COTask();
             uint written;
             Assert.Equal(0, co.CreateChannels("Dev0/Co0", RateGenerationType.Frequency));
-            Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 1000, 1.5 } }, out written));
+            Assert.Equal(10158, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 1000, 1.5 } }, out written));
             Assert.Equal(0u, written);
             Assert.Equal(10158, co.ErrorCode);
             Assert.Contains("duty cycle", co.GetErrorMessage(10158));

@@ -412,8 +412,8 @@ namespace EvbeTix
             Channel.ActiveChannelsArray = tempChArr;
 
             // Property writes report through the controller's error code; on any failure the
-            // values stay stored but ProcessScanData and the auto-start are skipped, and this
-            // method still returns 0.
+            // values stay stored but ProcessScanData and the auto-start are skipped. A value the
+            // device rejects is also returned as this method's error.
             if (m_taskController.ErrorCode == EvbeTix.ErrorInfo.EvbeTixErrorCode.NoError)
             {
                 m_taskController.ProcessScanData();

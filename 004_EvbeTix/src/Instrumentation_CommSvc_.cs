@@ -685,7 +685,8 @@ namespace EvbeTix
                 else
                     errorCode = (int)ULErrors.BADCOUNTERTYPE;
 
-                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE)
+                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE ||
+                    errorCode == (int)ULErrors.BADPULSEINITIALDELAY)
                 {
                     m_ioTask.ErrorInfo.ErrorCode = errorCode;
                     m_ioTask.ErrorInfo.ExtErrInfo.StrErr[0] = "CO.Pulse.InitialDelay";
@@ -833,8 +834,7 @@ namespace EvbeTix
                     {
                         // For device types 317 and 318 a rejected value becomes BADPULSEOPTIONS,
                         // and every other result is cleared to NOERRORS. For all other devices any
-                        // error from the write is discarded, so only BADCOUNTERTYPE can reach
-                        // ErrorInfo.
+                        // error from the write is discarded.
                         if (errorCode == (int)ULErrors.BADPROPERTYVALUE)
                             errorCode = (int)ULErrors.BADPULSEOPTIONS;
                         else
@@ -846,7 +846,8 @@ namespace EvbeTix
                 else
                     errorCode = (int)ULErrors.BADCOUNTERTYPE;
 
-                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE)
+                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE ||
+                    errorCode == (int)ULErrors.BADPULSEOPTIONS)
                 {
                     m_ioTask.ErrorInfo.ErrorCode = errorCode;
                     m_ioTask.ErrorInfo.ExtErrInfo.StrErr[0] = "CO.Pulse.Options";
@@ -912,7 +913,8 @@ namespace EvbeTix
                 else
                     errorCode = (int)ULErrors.BADCOUNTERTYPE;
 
-                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE)
+                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE ||
+                    errorCode == (int)ULErrors.BADPULSEFREQRANGE)
                 {
                     m_ioTask.ErrorInfo.ErrorCode = errorCode;
                     // The help key written by the setter is CO.Pulse.Frequency.Frequency, while
@@ -964,11 +966,12 @@ namespace EvbeTix
                 else
                     errorCode = (int)ULErrors.BADCOUNTERTYPE;
 
-                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE)
+                if (errorCode == (int)ULErrors.BADCOUNTERTYPE || errorCode == (int)ULErrors.BADPROPERTYVALUE ||
+                    errorCode == (int)ULErrors.BADPULSEDUTYCYCLE)
                 {
                     m_ioTask.ErrorInfo.ErrorCode = errorCode;
                     m_ioTask.ErrorInfo.ExtErrInfo.StrErr[0] = "CO.Pulse.Frequency.DutyCycle";
-                    if (errorCode == (int)ULErrors.BADPROPERTYVALUE)
+                    if (errorCode == (int)ULErrors.BADPULSEDUTYCYCLE)
                     {
                         // The range text is added only when the requested value lies outside the
                         // controller's MinDutyCycle to MaxDutyCycle. With limits 0.1 and 0.9 and a
