@@ -311,7 +311,7 @@ namespace EvbeTix
                     }
 
                     index = 0;
-                    tCount = m_firstWriteBlockSize - tCount;
+                    tCount = m_regenerateBuffer.Length - tCount;
                     for (int i = 0; i < tCount; i++)
                     {
                         m_regenerateBuffer[arrayIndex] = memoryPointer[index++];
@@ -937,8 +937,8 @@ namespace EvbeTix
                                 //(because we pass null here after the last output sample is regenerated), we don't want to keep
                                 //rewriting the output data that may or may not be new anymore.
 
-                                IntPtr startPtr = new IntPtr(memoryPointer + numSamples * 2);
-                                memset(startPtr, stopDataValue, samplesToCopy);
+                                IntPtr startPtr = new IntPtr(memoryPointer + numSamples);
+                                memset(startPtr, stopDataValue, samplesToCopy * 2);
                             }
                             else
                             {
@@ -1224,7 +1224,7 @@ namespace EvbeTix
                         CurrentWritePosition += numScans;
                 }
                 else
-                    CurrentWritePosition += this.ULBufferChannelCount * numScans;
+                    CurrentWritePosition += numScans;
 
                 CheckCurrentWritePosition();
                 SamplesWrittenSinceStart = numScans;
@@ -1360,8 +1360,10 @@ namespace EvbeTix
                 TransferScanDataToULBuffer(scanData, (IntPtr)memory.Handle, ref ulStartIndex);
                 if (ulStartIndex >= this.totalCount)
                     ulStartIndex = ulStartIndex - this.totalCount;
+                BufferWriteIndex = ulStartIndex;
 
                 samplesWritten = samplesWritten + numScans;
+                CurrentWritePosition += numScans;
 
                 if (BufferWriteIndex >= this.totalCount)
                     BufferWriteIndex = BufferWriteIndex - this.totalCount;
