@@ -826,12 +826,17 @@ namespace EvbeTix
 
                         //DT9834 overwrites the buffer and returns an error code on GetStatus.  This check allows us
                         //to assume an error which indicates that we've run out of data.
-                        aISPC = (int)aSPC;
-                        allocateCount = aISPC;
+                        int newISPC = offset + (int)aSPC;
+                        double[] kept = new double[m_taskController.ChannelInfoList.Count * newISPC];
+                        for (int c = 0; c < m_taskController.ChannelInfoList.Count; c++)
+                            for (int i = 0; i < offset; i++)
+                                kept[i + c * newISPC] = data[i + c * aISPC];
+                        aISPC = newISPC;
+                        allocateCount = (int)aSPC;
                         if(aiDataPool.GetLength(1) < allocateCount){
                             aiDataPool = new float[m_taskController.ChannelInfoList.Count, allocateCount];
                         }
-                        data = new double[m_taskController.ChannelInfoList.Count * aISPC];
+                        data = kept;
                     }
                     else if (aSPC >= (aISPC - offset))
                     {
@@ -849,6 +854,12 @@ namespace EvbeTix
                     // the request, Data is resized to it and the read is flagged as timed out.
                     if (timeout == 0 && aISPC != aSPC)
                     {
+                        aISPC = (int)aSPC;
+                        allocateCount = aISPC;
+                        if (aiDataPool.GetLength(1) < allocateCount)
+                        {
+                            aiDataPool = new float[m_taskController.ChannelInfoList.Count, allocateCount];
+                        }
                         data = new double[m_taskController.ChannelInfoList.Count * aSPC];
                         isTimeout = true;
                     }
