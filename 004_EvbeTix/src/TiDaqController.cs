@@ -268,7 +268,7 @@ namespace EvbeTix
             m_swPacedDataMutex.WaitOne();
             for (int j = 0; j < channelCount; j++)
             {
-                channelInfo = channelInfoList[j];
+                channelInfo = channelInfoList[individualRead ? j : channelIndexes[j]];
                 if (m_softwarePacingMode == SoftwarePacingMode.NonBuffered)
                 {
                     scanData[channelInfo.DataIndex] = dataBufferInXfer[j];
@@ -317,17 +317,17 @@ namespace EvbeTix
                     index = swPacedReadIndex + i;
                     for (int j = 0; j < numberOfScans; j++)
                     {
-                        scanData[channelInfoList[i].DataIndex,j] = swPacedBuffer[index];
+                        scanData[channelInfoList[individualRead ? i : channelIndexes[i]].DataIndex,j] = swPacedBuffer[index];
                         index += channelCount;
-                        // Wrapping to 0 is correct only because totalCount is a multiple of
-                        // channelCount.
+                        // Wrapping by totalCount keeps the channel offset because totalCount is a
+                        // multiple of channelCount.
                         if (index >= totalCount)
-                            index = 0;
+                            index -= totalCount;
                     }
                 }
                 swPacedReadIndex += channelCount * numberOfScans;
                 if (swPacedReadIndex >= totalCount)
-                    swPacedReadIndex = 0;
+                    swPacedReadIndex %= totalCount;
 
                 CurrentReadPosition += numberOfScans;
                 m_sampleScanTime += (decimal)(m_intervalTicks * numberOfScans);
@@ -368,7 +368,7 @@ namespace EvbeTix
                     // convert temperatures, if any
                     for (int i = 0; i < channelCount; i++)
                     {
-                        channelInfo = channelInfoList[i];
+                        channelInfo = channelInfoList[channelIndexes[i]];
                         if (channelInfo.Scale == 1)
                             dataBufferInXfer[i] = dataBufferInXfer[i] * 1.8f + 32;
                         else if (channelInfo.Scale == 2)
@@ -473,7 +473,7 @@ namespace EvbeTix
                             // convert temperatures, if any
                             for (int i = 0; i < channelCount; i++)
                             {
-                                channelInfo = channelInfoList[i];
+                                channelInfo = channelInfoList[channelIndexes[i]];
                                 if (channelInfo.Scale == 1)
                                     dataBufferInXfer[i] = dataBufferInXfer[i] * 1.8F + 32;
                                 else if (channelInfo.Scale == 2)
@@ -680,9 +680,9 @@ namespace EvbeTix
                     // Fahrenheit or Kelvin.
                     if (singleScanData[i] != -9999 && singleScanData[i] != -7777 && singleScanData[i] != -6666 && singleScanData[i] != -1111)
                     {
-                        if (channelInfoList[i].Scale == 1)
+                        if (channelInfoList[channelIndexes[i]].Scale == 1)
                             singleScanData[i] = singleScanData[i] * 1.8F + 32;
-                        else if (channelInfoList[i].Scale == 2)
+                        else if (channelInfoList[channelIndexes[i]].Scale == 2)
                             singleScanData[i] = singleScanData[i] + 273.15F;
                     }
                 }
