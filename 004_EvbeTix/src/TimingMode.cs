@@ -83,10 +83,11 @@ namespace EvbeTix
                 {
                     foreach (GalsarenDaq.ChannelInfo channelInfo in m_ioTask.Controller.ChannelInfoList)
                     {
-                        // This setter applies the stricter rule: every counter-input channel must
-                        // be in timing mode, and no group match is accepted.
+                        // This setter applies the getter's rule: every counter-input channel must
+                        // be in timing mode or match its group's measurement type.
                         if ((channelInfo.Type == GalsarenDaq.ResourceType.CiChannel) &&
-                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Timing))
+                             (channelInfo.ExtendedCiInfo.MeasurementType != CounterMeasurement.Timing) &&
+                             (channelInfo.ExtendedCiInfo.MeasurementType != m_ioTask.Controller.GroupInfoList[channelInfo.GroupNumber].measurementType))
                         {
                             errorCode = ErrorInfo.FunctionError.MEASUREMENT_TYPE_MISMATCH;
                         }
