@@ -56,10 +56,9 @@ namespace EvbeTix
 
                 while ((sRead = tr.ReadLine()) != null)
                 {
-                    // The value begins after the last colon on the line, so a value that itself
-                    // contains a colon is cut short. If the line has no colon, the whole line is
-                    // taken.
-                    int prefixLen = sRead.LastIndexOf(':') + 1;
+                    // The value begins after the first colon on the line. If the line has no
+                    // colon, the whole line is taken.
+                    int prefixLen = sRead.IndexOf(':') + 1;
 
                     // Matching uses Contains, not a prefix test, and the first key that matches
                     // wins, so the order of these tests matters.
