@@ -218,14 +218,14 @@ namespace EvbeTix
 						scanData[channelInfoList[chanCount].DataIndex, scanIndex] = swPacedBuffer[index];
 						index += channelCount;
 						if(index >= totalCount)
-							index = 0;
+							index -= totalCount;
 					}
 				}
 				// The read index moves past every scan copied. A block that runs past the end
-				// resets the index to 0 instead of wrapping the remainder.
+				// wraps the remainder around the ring.
 				swPacedReadIndex += channelCount*numberOfScans;
 				if(swPacedReadIndex >= totalCount)
-					swPacedReadIndex = 0;
+					swPacedReadIndex %= totalCount;
 
 				m_swPacedDataMutex.ReleaseMutex();
 
@@ -312,6 +312,8 @@ namespace EvbeTix
 						swPacedBuffer[swPacedWriteIndex++] = dataBufferInXfer[chanlistIndex];
 						if(swPacedWriteIndex >= totalCount)
 							swPacedWriteIndex = 0;
+						if(ErrorCode != 0 && ErrorCode != 145)
+							break;
 					}
 					m_swPacedDataMutex.ReleaseMutex();
 					if(ErrorCode != 0)
@@ -360,7 +362,7 @@ namespace EvbeTix
 
 					// The next period starts at the ideal boundary rather than at now. Overshoot
 					// is carried forward, so the average rate does not drift.
-					previousSwPacerTicks = elapsedTicks + (Int64)((elapsedTime - swPacerTargetTime)/1000/stopWatchResolution);
+					previousSwPacerTicks = elapsedTicks - (Int64)((elapsedTime - swPacerTargetTime)/1000/stopWatchResolution);
 				}
 				swPacerStopWatch.Stop();
 				this.scanLoopThreadAborted = false;	// this would be true if we were aborted
@@ -398,9 +400,9 @@ namespace EvbeTix
             m_SingleIoStopWatch.Start();
             lowerTime = m_SingleIoStopWatch.ElapsedTicks;
 
-			// Stopwatch ticks are read as 100 ns each, so a timeout of 5 (ms) becomes 50000 ticks.
+			// The timeout in ms is converted to stopwatch ticks using the stopwatch frequency.
 			// A zero or negative timeout turns the timeout off.
-			Int64 upperTime = 10000*(Int64)timeOutValue;
+			Int64 upperTime = (Int64)timeOutValue*System.Diagnostics.Stopwatch.Frequency/1000;
 			Int64 elapsedTime;
 
 			int index = 0;
