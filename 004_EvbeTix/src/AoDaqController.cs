@@ -572,6 +572,7 @@ namespace EvbeTix
                     if (!readAlphaBuffer && !BetaEmpty)
                     {
                         scanIndex = 0;
+                        swPacerStopWatch.Start();
 
                         for (int i = 0; i < swPacedBlockSize && previousTaskRunning != false; i++)
                         {
@@ -677,9 +678,8 @@ namespace EvbeTix
                     else if (!AlphaEmpty)
                     {
                         scanIndex = 0;
-                        // The stopwatch starts only on the alpha branch. Until it runs, elapsed
-                        // time stays 0 and the pacing wait relies on TaskRunning and
-                        // RealTimeOutput.
+                        // The stopwatch starts on whichever branch runs first. Starting it again
+                        // while it runs has no effect.
                         swPacerStopWatch.Start();
                         for (int i = 0; i < swPacedBlockSize && previousTaskRunning != false; i++)
                         {
