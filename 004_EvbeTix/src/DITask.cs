@@ -161,10 +161,8 @@ namespace EvbeTix
         public override int Start()
         {
             m_errorInfo.ErrorCode = (int)EVBETIXErrorConstants.NoErrors;
-            // A missing controller sets the error, but the code still continues to the checks and
-            // the base start below.
             if (m_taskController == null)
-                m_errorInfo.ErrorCode = (int)EVBETIXErrorConstants.LVReadBeforeCreateChan;
+                return m_errorInfo.ErrorCode = (int)EVBETIXErrorConstants.LVReadBeforeCreateChan;
             if (m_timing.DI.WordTransfer)       // if transfer word by word then we need to do some more checking
             {
                 if (m_clkSrc == ClockSource.NoClock)
