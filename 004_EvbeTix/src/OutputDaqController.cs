@@ -1412,9 +1412,10 @@ namespace EvbeTix
                 TransferScanDataToULBuffer(scanData, (IntPtr)memory.Handle, ref ulStartIndex);
                 if (ulStartIndex >= this.totalCount)
                     ulStartIndex = ulStartIndex - this.totalCount;
-
+                BufferWriteIndex = ulStartIndex;
 
                 samplesWritten = samplesWritten + numScans;
+                CurrentWritePosition += numScans;
 
                 if (BufferWriteIndex >= this.totalCount)
                     BufferWriteIndex = BufferWriteIndex - this.totalCount;
@@ -1463,9 +1464,10 @@ namespace EvbeTix
                 TransferScanDataToULBuffer(scanData, (IntPtr)memory.Handle, ref ulStartIndex);
                 if (ulStartIndex >= this.totalCount)
                     ulStartIndex = ulStartIndex - this.totalCount;
-
+                BufferWriteIndex = ulStartIndex;
 
                 samplesWritten = samplesWritten + numScans;
+                CurrentWritePosition += numScans;
 
                 if (BufferWriteIndex >= this.totalCount)
                     BufferWriteIndex = BufferWriteIndex - this.totalCount;
