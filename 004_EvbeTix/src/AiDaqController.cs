@@ -1627,7 +1627,7 @@ namespace EvbeTix
                         scanData[channelInfoList[channel].DataIndex, samples] = swPacedBuffer[tempSwPacedReadIndex];
                         tempSwPacedReadIndex += this.channelInfoList.Count;
                         if ( tempSwPacedReadIndex >= this.totalCount ) {
-                            tempSwPacedReadIndex = 0;
+                            tempSwPacedReadIndex -= this.totalCount;
                         }
                     }
                 }
@@ -1636,7 +1636,7 @@ namespace EvbeTix
                 // copied.
                 swPacedReadIndex += this.channelInfoList.Count*(Int32)numberOfScans;
                 if ( swPacedReadIndex >= (Int32) totalCount ) {
-                    swPacedReadIndex = 0;
+                    swPacedReadIndex %= totalCount;
                 }
 
                 // Keep track for scan complete or overrun.
@@ -1764,14 +1764,14 @@ namespace EvbeTix
                         scanData[channelInfoList[channel].DataIndex, samples] = swPacedBuffer[tempSwPacedReadIndex];
                         tempSwPacedReadIndex += this.channelInfoList.Count;
                         if ( tempSwPacedReadIndex >= this.totalCount ) {
-                            tempSwPacedReadIndex = 0;
+                            tempSwPacedReadIndex -= this.totalCount;
                         }
                     }
                 }
 
                 swPacedReadIndex += this.channelInfoList.Count*(Int32)numberOfScans;
                 if ( swPacedReadIndex >= (Int32) totalCount ) {
-                    swPacedReadIndex = 0;
+                    swPacedReadIndex %= totalCount;
                 }
 
                 // Keep track for scan complete or overrun.

@@ -1327,14 +1327,14 @@ namespace EvbeTix
                   scanData[(channelInfoList[i].DataIndex), j] = (float)swPacedCounterBuffer[index];
                   index+=channelCount;
                   if (index >= totalCount)
-                     index = 0;
+                     index -= totalCount;
                }
             }
          }
             // The shared read index moves on by whole scans once, after all channels are copied.
             swPacedReadIndex += (channelCount * numberOfScans);
             if (swPacedReadIndex >= totalCount)
-                     swPacedReadIndex = 0;
+                     swPacedReadIndex %= totalCount;
 
             CurrentReadPosition += numberOfScans;
 
@@ -1460,7 +1460,7 @@ namespace EvbeTix
                   scanData[(channelInfoList[i].DataIndex), j] = (double)swPacedCounterBuffer[index];
                   index+=channelCount;
                   if (index >= totalCount)
-                     index = 0;
+                     index -= totalCount;
                }
             }
 
@@ -1468,7 +1468,7 @@ namespace EvbeTix
             // should cycle back to the beginning of the buffer
             swPacedReadIndex += (channelCount * numberOfScans);
             if (swPacedReadIndex >= totalCount)
-               swPacedReadIndex = 0;
+               swPacedReadIndex %= totalCount;
 
             CurrentReadPosition += numberOfScans;
             // get the time now for the time stamps and adjust the interval
