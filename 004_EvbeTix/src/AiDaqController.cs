@@ -2085,9 +2085,9 @@ namespace EvbeTix
                 return; 
         }
 
-        // The timeout is timeOutValue * 10000, compared against stopwatch ticks. A value of zero
-        // or less disables it.
-        long timeOutCount = 10000 * (Int64) timeOutValue;
+        // The timeout in ms is converted to stopwatch ticks using the stopwatch frequency. A
+        // value of zero or less disables it.
+        long timeOutCount = (Int64) timeOutValue * System.Diagnostics.Stopwatch.Frequency / 1000;
         m_SingleIoStopWatch.Start();
         long elapsedCount = m_SingleIoStopWatch.ElapsedTicks;
         

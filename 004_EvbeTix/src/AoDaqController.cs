@@ -101,9 +101,9 @@ namespace EvbeTix
             Int64 ticksBegin, ticksNow;
             UInt16 currentUshortValue;
 
-            // Converts milliseconds to 100-ns units. For example, a timeout of 50 ms gives 500000
-            // units. A timeout of zero or less disables the timeout check.
-            ticksTimeout = 10000 * (Int64)timeOutValue;
+            // Converts milliseconds to stopwatch ticks using the stopwatch frequency. A timeout of
+            // zero or less disables the timeout check.
+            ticksTimeout = (Int64)timeOutValue * Stopwatch.Frequency / 1000;
 
             if (!AcquireTaskMutex(taskMutex))
                 return;
@@ -205,7 +205,7 @@ namespace EvbeTix
             Int64 ticksBegin, ticksNow;
             UInt16 currentUshortValue;
 
-            ticksTimeout = 10000 * (Int64)timeOutValue;
+            ticksTimeout = (Int64)timeOutValue * Stopwatch.Frequency / 1000;
 
             if (!AcquireTaskMutex(taskMutex))
                 return;

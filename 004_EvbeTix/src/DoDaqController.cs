@@ -1772,9 +1772,9 @@ namespace EvbeTix
             timedOut = false;
 
             // The timeout is truncated to a whole number before scaling, so 0.5 becomes 0, and
-            // 10000 times it is compared with raw stopwatch ticks. A value of 0 or less never
-            // times out.
-            long timeOut = 10000 * (long)timeOutValue;
+            // converted to stopwatch ticks using the stopwatch frequency. A value of 0 or less
+            // never times out.
+            long timeOut = (long)timeOutValue * Stopwatch.Frequency / 1000;
 
             if (!CheckChannelList())
             {
@@ -1882,7 +1882,7 @@ namespace EvbeTix
         public override void SingleIO(double[] scanData, double timeOutValue, out bool timedOut)
         {
             timedOut = false;
-            long timeOut = 10000 * (long)timeOutValue;
+            long timeOut = (long)timeOutValue * Stopwatch.Frequency / 1000;
 
             if (!CheckChannelList())
             {
@@ -1985,7 +1985,7 @@ namespace EvbeTix
         public override void SingleIO(uint[] scanData, double timeOutValue, out bool timedOut)
         {
             timedOut = false;
-            long timeOut = 10000 * (long)timeOutValue;
+            long timeOut = (long)timeOutValue * Stopwatch.Frequency / 1000;
 
             if (!CheckChannelList())
             {

@@ -581,9 +581,9 @@ namespace EvbeTix
         public override void SingleIO(float[] scanData, double timeOutValue, out bool timedOut)
         {
             timedOut = false;
-            // The timeout is taken in milliseconds and compared with stopwatch ticks at 10,000
-            // ticks per millisecond; a value of 0 or less disables the timeout.
-            long maxTicks = 10000 * (long)timeOutValue;
+            // The timeout is taken in milliseconds and converted to stopwatch ticks using the
+            // stopwatch frequency; a value of 0 or less disables the timeout.
+            long maxTicks = (long)timeOutValue * System.Diagnostics.Stopwatch.Frequency / 1000;
 
             if (!CheckChannelList())
                 return;
