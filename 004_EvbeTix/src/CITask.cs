@@ -884,7 +884,7 @@ namespace EvbeTix
 						// DateTime ticks are 100 ns, so dividing by 10000 gives milliseconds.
 						// 25,000,000 ticks is 2500 ms.
 						timeLapsed = (int) ((end_time - start_time) / 10000);
-						calculatedTimeout = calculatedTimeout - timeLapsed;
+						calculatedTimeout = timeoutValue - timeLapsed;
 
 						// A timeout after the final sample is ignored, because the read has
 						// already completed.

@@ -1113,7 +1113,7 @@ namespace EvbeTix
                         currentTicks = currentTime.Ticks;
 
                         TimedOut = (int)((currentTicks - startTicks) / 10000);
-                        curTO = curTO - TimedOut;
+                        curTO = timeoutTime - TimedOut;
                         if ((TimedOut >= timeoutTime) && (i != SamplesPerScanRead - 1)) //only give a timeout if there is at least one more sample yet to be read
                         {
                             timedOut = true;
@@ -1488,15 +1488,15 @@ namespace EvbeTix
                         Data[i + j * SamplesPerScanRead] = tmpData[j];
 
                     // Only a positive timeout is checked here. 0 and -1 never end the unclocked
-                    // loop early. The remaining budget shrinks by the total elapsed time on every
-                    // pass, not by the time of that pass alone.
+                    // loop early. The remaining budget is the whole timeout less the total elapsed
+                    // time.
                     if (Timeout > 0)
                     {
                         DateTime currentTime = DateTime.Now;
                         currentTicks = currentTime.Ticks;
 
                         TimedOut = (int)((currentTicks - startTicks) / 10000);
-                        curTO -= TimedOut;
+                        curTO = timeoutTime - TimedOut;
                         // On the last sample the timeout is ignored, so a read that finishes late
                         // still returns all its data without an error.
                         if ((TimedOut >= timeoutTime) && (i != SamplesPerScanRead - 1))  //only give a timeout if there is at least one more sample yet to be read

@@ -409,10 +409,9 @@ namespace EvbeTix
                             // ticks is 2500 ms.
                             resultTimout = (int)((timeNow - timeThen) / 10000);
 
-                            // This subtracts the total elapsed time from the previous remainder
-                            // instead of from the original timeout. The port writes subtract it
-                            // from dTminTimeout.
-                            remainingTimeout = (remainingTimeout - resultTimout);
+                            // The total elapsed time is taken from the original timeout, as the
+                            // port writes do.
+                            remainingTimeout = (dTminTimeout - resultTimout);
 
                             // Running out of time after the last sample is not reported as a
                             // timeout. It counts as a timeout only when more samples are still
