@@ -1955,6 +1955,9 @@ namespace EvbeTix
            
                 channelInfo = this.channelInfoList[channel];
                 this.dataBufferInXfer[channel] = this.GetAiValue( channelInfo );
+                if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
+                    break;
+                }
             }
 
             if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
@@ -2002,6 +2005,9 @@ namespace EvbeTix
 
                     if( this.swPacedWriteIndex >= (Int32)this.totalCount ) {
                         this.swPacedWriteIndex = 0;
+                    }
+                    if ( ErrorCode != (Int32)ErrorInfo.ErrorCode.NoErrors ) {
+                        break;
                     }
                 }
                 m_swPacedDataMutex.ReleaseMutex();

@@ -358,6 +358,8 @@ namespace EvbeTix
                         else
                             ErrorCode = ulSynchronizer.Tin(deviceID, channelInfo.Channel,
                                 scale, out dataBufferInXfer[i], m_tinOptions);
+                        if (ErrorCode != 0 && ErrorCode != (int)Errors.BADBOARDSTATUS)
+                            break;
                     }
                 }
                 else
@@ -447,6 +449,8 @@ namespace EvbeTix
                                     ErrorCode = ulSynchronizer.Tin(deviceID, channelInfo.Channel,
                                         n, out dataBufferInXfer[i], m_tinOptions);
                                 swPacedBuffer[swPacedWriteIndex++] = dataBufferInXfer[i];
+                                if (ErrorCode != 0 && ErrorCode != (int)Errors.BADBOARDSTATUS && ErrorCode != (int)Errors.TOOFEW)
+                                    break;
                             }
                         }
                         else 
@@ -627,6 +631,8 @@ namespace EvbeTix
                         IOTimedOut = true;
                     else if (ErrorCode == (int)Errors.TOOFEW)
                         oddLexp = true;
+                    else if (ErrorCode != (int)Errors.NOERRORS)
+                        break;
 
                     ticks = m_SingleIoStopWatch.ElapsedTicks;
                     if (timeOutValue <= 0)
