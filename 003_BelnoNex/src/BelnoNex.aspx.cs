@@ -120,6 +120,7 @@ namespace BelnoNex
         [System.Web.Services.WebMethod]
         public static void stopAcquisition()
         {
+            getMineNoService();
             srvc.stopAcquisition();
         }
         [WebMethod]
