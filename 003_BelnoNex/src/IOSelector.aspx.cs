@@ -87,6 +87,11 @@ namespace BelnoNex
 
         private static void getMineNoService()
         {
+            if (srvc != null && srvc.State == System.ServiceModel.CommunicationState.Faulted)
+            {
+                srvc.Abort();
+                srvc = null;
+            }
             if(srvc == null)
             {
                 srvc = new ProSimServiceClient();
