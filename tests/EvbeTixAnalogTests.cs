@@ -93,6 +93,15 @@ namespace Tests
             Assert.Equal(new[] { 4, 100 }, new[] { channels, samples });
             AllNear(-3, data.Skip(300).ToArray());
 
+            // With no timeout a read takes the samples that are there and reports the timeout.
+            Assert.Equal(0, ai.SetTiming(SampleMode.FiniteSamples, 1000, 1000, ClockSource.OnboardClock));
+            Assert.Equal(0, ai.Start());
+            Thread.Sleep(200);
+            Assert.Equal(10003, ai.ReadNChanNSamp1DF64(1000, 0, out data, out channels, out samples));
+            Assert.Equal(0, ai.Stop());
+            Assert.InRange(samples, 100, 999);
+            AllNear(-3, data.Skip(3 * samples).ToArray());
+
             Assert.Equal(0, ai.SetTiming(SampleMode.ContinuousSamples, 1000, 2000, ClockSource.OnboardClock));
             Assert.Equal(0, ai.Start());
             for (int block = 0; block < 3; block++)
@@ -126,9 +135,10 @@ namespace Tests
         [Fact]
         public void TemperatureInputReadsTheOutputInTheUnitsAsked()
         {
-            SetOutputs(0.25, 0);
+            SetOutputs(0.25, 0.5);
             TITask ti = new TITask();
             double celsius, fahrenheit, kelvins;
+            double[] both;
 
             Assert.Equal(0, ti.CreateChannels("Dev0/Ti0"));
             Assert.Equal(TIUnits.DegC, ti.Channel.AI.Temp.Units);
@@ -143,6 +153,16 @@ namespace Tests
             Assert.InRange(celsius, 24.95, 25.05);
             Assert.Equal(celsius * 1.8 + 32, fahrenheit, 3);
             Assert.Equal(celsius + 273.15, kelvins, 3);
+
+            // Channels added out of order each keep their own units.
+            ti = new TITask();
+            Assert.Equal(0, ti.CreateChannels("Dev0/Ti1"));
+            ti.Channel.AI.Temp.Units = TIUnits.DegF;
+            Assert.Equal(0, ti.CreateChannels("Dev0/Ti0"));
+            Assert.Equal(0, ti.ReadNChan1Samp1DF64(1, out both));
+            ti.ClearTask();
+            Assert.Equal(50 * 1.8 + 32, both[0], 0);
+            Assert.Equal(celsius, both[1], 1);
             Assert.Equal(10002, new TITask().CreateChannels("Dev0/Ti7"));
         }
 

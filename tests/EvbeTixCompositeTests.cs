@@ -67,6 +67,19 @@ namespace Tests
             Assert.All(ai.Take(5), v => Assert.Equal(4.0, v, 3));
             Assert.All(ai.Skip(5), v => Assert.Equal(-1.5, v, 3));
             Assert.All(di, v => Assert.Equal(0x30u + n - 1, v));
+
+            // With no timeout a read takes the scans that are there and reports the timeout.
+            CompITask task = new CompITask();
+            double[] ci;
+            int aiCount, diCount, ciCount, read;
+            Assert.Equal(0, task.CreateAIChannels("Dev1/Ai0:1", AnalogMeasurementType.Voltage, -10, 10));
+            Assert.Equal(0, task.SetTiming(SampleMode.FiniteSamples, 1000, 1000, ClockSource.OnboardClock));
+            Assert.Equal(0, task.Start());
+            Thread.Sleep(200);
+            Assert.Equal(10003, task.ReadNChanNSamp1D(1000, 0, out ai, out aiCount, out di, out diCount, out ci, out ciCount, out read));
+            task.ClearTask();
+            Assert.InRange(read, 100, 999);
+            Assert.All(ai.Skip(read), v => Assert.Equal(-1.5, v, 3));
         }
 
         [Fact]

@@ -123,6 +123,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AReadWithoutTimingWaitsForEachMeasurementWhenTheTimeoutIsOff()
+        {
+            COTask co = StartPulses(2000, 0.5);
+            CITask ci = new CITask();
+            double[] data;
+            Assert.Equal(0, ci.CreateChannels("Dev0/Ci0", CounterMeasurement.Frequency));
+            ci.Channel.CI.Frequency.MeasurementTime = 0.1;
+            Assert.Equal(0, ci.Read1ChanNSamp1DF64(2, -1, out data));
+            Stop(ci);
+            Stop(co);
+            Assert.All(data, value => Assert.InRange(value, 1600, 2400));
+        }
+
+        [Fact]
         public void EdgesAreCountedDownFromTheInitialCount()
         {
             CITask ci = new CITask();

@@ -57,6 +57,15 @@ namespace Tests
             Assert.Equal(0x3C81u, PortValue("Dev0/FirstPortA,Dev0/FirstPortB"));
             // Bytes carry only 8 lines: a 16-line channel is refused.
             Assert.Equal(10064, ports.WriteNChanNSamp2DU8Port(1, true, new byte[,] { { 1 } }, out written));
+
+            // A waveform sample across both ports (line 15 in column 0) sets each port's own lines.
+            byte[,] wide = new byte[1, 16];
+            for (int line = 0; line < 16; line++)
+                wide[0, 15 - line] = (byte)(0x5AC3 >> line & 1);
+            DigWfmDataList sample = ports.CreateDigWfwDataList();
+            sample.AddItem(wide);
+            Assert.Equal(0, ports.WriteNChanNSamp1DDigWfm(5, true, sample, out written));
+            Assert.Equal(0x5AC3u, PortValue("Dev0/FirstPortA,Dev0/FirstPortB"));
         }
 
         [Fact]
@@ -187,6 +196,79 @@ namespace Tests
             input.Stop();
             Assert.Equal(4u, written);
             Assert.Equal(new byte[] { 0x0, 0x3, 0x6, 0xC, 0x9 }, Changes(read));
+
+            // A clocked sample of two lines, one channel each.
+            DOTask perLine = Output("Dev0/FirstPortA/Do0:1", LineGroupingType.OneChannelForEachLine);
+            Assert.Equal(0, perLine.SetTiming(SampleMode.FiniteSamples, 1, 100, ClockSource.OnboardClock));
+            Assert.Equal(0, perLine.WriteNChan1SampNLine2DBool(5, true, new bool[,] { { true }, { false } }, out written));
+            Assert.Equal(0, perLine.WaitUntilDone(3));
+            perLine.Stop();
+            Assert.Equal(1u, PortValue("Dev0/FirstPortA") & 3);
+
+            // A continuous read longer than one block of its buffer, ending in part of a block.
+            decimal start;
+            double interval;
+            byte[,] table;
+            DITask longRead = Input("Dev0/FirstPortA/Di0:3", LineGroupingType.OneChannelForAllLines);
+            Assert.Equal(0, longRead.SetTiming(SampleMode.ContinuousSamples, 100, 1000, ClockSource.OnboardClock));
+            Assert.Equal(0, longRead.Read1ChanNSampDigWfm(1100, 5, out start, out interval, out table));
+            longRead.Stop();
+            Assert.Equal(1100, table.GetLength(0));
+        }
+
+        [Fact]
+        public void AWaveformOnAPortWithoutTheOnboardClockIsPacedBySoftware()
+        {
+            byte[] samples = { 0x1, 0x2, 0x4, 0x8 };
+            byte[,] lines = new byte[samples.Length, 4];
+            for (int sample = 0; sample < samples.Length; sample++)
+                for (int line = 0; line < 4; line++)
+                    lines[sample, 3 - line] = (byte)(samples[sample] >> line & 1);
+            WritePorts(0);
+            DOTask wave = Output("Dev0/FirstPortB/Do0:3", LineGroupingType.OneChannelForAllLines);
+            DigWfmDataList waveform = wave.CreateDigWfwDataList();
+            waveform.AddItem(lines);
+            Assert.Equal(0, wave.SetTiming(SampleMode.FiniteSamples, samples.Length, 50, ClockSource.ExternalClock));
+            uint written;
+            Assert.Equal(0, wave.WriteNChanNSamp1DDigWfm(10, true, waveform, out written));
+            // 4 samples at 50 Hz take 80 ms.
+            uint last = 0;
+            for (int wait = 0; wait < 200 && last != 0x8; wait++)
+            {
+                System.Threading.Thread.Sleep(10);
+                last = PortValue("Dev0/FirstPortB") & 0xF;
+            }
+            wave.Stop();
+            Assert.Equal(0x8u, last);
+        }
+
+        [Fact]
+        public void AStartThatFailsLeavesItsPortsFree()
+        {
+            uint written, both;
+            byte port;
+            // A scan that holds FirstPortB makes tasks that also need it fail (2007).
+            DITask scan = Input("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines);
+            Assert.Equal(0, scan.SetTiming(SampleMode.ContinuousSamples, 100, 10, ClockSource.ExternalClock));
+            Assert.Equal(0, scan.Start());
+            Assert.NotEqual(0, Input("Dev0/FirstPortA,Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines).Read1Chan1SampU32Port(1, out both));
+            scan.Stop();
+            Assert.Equal(0, Input("Dev0/FirstPortA", LineGroupingType.OneChannelForAllLines).Read1Chan1SampU8Port(1, out port));
+
+            DOTask output = Output("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines);
+            Assert.Equal(0, output.SetTiming(SampleMode.ContinuousSamples, 100, 10, ClockSource.ExternalClock));
+            Assert.Equal(0, output.WriteNChanNSamp2DU8Port(5, true, new byte[1, 100], out written));
+            Assert.NotEqual(0, Output("Dev0/FirstPortA,Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines)
+                .WriteNChanNSamp2DU16Port(1, true, new ushort[,] { { 0x1234 } }, out written));
+            output.Stop();
+            Assert.Equal(0, Output("Dev0/FirstPortA", LineGroupingType.OneChannelForAllLines).WriteNChanNSamp2DU8Port(1, true, new byte[,] { { 0x11 } }, out written));
+
+            // A software-paced start with nothing written fails and keeps nothing.
+            DOTask empty = Output("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines);
+            Assert.Equal(0, empty.SetTiming(SampleMode.ContinuousSamples, 100, 10, ClockSource.ExternalClock));
+            Assert.NotEqual(0, empty.Start());
+            Assert.Equal(0, Output("Dev0/FirstPortB", LineGroupingType.OneChannelForAllLines).WriteNChanNSamp2DU8Port(1, true, new byte[,] { { 0x3C } }, out written));
+            empty.Stop();
         }
     }
 }

@@ -98,6 +98,14 @@ namespace Tests
             Assert.Equal(0.6f, pid.CalcControllerOut(), 4);
             pid.Process = 0.2f;
             Assert.Equal(0f, pid.CalcControllerOut(), 4);
+            // Derivative action adds to the output only while it is on.
+            pid.IsDerivativeAction = true;
+            pid.Process = 0.25f;
+            pid.CalcControllerOut();
+            Assert.NotEqual(0f, pid.ContribDeriv);
+            pid.IsDerivativeAction = false;
+            pid.CalcControllerOut();
+            Assert.Equal(0f, pid.ContribDeriv);
         }
 
         [Fact]
