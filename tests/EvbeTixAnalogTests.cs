@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The analog jobs of 004_EvbeTix (AI with timing and triggers, TI, AO: jobs 17-19) as a caller
+    /// The analog jobs of 004_EvbeTix (AI with timing and triggers, TI, AO) as a caller
     /// of the library runs them, over the device stand-in (stubs/ul), whose analog input k reads
     /// analog output k mod 2 and temperature input k reads that output at 100 degC per volt; then
     /// the rules of MccDaqController that these tasks rest on. The finite one-channel output

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The composite jobs of 004_EvbeTix (24 composite input, 25 composite output) as a caller of
+    /// The composite jobs of 004_EvbeTix (composite input and output) as a caller of
     /// the library does them, through CompITask and CompOTask over the device stand-in (stubs/ul),
     /// whose composite device Dev1 reads its analog and digital outputs back on its inputs.
     /// </summary>

@@ -6,7 +6,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The counter jobs of 004_EvbeTix (22 CI, 23 CO) as a caller of the library runs them, over the
+    /// The counter jobs of 004_EvbeTix (CI, CO) as a caller of the library runs them, over the
     /// device stand-in (stubs/ul): Dev0/Co0 generates pulses that Dev0/Ci0 counts; Dev0/Ci1 counts
     /// line 0 of Dev0/FirstPortB and reads lines 0/1 as an encoder's A/B.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Digital output and input of 004_EvbeTix (jobs 20 and 21) through DOTask and DITask, as a
+    /// Digital output and input of 004_EvbeTix through DOTask and DITask, as a
     /// program that loads the library uses them, over the device stand-in (stubs/ul), whose ports
     /// read back what was written to them. The simulated boards are shared by the whole process,
     /// so the tests that drive them share one collection.

@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Device discovery of 004_EvbeTix (job 16), as a program that loads the library does it, over
+    /// Device discovery of 004_EvbeTix, as a program that loads the library does it, over
     /// the device stand-in (stubs/ul) with the installation data the build lays out.
     /// </summary>
     [Collection("EvbeTix device")]

@@ -94,7 +94,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job01_ListsTheIOSources()
+        public void ListsTheIOSources()
         {
             // No USB module is attached to this machine: the simulator alone is offered.
             Assert.Equal(new object[] { "Simulator" }, Array(Call("IOSelector.aspx/queryAvailableSources")));
@@ -102,7 +102,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job02_ChoosesTheSourceAndInitialises()
+        public void ChoosesTheSourceAndInitialises()
         {
             StartSimulator();
             Assert.Equal(true, Call("IOSelector.aspx/isServiceInUse"));
@@ -114,7 +114,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job03_StartsRestartsStopsAndStopsInEmergency()
+        public void StartsRestartsStopsAndStopsInEmergency()
         {
             StartSimulator();
             Call("BelnoNex.aspx/setAcqChannel", new { channel = 0, unit = "%", minValue = 0, maxValue = 100, filterInterval = 0 });
@@ -130,7 +130,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job04_ScalesFiltersAndClearsChannels()
+        public void ScalesFiltersAndClearsChannels()
         {
             StartSimulator();
             Call("BelnoNex.aspx/setAcqChannel", new { channel = 3, unit = "bar", minValue = -10, maxValue = 30, filterInterval = 0.3 });
@@ -145,7 +145,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job05_PidControllerDrivesTheSimulatedProcess()
+        public void PidControllerDrivesTheSimulatedProcess()
         {
             StartSimulator(1);
             Call("BelnoNex.aspx/setAcqChannel", new { channel = 0, unit = "%", minValue = 0, maxValue = 100, filterInterval = 0 });
@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job06_ProcessControlFunctionsCombineElements()
+        public void ProcessControlFunctionsCombineElements()
         {
             StartSimulator();
             Call("BelnoNex.aspx/setAcqChannel", new { channel = 0, unit = "%", minValue = 0, maxValue = 100, filterInterval = 0 });
@@ -176,7 +176,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job07_FunctionGeneratorIsSetReadAndUnset()
+        public void FunctionGeneratorIsSetReadAndUnset()
         {
             StartSimulator();
             Call("BelnoNex.aspx/setFunctionGenerator", new { gfm = 3, amplitude = 42, offset = 1, period = 2 });
@@ -190,7 +190,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job08_TotalizersSumResetAndDelete()
+        public void TotalizersSumResetAndDelete()
         {
             StartSimulator();
             Call("BelnoNex.aspx/setAcqChannel", new { channel = 3, unit = "l/s", minValue = 0, maxValue = 100, filterInterval = 0 });
@@ -208,7 +208,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job09_SimulatorSettingsInTheirFourForms()
+        public void SimulatorSettingsInTheirFourForms()
         {
             StartSimulator();
             Call("BelnoNex.aspx/setAcqChannel", new { channel = 2, unit = "%", minValue = 0, maxValue = 100, filterInterval = 0 });
@@ -236,7 +236,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_UsbBoardAcquisitionOverTheServiceEndpoint()
+        public void UsbBoardAcquisitionOverTheServiceEndpoint()
         {
             Call("IOSelector.aspx/pushChosenSource", new { moduleType = "USB-IO" });
             BasicHttpBinding binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
@@ -265,7 +265,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_SavesDownloadsExportsAndRemoves()
+        public void SavesDownloadsExportsAndRemoves()
         {
             object[] saved = Array(Call("BelnoNex.aspx/save", new
             {
@@ -298,7 +298,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_LoadsConfigurations()
+        public void LoadsConfigurations()
         {
             string data = "<MineNo><sourceType>1</sourceType><channels>[{\"c\":0}]</channels></MineNo>";
             Assert.Equal(1, Call("BelnoNex.aspx/preloadFile", new { data, fileName = "mine.MineNo" }));
@@ -319,7 +319,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_ChecksForUpdateAndVersion()
+        public void ChecksForUpdateAndVersion()
         {
             File.WriteAllText(Path.Combine(web.RunDir, "site", "update-feed.xml"),
                 "<updates><software name=\"BelnoNex\" version=\"1.2.0\" /><software name=\"Other\" version=\"9.0\" /></updates>");
@@ -332,7 +332,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_ThePagesOpen()
+        public void ThePagesOpen()
         {
             Assert.Equal(HttpStatusCode.OK, web.Get("BelnoNex.aspx"));
             Assert.Equal(HttpStatusCode.OK, web.Get("IOSelector.aspx"));
