@@ -21,7 +21,7 @@ namespace EvbeTix
     }
 
     /// <summary>
-    /// The codes of the encoder, count-edges and pulse property nodes (Instrumentation_CommSvc_).
+    /// The codes of the encoder, count-edges and pulse property nodes (AngularEncoderAndCOChan.cs).
     /// BADCOUNTERTYPE, BADPROPERTY and BADPROPERTYVALUE are the codes that IOTask's
     /// Get/SetActiveChannelsProperty return; the BADPULSE codes are the task codes of the rate
     /// generation settings.
