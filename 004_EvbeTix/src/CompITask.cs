@@ -221,19 +221,19 @@ namespace EvbeTix
                 m_errorInfo.ErrorCode = ExpandChannels(DevChanStr, ref split, ref chans);
                 if (m_errorInfo.ErrorCode == 0)
                 {
-                    ChannelInfo XXi;
+                    ChannelInfo ci;
                     foreach (string chan in chans)
                     {
-                        XXi = new ChannelInfo();
-                        XXi.Type = GalsarenDaq.ResourceType.CiChannel;
-                        XXi.DeviceID = devNum;
-                        XXi.Channel = -1;
-                        XXi.GroupNumber = groupNum;
-                        XXi.Valid = true;
-                        XXi.Name = chan;
-                        XXi.ControllerRef = m_taskController;
-                        XXi.ExtendedCiInfo.MeasurementType = CounterMeasurement;
-                        m_errorInfo.ErrorCode = AddCompositeChannel(XXi);
+                        ci = new ChannelInfo();
+                        ci.Type = GalsarenDaq.ResourceType.CiChannel;
+                        ci.DeviceID = devNum;
+                        ci.Channel = -1;
+                        ci.GroupNumber = groupNum;
+                        ci.Valid = true;
+                        ci.Name = chan;
+                        ci.ControllerRef = m_taskController;
+                        ci.ExtendedCiInfo.MeasurementType = CounterMeasurement;
+                        m_errorInfo.ErrorCode = AddCompositeChannel(ci);
                         if (m_errorInfo.ErrorCode != 0)
                         {
                             break;
@@ -248,10 +248,9 @@ namespace EvbeTix
 
                 return m_errorInfo.ErrorCode;
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any exception here is passed on to the caller.
-                string _ = e.Message;
                 throw;
             }
         }
