@@ -34,6 +34,19 @@ namespace Tests
             return value;
         }
 
+        /// <summary>
+        /// A digital waveform table of the samples given: one row a sample, the highest of the
+        /// lines in column 0.
+        /// </summary>
+        private static byte[,] WaveformLines(int width, params int[] samples)
+        {
+            byte[,] lines = new byte[samples.Length, width];
+            for (int sample = 0; sample < samples.Length; sample++)
+                for (int line = 0; line < width; line++)
+                    lines[sample, width - 1 - line] = (byte)(samples[sample] >> line & 1);
+            return lines;
+        }
+
         private static void WritePorts(ushort word)
         {
             uint written;
@@ -59,11 +72,8 @@ namespace Tests
             Assert.Equal(10064, ports.WriteNChanNSamp2DU8Port(1, true, new byte[,] { { 1 } }, out written));
 
             // A waveform sample across both ports (line 15 in column 0) sets each port's own lines.
-            byte[,] wide = new byte[1, 16];
-            for (int line = 0; line < 16; line++)
-                wide[0, 15 - line] = (byte)(0x5AC3 >> line & 1);
             DigWfmDataList sample = ports.CreateDigWfwDataList();
-            sample.AddItem(wide);
+            sample.AddItem(WaveformLines(16, 0x5AC3));
             Assert.Equal(0, ports.WriteNChanNSamp1DDigWfm(5, true, sample, out written));
             Assert.Equal(0x5AC3u, PortValue("Dev0/FirstPortA,Dev0/FirstPortB"));
         }
@@ -177,11 +187,8 @@ namespace Tests
 
             // Four samples at 20 Hz on lines 0-3 of A (line 3 in column 0), read at 250 Hz by an
             // input started first.
-            byte[] samples = { 0x3, 0x6, 0xC, 0x9 };
-            byte[,] lines = new byte[samples.Length, 4];
-            for (int sample = 0; sample < samples.Length; sample++)
-                for (int line = 0; line < 4; line++)
-                    lines[sample, 3 - line] = (byte)(samples[sample] >> line & 1);
+            int[] samples = { 0x3, 0x6, 0xC, 0x9 };
+            byte[,] lines = WaveformLines(4, samples);
             DOTask wave = Output("Dev0/FirstPortA/Do0:3", LineGroupingType.OneChannelForAllLines);
             DigWfmDataList waveform = wave.CreateDigWfwDataList();
             waveform.AddItem(lines);
@@ -219,11 +226,8 @@ namespace Tests
         [Fact]
         public void AWaveformOnAPortWithoutTheOnboardClockIsPacedBySoftware()
         {
-            byte[] samples = { 0x1, 0x2, 0x4, 0x8 };
-            byte[,] lines = new byte[samples.Length, 4];
-            for (int sample = 0; sample < samples.Length; sample++)
-                for (int line = 0; line < 4; line++)
-                    lines[sample, 3 - line] = (byte)(samples[sample] >> line & 1);
+            int[] samples = { 0x1, 0x2, 0x4, 0x8 };
+            byte[,] lines = WaveformLines(4, samples);
             WritePorts(0);
             DOTask wave = Output("Dev0/FirstPortB/Do0:3", LineGroupingType.OneChannelForAllLines);
             DigWfmDataList waveform = wave.CreateDigWfwDataList();
