@@ -237,6 +237,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AcquisitionStopsWhenTheClientStopsAskingForData()
+        {
+            // The request timer's tick, called as it fires every TIMEOUT_REQUEST: the first one after
+            // a getData only clears the request, the next one with no getData between stops.
+            System.Reflection.MethodInfo tick = typeof(MineNoService).GetMethod("requestTimer_Elapsed",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            service.getData();
+            tick.Invoke(service, new object[] { null, null });
+            Assert.True(service.isServiceInUse());
+            Thread.Sleep(300);
+            tick.Invoke(service, new object[] { null, null });
+            Assert.False(service.isServiceInUse());
+        }
+
+        [Fact]
         public void TotalizersSumTheGeneratorAndPidElements()
         {
             service.setAcqChannel(0, "%", 0, 100, 0);

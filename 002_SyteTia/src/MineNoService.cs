@@ -1061,7 +1061,6 @@ namespace SyteTia
         /// </summary>
         private void sendOutputs()
         {
-            requestHappened = true;
             float[] outputs = new float[2];
             for (int i = 0; i < 2; i++)
             {
