@@ -56,13 +56,15 @@ namespace Tests
         }
 
         [Fact]
-        public void DriverErrorBecomesTheFlagOfGetData()
+        public void DriverErrorFailsTheStartAndLeavesTheServiceFree()
         {
             File.WriteAllLines(config, File.ReadAllLines(config).Where(l => l.Trim() != "Board 0"));
             MineNoService service = new MineNoService();
             service.initialiseService();
             Assert.Equal(0, service.startAcquisition(ModuleType.USB_DEVICE));
-            Assert.Equal(MineNoFlagEnum.BAD_BOARD_NUMBER, service.getData().Flag);
+            Assert.False(service.isServiceInUse());
+            Assert.Equal(100, service.startAcquisition(ModuleType.BASIC_SIMULATOR));
+            service.stopAcquisition();
         }
     }
 }

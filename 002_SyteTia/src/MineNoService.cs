@@ -182,6 +182,7 @@ namespace SyteTia
                 requestTimer.Enabled = true;
                 return 100;
             }
+            ioModule = null;
             return 0;
         }
 
@@ -210,6 +211,7 @@ namespace SyteTia
             }
             bool sucess = ioModule.startProcess();
             ioModule.dataReady += new DataReadyEventHandler(manageData);
+            if (!sucess) ioModule = null;
             return (sucess) ? 100 : 0;
         }
 
