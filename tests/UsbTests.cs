@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using SyteTia;
 using Xunit;
 
@@ -65,6 +66,17 @@ namespace Tests
             Assert.False(service.isServiceInUse());
             Assert.Equal(100, service.startAcquisition(ModuleType.BASIC_SIMULATOR));
             service.stopAcquisition();
+        }
+
+        [Fact]
+        public void ARunningBoardStartsAgain()
+        {
+            USBIO board = new USBIO();
+            Assert.True(board.startProcess());
+            Assert.True(board.startProcess());
+            Thread.Sleep(500);
+            Assert.NotNull(board.getInputs());
+            board.stopProcess();
         }
     }
 }

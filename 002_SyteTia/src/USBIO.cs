@@ -65,11 +65,11 @@ namespace SyteTia
             // reset last flag
             this.lastFlag = MineNoFlagEnum.NO_ERROR;
 
-            // get new objects
-            this.DaqBoard = new MccDaq.MccBoard(0);
-
             // stop just in case
             if (this.acqThread.IsAlive) stopProcess();
+
+            // get new objects
+            this.DaqBoard = new MccDaq.MccBoard(0);
 
             // configure digital pins
             try
