@@ -93,6 +93,9 @@ namespace Tests
 
             // The composite device has counters but no counter output.
             Assert.Equal(10133, new COTask().CreateChannels("Dev1/Co0", RateGenerationType.Frequency));
+
+            // Timing set before any channel is created.
+            Assert.Equal(10031, new COTask().SetTimingImplicit(SampleMode.ContinuousSamples, 1));
         }
 
         [Theory]

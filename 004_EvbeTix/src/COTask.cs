@@ -235,14 +235,18 @@ namespace EvbeTix
 
         public override int SetTimingImplicit(SampleMode SampMode, int SampPerChan)
         {
+            if (m_taskController == null)
+            {
+                m_errorInfo.ErrorCode = 10031;
+                return m_errorInfo.ErrorCode;
+            }
+
             // Each check below overwrites the previous one, so when several fail only the last
             // code (10076 before 10069 before 10026) is returned. The error code is not cleared on
             // entry, so a code left by an earlier call also blocks the update.
             if (SampPerChan < 0)
                 m_errorInfo.ErrorCode = 10026;
 
-            // No null check on the controller here, unlike SetTiming; CreateChannels must have
-            // succeeded first.
             if (!m_taskController.ValidateTimingInfo(true))
                 m_errorInfo.ErrorCode = 10069;
 
