@@ -94,8 +94,13 @@ namespace Tests
             // The composite device has counters but no counter output.
             Assert.Equal(10133, new COTask().CreateChannels("Dev1/Co0", RateGenerationType.Frequency));
 
-            // Timing set before any channel is created.
+            // Timing set before any channel is created, then after a refused mode.
             Assert.Equal(10031, new COTask().SetTimingImplicit(SampleMode.ContinuousSamples, 1));
+            co = new COTask();
+            Assert.Equal(0, co.CreateChannels("Dev0/Co0", RateGenerationType.Frequency));
+            Assert.Equal(10076, co.SetTimingImplicit(SampleMode.FiniteSamples, 1));
+            Assert.Equal(0, co.SetTimingImplicit(SampleMode.ContinuousSamples, 1));
+            co.ClearTask();
         }
 
         [Theory]

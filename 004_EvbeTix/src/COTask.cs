@@ -235,6 +235,8 @@ namespace EvbeTix
 
         public override int SetTimingImplicit(SampleMode SampMode, int SampPerChan)
         {
+            m_errorInfo.ErrorCode = 0;
+
             if (m_taskController == null)
             {
                 m_errorInfo.ErrorCode = 10031;
@@ -242,8 +244,7 @@ namespace EvbeTix
             }
 
             // Each check below overwrites the previous one, so when several fail only the last
-            // code (10076 before 10069 before 10026) is returned. The error code is not cleared on
-            // entry, so a code left by an earlier call also blocks the update.
+            // code (10076 before 10069 before 10026) is returned.
             if (SampPerChan < 0)
                 m_errorInfo.ErrorCode = 10026;
 
