@@ -863,16 +863,19 @@ namespace EvbeTix
 					{
 						// On a timeout the collected data is compacted to the j samples actually
 						// read per channel.
-						Data = ShiftData(Data, rawNumberOfChannels, j);
+						Data = ShiftData(Data, numberOfActiveChannels, j);
 						break;
 					} // end of if (timeout == true)
 					else
 					{
+						int validChannel = 0;
 						for (int i = 0; i < rawNumberOfChannels; i++)
 						{						
-							// The output is channel-major: sample j of channel i goes to j + i*N.
-							// With N=3, channel 1 sample 2 lands at index 5.
-							Data[j + i*numberOfSamplesToRead] = tempData[i];
+							// The output is channel-major and skips filler channels: sample j of
+							// the k-th valid channel goes to j + k*N. With N=3, valid channel 1
+							// sample 2 lands at index 5.
+							if (m_taskController.ChannelInfoList[i].Valid)
+								Data[j + validChannel++*numberOfSamplesToRead] = tempData[i];
 						} // end of for per channel count
 					} // end of else
 
@@ -893,7 +896,7 @@ namespace EvbeTix
 						{
 							//Indicate time out after this iteration
 							timeout = true;
-							Data = ShiftData(Data, rawNumberOfChannels, j);
+							Data = ShiftData(Data, numberOfActiveChannels, j);
 							break;
 						} // end of if
 					} // end of if (Timeout > 0)
