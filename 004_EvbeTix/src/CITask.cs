@@ -1035,9 +1035,9 @@ namespace EvbeTix
                                     if (m_taskController.ChannelInfoList[channelNumber].Valid)
                                     {
                                         // Hardware-measuring devices look up the output position
-                                        // by channel number, which matches the list sorted in
-                                        // Start.
-                                        int newChannelNumber = channelOrderArray[m_taskController.ChannelInfoList[channelNumber].Channel];
+                                        // by channel number relative to the first counter, which
+                                        // matches the list sorted in Start.
+                                        int newChannelNumber = channelOrderArray[m_taskController.ChannelInfoList[channelNumber].Channel - m_taskController.FirstCounterIndex];
                                         
                                         Data[sampleNumber + samplesReadCounter + newChannelNumber * numberOfSamplesToRead] =
                                     	    tempData2[channelNumber, sampleNumber];
