@@ -903,7 +903,7 @@ namespace EvbeTix
                {
                   if (this.channelInfoList[i].ExtendedCoInfo.CounterClockSource == CounterClockSource.OnBoardClock)
                   {
-                     baseClockFrequency = this.counterOutputClockInfo.coBaseClock[i] /
+                     baseClockFrequency = this.counterOutputClockInfo.coBaseClock[this.channelInfoList[i].Channel - this.firstCounterIndex] /
                         (float)Math.Pow(10, this.dataBufferOutXfer[i, 6]);
                   }
                   else
