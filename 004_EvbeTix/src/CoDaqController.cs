@@ -883,7 +883,8 @@ namespace EvbeTix
             if (this.channelInfoList[i].Mask == 0x02)
             {
                // Column 6 holds the decade exponent for the source divider. Each pass of the loop
-               // divides the clock by ten more, until both counts fit in maxCount.
+               // divides the onboard clock by ten more, until both counts fit in maxCount. An
+               // external clock cannot be divided, so it takes one pass.
                this.dataBufferOutXfer[i, 6] = 0;
                float divideCode = 4;
 
@@ -958,8 +959,9 @@ namespace EvbeTix
                   // is one greater than the exponent actually applied.
                   this.dataBufferOutXfer[i, 6]++; // establish divide ratio
 
-               } while (this.dataBufferOutXfer[i, 4] > this.functionInfo.maxCount ||
-                        this.dataBufferOutXfer[i, 5] > this.functionInfo.maxCount);
+               } while (this.channelInfoList[i].ExtendedCoInfo.CounterClockSource == CounterClockSource.OnBoardClock &&
+                        (this.dataBufferOutXfer[i, 4] > this.functionInfo.maxCount ||
+                        this.dataBufferOutXfer[i, 5] > this.functionInfo.maxCount));
 
                // round the counter load values
                this.dataBufferOutXfer[i, 4] = (float)Math.Round(this.dataBufferOutXfer[i, 4]);
