@@ -1473,7 +1473,7 @@ namespace EvbeTix
                   this.ErrorCode = this.ulSynchronizer.Config9513(this.deviceID,
                                                                   this.channelInfoList[i].Channel,
                                                                   divideCode,
-                                                                  (this.dataBufferOutXfer[i, 0] == 0) ? false : true,
+                                                                  (this.singleScanData2[i, 0] == 0) ? false : true,
                                                                   (numberOfScans == 0) ? true : false);
                }
                else
@@ -1483,7 +1483,7 @@ namespace EvbeTix
                   this.ErrorCode = this.ulSynchronizer.Config9513(this.deviceID,
                                                                   this.channelInfoList[i].Channel,
                                                                   divideCode,
-                                                                  (this.dataBufferOutXfer[i, 0] == 0) ? false : true,
+                                                                  (this.singleScanData2[i, 0] == 0) ? false : true,
                                                                   (numberOfScans == 0) ? true : false);
                }
 
@@ -1517,9 +1517,9 @@ namespace EvbeTix
                // a single update leaves it idle.
                this.ulSynchronizer.TimerOutStop(this.deviceID, this.channelInfoList[i].Channel);
 
-               if (this.dataBufferOutXfer[i, 0] != 0)
+               if (this.singleScanData2[i, 0] != 0)
                {
-                  double frequency = this.dataBufferOutXfer[i, 1];
+                  double frequency = this.singleScanData2[i, 1];
                   this.ErrorCode = this.ulSynchronizer.TimerOutStart(this.deviceID,
                                                       this.channelInfoList[i].Channel,
                                                       ref frequency);
