@@ -52,9 +52,9 @@ namespace EvbeTix
 			{
 				uint totalSamplesGenerated = 0;
 
-				// The sign of ScanCount, not of the total, picks the branch. A negative count adds
-				// 2^31 to the total.
-				if(m_daqController.ScanCount >=0)
+				// A negative total adds 2^31, as Read.TotalSamplePerChannelAcquired does for its
+				// count.
+				if(m_daqController.TotalSamplesPerChannelReceivedByDevice >=0)
 					totalSamplesGenerated = (uint)m_daqController.TotalSamplesPerChannelReceivedByDevice;
 				else
 					totalSamplesGenerated = (uint)(m_daqController.TotalSamplesPerChannelReceivedByDevice + int.MaxValue + 1);
