@@ -423,6 +423,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TheSoftwarePacerTimerCountsTheCallersWorkInItsPeriod()
+        {
+            SwPacerTimer pacer = new SwPacerTimer(100, 0);
+            pacer.Delay();
+            Stopwatch watch = Stopwatch.StartNew();
+            Thread.Sleep(60);   // the caller's work between two calls
+            pacer.Delay();
+            Assert.InRange(watch.ElapsedMilliseconds, 60, 140);
+        }
+
+        [Fact]
         public void AControllerWithoutItsDeviceOrChannelsSaysWhy()
         {
             float rate = 100;

@@ -42,8 +42,8 @@ namespace EvbeTix
 			if(m_sleepTime > 0)
 				Thread.Sleep(m_sleepTime);
 
-			m_stopWatch.Stop();
-			// Measured while stopped, so the next spin counts from the end of this call.
+			// The stopwatch keeps running, so the next spin counts from the end of this call and
+			// the caller's work in between is part of the delay.
 			m_previousTicks = m_stopWatch.ElapsedTicks;
 		}
 	}
