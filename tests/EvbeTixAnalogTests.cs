@@ -423,6 +423,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ASoftwarePacedOutputEndsOnAValueOutsideItsRange()
+        {
+            AOTask ao = new AOTask();   // no task chooses software pacing for analog output
+            bool timedOut, underRun;
+            long written;
+            Assert.Equal(0, ao.CreateChannels("Dev0/Ao0", AnalogMeasurementType.Voltage, -5, 5));
+            Assert.Equal(0, ao.SetTiming(SampleMode.FiniteSamples, 4, 100, ClockSource.OnboardClock));
+            MccDaqController controller = ao.Controller;
+            controller.PacerOverride = true;
+            controller.SetNextScanData(new double[,] { { 1, 2, 7, 3 } }, 10, out timedOut, out underRun, out written);
+            float rate = 100;
+            controller.Start(ref rate, 4);
+            Stopwatch watch = Stopwatch.StartNew();
+            while (controller.TaskRunning && watch.ElapsedMilliseconds < 2000)
+                Thread.Sleep(5);
+            Assert.False(controller.TaskRunning);
+            Assert.Equal(3119, controller.ErrorCode);
+            ao.ClearTask();
+        }
+
+        [Fact]
         public void TheSoftwarePacerTimerCountsTheCallersWorkInItsPeriod()
         {
             SwPacerTimer pacer = new SwPacerTimer(100, 0);

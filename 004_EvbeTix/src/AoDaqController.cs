@@ -590,9 +590,9 @@ namespace EvbeTix
                                     ErrorCode = 3119;
                                     m_overrangeData = currentFloatValue;
                                     m_overrangeChannel = j;
-                                    // Returning here skips the stopwatch stop and leaves
-                                    // TaskRunning true.
-                                    return;
+                                    // The error ends the scan as a failed write does, so the
+                                    // thread clears TaskRunning on its way out.
+                                    break;
                                 }
                                 if(channelInfo.ExtendedAioInfo.MeasurementType == AnalogMeasurementType.Current
                                     && dataFormat == DataFormat.Scaled
@@ -694,7 +694,7 @@ namespace EvbeTix
                                     ErrorCode = 3119;
                                     m_overrangeData = currentFloatValue;
                                     m_overrangeChannel = j;
-                                    return;
+                                    break;
                                 }
                                 if (channelInfo.ExtendedAioInfo.MeasurementType == AnalogMeasurementType.Current
                                     && dataFormat == DataFormat.Scaled
