@@ -375,6 +375,7 @@ namespace Tests
             Assert.Equal(0, ao.SetTiming(SampleMode.ContinuousSamples, 1000, 1000, ClockSource.OnboardClock));
             Assert.Equal(20005, ao.WriteNChanNSamp2DF64(10, true, new double[2, 1000], out written));
             Assert.Contains("<B>Minimum initial output buffer size: </B>4096", ao.GetErrorMessage(20005));
+            SetOutputs(0, 0);   // the start that failed holds no output of the device
             Assert.Equal(0, ao.Stop());
 
             // The same task, stopped, takes a block of the minimum size.

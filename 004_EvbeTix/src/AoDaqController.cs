@@ -387,7 +387,8 @@ namespace EvbeTix
                 }
 
                 // Non-streamed I/O is forced for buffers of fewer than 256 samples, only for this
-                // AoScan call. The previous setting is put back after a successful start.
+                // AoScan call. The previous setting is put back after a successful start and
+                // when the first block is too small.
                 bool previousNonstreamedIOState = nonStreamedIO;
                 if (IOtechDesigned && totalCount < 256)
                     nonStreamedIO = true;
@@ -440,12 +441,14 @@ namespace EvbeTix
                 
                 double er = 0.01; // the expected relative accuracy of the scan-rate
                 // A continuous scan fails with 3133 when the first block per channel is smaller
-                // than the minimum block the device needs for this rate. The mutex is still held
-                // on this path.
+                // than the minimum block the device needs for this rate. The mutex and the
+                // non-streamed setting are given back on this path.
                 this.m_minimumInitialWriteCount = DaqDevInfoApi.Instance.GetScanRateBlocksize((ushort)this.deviceType, channelInfoList.Count, scanCount, scanRate, er);
                 if (!this.m_finiteScan && this.m_minimumInitialWriteCount > 0 && (this.m_firstWriteBlockSize / this.channelInfoList.Count) < this.m_minimumInitialWriteCount)
                 {
                     ErrorCode = 3133;
+                    nonStreamedIO = previousNonstreamedIOState;
+                    ReleaseTaskMutex(taskMutex);
                     return;
                 }
                 ErrorCode = ulSynchronizer.AoScan(deviceID, lowChan, highChan, scanCount, ref daqScanRate, channelInfoList[0].Scale, memory.Handle, options);
