@@ -445,6 +445,28 @@ namespace Tests
         }
 
         [Fact]
+        public void APacedOutputWrittenAsFloatsRestartsWithItsData()
+        {
+            AOTask ao = new AOTask();
+            bool timedOut, underRun;
+            long written;
+            Assert.Equal(0, ao.CreateChannels("Dev0/Ao0", AnalogMeasurementType.Voltage, -10, 10));
+            Assert.Equal(0, ao.SetTiming(SampleMode.FiniteSamples, 100, 1000, ClockSource.OnboardClock));
+            float[,] data = new float[1, 100];
+            for (int i = 0; i < 100; i++)
+                data[0, i] = 2.5f;
+            ao.Controller.SetNextScanData(data, 10, out timedOut, out underRun, out written);
+            Assert.Equal(0, ao.Start());
+            Assert.Equal(0, ao.WaitUntilDone(10));
+            Assert.Equal(0, ao.Stop());
+            SetOutputs(0, 0);
+            Assert.Equal(0, ao.Start());   // again, from the block last written
+            Assert.Equal(0, ao.WaitUntilDone(10));
+            ao.ClearTask();
+            AllNear(2.5, new[] { ReadBack(0, 0)[0] });
+        }
+
+        [Fact]
         public void TheSoftwarePacerTimerCountsTheCallersWorkInItsPeriod()
         {
             SwPacerTimer pacer = new SwPacerTimer(100, 0);

@@ -1030,9 +1030,9 @@ namespace EvbeTix
                     {
                         m_startBuffer = new double[channelCount, scanData.GetLength(1)];
                     }
-                    // This buffer is double while scanData is float, and the length is given
-                    // without a byte size, so the count copied differs from the double overload.
-                    Buffer.BlockCopy(scanData, 0, m_startBuffer, 0, (int)numberOfSamplesWritten * channelCount);
+                    // This buffer is double while scanData is float, so the values are copied
+                    // and widened one by one, the same count as the double overload.
+                    Array.Copy(scanData, 0, m_startBuffer, 0, (int)numberOfSamplesWritten * channelCount);
                 }
 
                 if (!TaskRunning)
