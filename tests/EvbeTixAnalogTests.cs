@@ -478,6 +478,38 @@ namespace Tests
         }
 
         [Fact]
+        public void ANonBufferedSoftwarePacedScanThatFailsLeavesItsDataToTheReader()
+        {
+            AITask ai = new AITask();
+            Assert.Equal(0, ai.CreateChannels("Dev0/Ai0", AnalogMeasurementType.Voltage, -10, 10));
+            Assert.Equal(0, ai.SetTiming(SampleMode.ContinuousSamples, 50, 200, ClockSource.OnboardClock));
+            MccDaqController controller = ai.Controller;
+            controller.PacerOverride = true;
+            controller.SoftwarePacingMode = SoftwarePacingMode.NonBuffered;
+            float rate = 200;
+            controller.Start(ref rate, 0);
+            Assert.Equal(0, controller.ErrorCode);
+            controller.ChannelInfoList[0].Channel = 8;   // a channel the device has not: its reads fail
+            Stopwatch watch = Stopwatch.StartNew();
+            while (controller.TaskRunning && watch.ElapsedMilliseconds < 2000)
+                Thread.Sleep(5);
+            Assert.False(controller.TaskRunning);
+            Exception failure = null;
+            Thread reader = new Thread(() =>
+            {
+                float[] scan = new float[1];
+                bool overrun = false;
+                try { controller.GetNextScanData(scan, ref overrun); }
+                catch (Exception e) { failure = e; }
+            });
+            reader.Start();
+            Assert.True(reader.Join(2000));
+            Assert.Null(failure);
+            controller.ChannelInfoList[0].Channel = 0;
+            ai.ClearTask();
+        }
+
+        [Fact]
         public void AControllerWithoutItsDeviceOrChannelsSaysWhy()
         {
             float rate = 100;

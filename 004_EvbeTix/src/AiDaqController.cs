@@ -1962,6 +1962,7 @@ namespace EvbeTix
 
             if ( this.ErrorCode != (Int32) ErrorInfo.ErrorCode.NoErrors ) {
                 this.Status    = GalsarenDaq.Status.Error;
+                m_swPacedDataMutex.ReleaseMutex();
                 break;
             }
 
