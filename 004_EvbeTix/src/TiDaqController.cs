@@ -462,8 +462,8 @@ namespace EvbeTix
 
                             // Fill the buffer
                             int msCount = 0;
-                            // Retries the range scan for as long as the device reports
-                            // BADCONFIGMEM.
+                            // Retries the range scan up to 10 times while the device reports
+                            // BADCONFIGMEM; a device that still reports it ends the scan.
                             do
                             {
                                 if (ErrorCode == (int)Errors.BADCONFIGMEM)
@@ -472,7 +472,7 @@ namespace EvbeTix
                                 }
                                 ErrorCode = ulSynchronizer.TiScan(deviceID, firstChannel,
                                    lastChannel, 0, dataBufferInXfer, m_tinOptions);
-                            } while (ErrorCode == (int)Errors.BADCONFIGMEM);
+                            } while (ErrorCode == (int)Errors.BADCONFIGMEM && msCount < 10);
                             totalSamples++;
                             // convert temperatures, if any
                             for (int i = 0; i < channelCount; i++)
