@@ -149,6 +149,20 @@ namespace Tests
         }
 
         [Fact]
+        public void EachCounterOfASingleCompositeScanKeepsItsOwnCount()
+        {
+            CompITask task = new CompITask();
+            float[] scan = new float[2];
+            bool timedOut;
+            Assert.Equal(0, task.CreateCIChannels("Dev1/Ci0", CounterMeasurement.CountEdges));
+            task.Channel.CI.CountEdges.InitialCount = 1000;
+            Assert.Equal(0, task.CreateCIChannels("Dev1/Ci1", CounterMeasurement.CountEdges));
+            task.Controller.SingleIO(scan, 1, out timedOut);
+            task.ClearTask();
+            Assert.Equal(new float[] { 1000, 0 }, scan);
+        }
+
+        [Fact]
         public void CompositeMistakesAnswerTheCodesOwnErrorNumberAndMessage()
         {
             CompOTask output = new CompOTask();

@@ -1055,10 +1055,11 @@ namespace EvbeTix
                             if (channelInfo.DataIndex >= 0)
                             {
                                 m_currentULCount[cIndex] = currentULCount;
-                                scanData[channelInfo.DataIndex] = (float)GetVirtualCount(cIndex / 2, CompositeFunctionInfoList[3],
+                                scanData[channelInfo.DataIndex] = (float)GetVirtualCount(cIndex, CompositeFunctionInfoList[3],
                                     m_currentULCount[cIndex], m_previousULCount[cIndex]);
                                 m_previousULCount[cIndex] = m_currentULCount[cIndex];
                             }
+                            cIndex++;
                         }
 
                     }
