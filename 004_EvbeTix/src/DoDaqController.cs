@@ -662,11 +662,11 @@ namespace EvbeTix
                     {
                         if (synchronizeULCalls)
                         {
-                            ulSynchronizer.GetStatus(deviceID, ref stat, ref curCount, ref curIndex, functionType);
+                            errorRetrieved = ulSynchronizer.GetStatus(deviceID, ref stat, ref curCount, ref curIndex, functionType);
                         }
                         else
                         {
-                            CbwApi.Instance.GetIOStatus(deviceID, ref stat, ref curCount, ref curIndex, (int)functionType);
+                            errorRetrieved = CbwApi.Instance.GetIOStatus(deviceID, ref stat, ref curCount, ref curIndex, (int)functionType);
                         }
                     }
                     Status = stat;
