@@ -32,13 +32,13 @@ namespace Tests
         }
 
         /// <summary>Reads 5 scans of Dev1/Ai0:1 and the digital channels given.</summary>
-        private static void ReadBack(string digital, out double[] ai, out uint[] di)
+        private static void ReadBack(string digital, out double[] ai, out uint[] di, LineGroupingType grouping = LineGroupingType.OneChannelForAllLines)
         {
             CompITask task = new CompITask();
             double[] ci;
             int aiCount, diCount, ciCount, read;
             Assert.Equal(0, task.CreateAIChannels("Dev1/Ai0:1", AnalogMeasurementType.Voltage, -10, 10));
-            Assert.Equal(0, task.CreateDIChannels(digital, LineGroupingType.OneChannelForAllLines));
+            Assert.Equal(0, task.CreateDIChannels(digital, grouping));
             Assert.Equal(0, task.SetTiming(SampleMode.FiniteSamples, 5, 1000, ClockSource.OnboardClock));
             Assert.Equal(0, task.Start());
             Assert.Equal(0, task.ReadNChanNSamp1D(5, 20, out ai, out aiCount, out di, out diCount, out ci, out ciCount, out read));
@@ -91,6 +91,18 @@ namespace Tests
             uint[] di;
             ReadBack("Dev1/FirstPortA/Di0:3", out ai, out di);
             Assert.All(di, v => Assert.Equal(0xDu, v));
+            ReadBack("Dev1/FirstPortA/Di0:3", out ai, out di, LineGroupingType.OneChannelForEachLine);
+            Assert.All(di, v => Assert.Equal(0xDu, v));
+
+            // Lines of a second port follow the first port's bits in the word, one channel per line too.
+            DOTask portB = new DOTask();
+            uint written;
+            Assert.Equal(0, portB.CreateChannels("Dev1/FirstPortB", LineGroupingType.OneChannelForAllLines));
+            Assert.Equal(0, portB.WriteNChanNSamp2DU8Port(10, true, new byte[,] { { 0x6 } }, out written));
+            ReadBack("Dev1/FirstPortA/Di0:3,Dev1/FirstPortB/Di0:3", out ai, out di, LineGroupingType.OneChannelForEachLine);
+            Assert.Equal(0, portB.WriteNChanNSamp2DU8Port(10, true, new byte[,] { { 0 } }, out written));
+            portB.ClearTask();
+            Assert.All(di, v => Assert.Equal(0x60Du, v));
         }
 
         [Fact]

@@ -1305,25 +1305,22 @@ namespace EvbeTix
                 // Data, which holds only the digital channels in list order.
                 if (m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                 {
-                    // Digital channels with any other grouping are not packed here and do not
-                    // advance indx.
-                    if (m_taskController.ChannelInfoList[i].ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForAllLines)
+                    // Digital channels of either line grouping are packed here, as the read
+                    // returns one word per group.
+                    // The line value is shifted to its bit position within the group word: a
+                    // line's state (0 or 1) goes to its bit through its mask, and its port to the
+                    // port's ShiftIndex. Lines of one group accumulate into tempData until the
+                    // group changes or the last digital line is reached.
+                    tempData |= Convert.ToUInt32(Data[indx]) * (m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel ? (uint)m_taskController.ChannelInfoList[i].Mask : 1u) << m_taskController.ChannelInfoList[i].ExtendedDioInfo.ShiftIndex;
+                    // A group word is emitted when this is the last digital line, or when the
+                    // next digital channel in the list belongs to a different group. A return
+                    // of -1 from the lookup (no further digital channel) also closes the word.
+                    if (indx == m_taskController.DiChannelCount - 1 || m_taskController.ChannelInfoList[i].GroupNumber != GetNextDigitalChanGroupNum(i + 1))
                     {
-                        // The line value is shifted to its bit position within the group word: a
-                        // line's state (0 or 1) goes to its bit through its mask, and its port to the
-                        // port's ShiftIndex. Lines of one group accumulate into tempData until the
-                        // group changes or the last digital line is reached.
-                        tempData |= Convert.ToUInt32(Data[indx]) * (m_taskController.ChannelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel ? (uint)m_taskController.ChannelInfoList[i].Mask : 1u) << m_taskController.ChannelInfoList[i].ExtendedDioInfo.ShiftIndex;
-                        // A group word is emitted when this is the last digital line, or when the
-                        // next digital channel in the list belongs to a different group. A return
-                        // of -1 from the lookup (no further digital channel) also closes the word.
-                        if (indx == m_taskController.DiChannelCount - 1 || m_taskController.ChannelInfoList[i].GroupNumber != GetNextDigitalChanGroupNum(i + 1))
-                        {
-                            result.Add(tempData);
-                            tempData = 0;
-                        }
-                        indx++;
+                        result.Add(tempData);
+                        tempData = 0;
                     }
+                    indx++;
                 }
             }
             return result.ToArray();

@@ -2007,45 +2007,42 @@ namespace EvbeTix
                     return;
                 }
 
-                // if the one-channel-allines group orientation is used, determine if this channel can be added (won't produce bad shift index)
-                if(channelInfo.ExtendedDioInfo.BitGrouping == LineGroupingType.OneChannelForAllLines)
+                // for either line grouping, determine the shift index of this channel within its group word
+                if (channelInfoList.Count == 0)
                 {
-                    if (channelInfoList.Count == 0)
+                    // The first channel in the list starts at shift 0.
+                    channelInfo.ExtendedDioInfo.ShiftIndex = 0;
+                }
+                else
+                {
+                    int largestShiftIndex = -1;
+                    int largestShiftIndexPortWidth = 0;
+                    bool foundChannelExists = false;
+                    for (int i = 0; i < channelInfoList.Count; i++)
                     {
-                        // The first channel in the list starts at shift 0.
-                        channelInfo.ExtendedDioInfo.ShiftIndex = 0;
-                    }
-                    else
-                    {
-                        int largestShiftIndex = -1;
-                        int largestShiftIndexPortWidth = 0;
-                        bool foundChannelExists = false;
-                        for (int i = 0; i < channelInfoList.Count; i++)
+                        if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
                         {
-                            if (channelInfoList[i].Type == GalsarenDaq.ResourceType.DiChannel || channelInfoList[i].Type == GalsarenDaq.ResourceType.DiPort)
+                            // find highest shift used for a DIO channel that's in the same group as new DIO channel
+                            if (channelInfoList[i].GroupNumber == channelInfo.GroupNumber)
                             {
-                                // find highest shift used for a DIO channel that's in the same group as new DIO channel
-                                if (channelInfoList[i].GroupNumber == channelInfo.GroupNumber)
+                                if (largestShiftIndex < channelInfoList[i].ExtendedDioInfo.ShiftIndex)
                                 {
-                                    if (largestShiftIndex < channelInfoList[i].ExtendedDioInfo.ShiftIndex)
-                                    {
-                                        largestShiftIndex = channelInfoList[i].ExtendedDioInfo.ShiftIndex;
-                                        largestShiftIndexPortWidth = channelInfoList[i].ExtendedDioInfo.PortWidth;
-                                    }
-                                    // used a previous sharaed shift since it's being reused
-                                    if (channelInfoList[i].Channel == channelInfo.Channel)
-                                    {
-                                        channelInfo.ExtendedDioInfo.ShiftIndex = channelInfoList[i].ExtendedDioInfo.ShiftIndex; // wasn't needed... but to be safe...
-                                        foundChannelExists = true;
-                                        break;
-                                    }
+                                    largestShiftIndex = channelInfoList[i].ExtendedDioInfo.ShiftIndex;
+                                    largestShiftIndexPortWidth = channelInfoList[i].ExtendedDioInfo.PortWidth;
+                                }
+                                // used a previous sharaed shift since it's being reused
+                                if (channelInfoList[i].Channel == channelInfo.Channel)
+                                {
+                                    channelInfo.ExtendedDioInfo.ShiftIndex = channelInfoList[i].ExtendedDioInfo.ShiftIndex; // wasn't needed... but to be safe...
+                                    foundChannelExists = true;
+                                    break;
                                 }
                             }
                         }
-                        // set based on highest shift used by another with the group
-                        if (foundChannelExists == false)
-                            channelInfo.ExtendedDioInfo.ShiftIndex = Math.Max(0, largestShiftIndex) + largestShiftIndexPortWidth;
                     }
+                    // set based on highest shift used by another with the group
+                    if (foundChannelExists == false)
+                        channelInfo.ExtendedDioInfo.ShiftIndex = Math.Max(0, largestShiftIndex) + largestShiftIndexPortWidth;
                 }
 
                 // if the group is alreay added, OK to add channel
