@@ -83,6 +83,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewBlockAtRateZeroKeepsTheRunningCompositeOutputAtItsRate()
+        {
+            CompOTask task = new CompOTask();
+            uint written;
+            Assert.Equal(0, task.CreateAOChannels("Dev1/Ao0", AnalogMeasurementType.Voltage, -10, 10));
+            Assert.Equal(0, task.CreateDOChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines));
+            Assert.Equal(0, task.SetTiming(SampleMode.ContinuousSamples, 100, 1000, ClockSource.OnboardClock));
+            Assert.Equal(0, task.WriteNChanNSamp2D(10, false, new double[1, 100], new uint[1, 100], out written));
+            Assert.Equal(0, task.Start());
+            MccDaqController controller = task.Controller;
+            controller.SetNextScanData(new float[2, 100], 0);
+            controller.UpdateStatus();
+            int before = controller.TotalSamplesPerChannelReceivedByDevice;
+            Thread.Sleep(200);
+            controller.UpdateStatus();
+            int after = controller.TotalSamplesPerChannelReceivedByDevice;
+            task.ClearTask();
+            Assert.True(after - before >= 100, "scans in 200 ms: " + (after - before));
+        }
+
+        [Fact]
         public void DigitalLinesOfCompositeTasksArePackedIntoOnePortWord()
         {
             WriteOutputs(new double[,] { { 0.5, 0.5 } }, "Dev1/FirstPortA/Do0:3", new uint[,] { { 0x5, 0xD } });

@@ -656,12 +656,14 @@ namespace EvbeTix
                 if (TaskRunning)
                 {
                     // A new rate or a resized buffer takes effect only after the running scan is
-                    // stopped and started again with the new settings.
+                    // stopped and started again with the new settings. A rate of zero keeps the
+                    // current rate; others are clamped before they are compared.
+                    scanRate = scanRate > 0 ? Math.Max(functionInfo.minHWPacedRate, Math.Min(scanRate, (Single)maxScanRate)) : this.scanRate;
                     if (this.scanRate != scanRate || neededToResize)
                     {
                         ulSynchronizer.StopBackground(deviceID, functionType);
 
-                        this.scanRate = Math.Max(functionInfo.minHWPacedRate, Math.Min(scanRate, (Single)maxScanRate));
+                        this.scanRate = scanRate;
                         daqScanRate = (int)Math.Round(this.scanRate);
 
                         // The options are rebuilt from nothing, so on this restart only Background
