@@ -388,6 +388,25 @@ namespace Tests
         }
 
         [Fact]
+        public void ANewBlockAtRateZeroKeepsTheRunningOutputAtItsRate()
+        {
+            AOTask ao = new AOTask();
+            uint written;
+            Assert.Equal(0, ao.CreateChannels("Dev0/Ao0", AnalogMeasurementType.Voltage, -10, 10));
+            Assert.Equal(0, ao.SetTiming(SampleMode.ContinuousSamples, 4096, 4096, ClockSource.OnboardClock));
+            Assert.Equal(0, ao.WriteNChanNSamp2DF64(10, true, new double[1, 4096], out written));
+            MccDaqController controller = ao.Controller;
+            controller.SetNextScanData(new float[1, 4096], 0);
+            controller.UpdateStatus();
+            int before = controller.TotalSamplesPerChannelReceivedByDevice;
+            Thread.Sleep(200);
+            controller.UpdateStatus();
+            int after = controller.TotalSamplesPerChannelReceivedByDevice;
+            ao.ClearTask();
+            Assert.True(after - before >= 400, "scans in 200 ms: " + (after - before));
+        }
+
+        [Fact]
         public void SoftwarePacingDeliversTheScansAskedForAtTheRate()
         {
             SetOutputs(2, 0);

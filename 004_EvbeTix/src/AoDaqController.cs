@@ -1168,10 +1168,12 @@ namespace EvbeTix
                     }
                 }
 
+                // A rate of zero keeps the current rate; others are clamped before they are compared.
+                scanRate = scanRate > 0 ? Math.Max(functionInfo.minHWPacedRate, Math.Min(scanRate, (Single)maxScanRate)) : this.scanRate;
                 if (TaskRunning && (this.scanRate != scanRate || scanDataTotalCountIncreased))
                 {
                     ulSynchronizer.StopBackground(deviceID, functionType);
-                    this.scanRate = Math.Max(functionInfo.minHWPacedRate, Math.Min(scanRate, (Single)maxScanRate));
+                    this.scanRate = scanRate;
                     daqScanRate = (int)Math.Round(this.scanRate);
                     ErrorCode = ulSynchronizer.AoScan(deviceID, firstChannel, lastChannel, totalCount, ref daqScanRate, channelInfoList[0].Scale, memory.Handle, options);
                     // Error 22 from the restart is reported as 3134. Other errors are left in
@@ -1214,9 +1216,10 @@ namespace EvbeTix
                 }
                 m_dataBufferOutXferMutex.ReleaseMutex();
 
+                scanRate = scanRate > 0 ? Math.Max(functionInfo.minHWPacedRate, Math.Min(scanRate, (Single)maxScanRate)) : this.scanRate;
                 if (TaskRunning && this.scanRate != scanRate)
                 {
-                    this.scanRate = Math.Max(functionInfo.minHWPacedRate, Math.Min(scanRate, (Single)maxScanRate));
+                    this.scanRate = scanRate;
                     daqScanRate = (int)Math.Round(this.scanRate);
                     scanStartTime = Utility.GetCurrentTime();
                 }
