@@ -1398,8 +1398,8 @@ namespace EvbeTix
                 else
                     CbwApi.Instance.StopIOBackground(deviceID, (int)functionType);
 
-                // The loop ends only when the UL status leaves Running. The errorCode here stays
-                // 0, so the dead-device branch never runs.
+                // The loop ends when the UL status leaves Running, or once the status query
+                // reports a dead device.
                 while (Status == GalsarenDaq.Status.Running)
                 {
                     if (IsDeadDeviceErrorCode(errorCode))
@@ -1407,9 +1407,9 @@ namespace EvbeTix
                     else
                     {
                         if (synchronizeULCalls)
-                            ulSynchronizer.GetStatus(deviceID, ref tmpStatus, ref ulCount, ref ulIndex, functionType);
+                            errorCode = ulSynchronizer.GetStatus(deviceID, ref tmpStatus, ref ulCount, ref ulIndex, functionType);
                         else
-                            CbwApi.Instance.GetIOStatus(deviceID, ref tmpStatus, ref ulCount, ref ulIndex, (int)functionType);
+                            errorCode = CbwApi.Instance.GetIOStatus(deviceID, ref tmpStatus, ref ulCount, ref ulIndex, (int)functionType);
                     }
                     Status = tmpStatus;
                 }
