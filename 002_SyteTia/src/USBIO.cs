@@ -65,8 +65,13 @@ namespace SyteTia
             // reset last flag
             this.lastFlag = MineNoFlagEnum.NO_ERROR;
 
-            // stop just in case
-            if (this.acqThread.IsAlive) stopProcess();
+            // stop just in case, and let the old thread end (it runs stopProcess as it aborts)
+            // before the new board and thread are set
+            if (this.acqThread.IsAlive)
+            {
+                stopProcess();
+                this.acqThread.Join();
+            }
 
             // get new objects
             this.DaqBoard = new MccDaq.MccBoard(0);
