@@ -64,6 +64,24 @@ namespace Tests
             Assert.All(values, v => Assert.InRange(v, expected - tolerance, expected + tolerance));
         }
 
+        /// <summary>Waits up to 2 s for the controller's scan to end.</summary>
+        private static void WaitUntilStopped(MccDaqController controller)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (controller.TaskRunning && watch.ElapsedMilliseconds < 2000)
+                Thread.Sleep(5);
+        }
+
+        /// <summary>The samples per channel an output controller generates in the given time.</summary>
+        internal static int SamplesGeneratedIn(MccDaqController controller, int milliseconds)
+        {
+            controller.UpdateStatus();
+            int before = controller.TotalSamplesPerChannelReceivedByDevice;
+            Thread.Sleep(milliseconds);
+            controller.UpdateStatus();
+            return controller.TotalSamplesPerChannelReceivedByDevice - before;
+        }
+
         [Fact]
         public void AnalogInputReadsTheOutputsInEveryReadForm()
         {
@@ -397,13 +415,9 @@ namespace Tests
             Assert.Equal(0, ao.WriteNChanNSamp2DF64(10, true, new double[1, 4096], out written));
             MccDaqController controller = ao.Controller;
             controller.SetNextScanData(new float[1, 4096], 0);
-            controller.UpdateStatus();
-            int before = controller.TotalSamplesPerChannelReceivedByDevice;
-            Thread.Sleep(200);
-            controller.UpdateStatus();
-            int after = controller.TotalSamplesPerChannelReceivedByDevice;
+            int scans = SamplesGeneratedIn(controller, 200);
             ao.ClearTask();
-            Assert.True(after - before >= 400, "scans in 200 ms: " + (after - before));
+            Assert.True(scans >= 400, "scans in 200 ms: " + scans);
         }
 
         [Fact]
@@ -455,9 +469,7 @@ namespace Tests
             controller.SetNextScanData(new double[,] { { 1, 2, 7, 3 } }, 10, out timedOut, out underRun, out written);
             float rate = 100;
             controller.Start(ref rate, 4);
-            Stopwatch watch = Stopwatch.StartNew();
-            while (controller.TaskRunning && watch.ElapsedMilliseconds < 2000)
-                Thread.Sleep(5);
+            WaitUntilStopped(controller);
             Assert.False(controller.TaskRunning);
             Assert.Equal(3119, controller.ErrorCode);
             ao.ClearTask();
@@ -509,9 +521,7 @@ namespace Tests
             controller.Start(ref rate, 0);
             Assert.Equal(0, controller.ErrorCode);
             controller.ChannelInfoList[0].Channel = 8;   // a channel the device has not: its reads fail
-            Stopwatch watch = Stopwatch.StartNew();
-            while (controller.TaskRunning && watch.ElapsedMilliseconds < 2000)
-                Thread.Sleep(5);
+            WaitUntilStopped(controller);
             Assert.False(controller.TaskRunning);
             Exception failure = null;
             Thread reader = new Thread(() =>

@@ -94,13 +94,9 @@ namespace Tests
             Assert.Equal(0, task.Start());
             MccDaqController controller = task.Controller;
             controller.SetNextScanData(new float[2, 100], 0);
-            controller.UpdateStatus();
-            int before = controller.TotalSamplesPerChannelReceivedByDevice;
-            Thread.Sleep(200);
-            controller.UpdateStatus();
-            int after = controller.TotalSamplesPerChannelReceivedByDevice;
+            int scans = EvbeTixAnalogTests.SamplesGeneratedIn(controller, 200);
             task.ClearTask();
-            Assert.True(after - before >= 100, "scans in 200 ms: " + (after - before));
+            Assert.True(scans >= 100, "scans in 200 ms: " + scans);
         }
 
         [Fact]
