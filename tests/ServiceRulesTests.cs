@@ -252,6 +252,21 @@ namespace Tests
         }
 
         [Fact]
+        public void TwoPidsThatTakeAnInputFromEachOtherAreBothCalculated()
+        {
+            service.setAcqChannel(0, "%", 0, 100, 0);
+            // PID 1's set point is PID 2's output, and PID 2's manual output is PID 1's output.
+            service.setPID(PIDControllerEnum.ControllerPID1, 1, 3600, 0, "p14", "c0", "0.3", true, true, false, false, false);
+            service.setPID(PIDControllerEnum.ControllerPID2, 1, 3600, 0, "0.5", "c0", "p04", true, true, false, false, false);
+            Thread.Sleep(300);
+            service.getData();
+            Thread.Sleep(300);
+            Acquisition data = service.getData();
+            Assert.Equal(0.3f, data.PIDDatas[0].OutputValue.Last(), 3);
+            Assert.Equal(0.3f, data.PIDDatas[1].OutputValue.Last(), 3);
+        }
+
+        [Fact]
         public void TotalizersSumTheGeneratorAndPidElements()
         {
             service.setAcqChannel(0, "%", 0, 100, 0);

@@ -957,21 +957,25 @@ namespace SyteTia
             {
                 mustBeCalculatedQueue.Enqueue(i);
             }
+            // A PID waits for another only until each PID in the queue has waited once: two that take an input from each other are calculated anyway.
+            int waited = 0;
             while (mustBeCalculatedQueue.Count() > 0)
             {
                 int currentIndex = mustBeCalculatedQueue.Dequeue();
                 if (ctrlPID[currentIndex] != null && pidSettings[currentIndex] != null)
                 {
                     ControllerPID currentCtrlPID = ctrlPID[currentIndex];
-                    if ((pidSettings[currentIndex].ProcessChannel.Prefix == FunctionElementPrefix.PID && mustBeCalculatedQueue.Contains(Convert.ToInt32(pidSettings[currentIndex].ProcessChannel.SourceID.Substring(0, 1)))) ||
+                    if (waited <= mustBeCalculatedQueue.Count() && ((pidSettings[currentIndex].ProcessChannel.Prefix == FunctionElementPrefix.PID && mustBeCalculatedQueue.Contains(Convert.ToInt32(pidSettings[currentIndex].ProcessChannel.SourceID.Substring(0, 1)))) ||
                         (pidSettings[currentIndex].SetPoint.Prefix == FunctionElementPrefix.PID && mustBeCalculatedQueue.Contains(Convert.ToInt32(pidSettings[currentIndex].SetPoint.SourceID.Substring(0, 1)))) ||
-                        (pidSettings[currentIndex].ManualOutput.Prefix == FunctionElementPrefix.PID && mustBeCalculatedQueue.Contains(Convert.ToInt32(pidSettings[currentIndex].ManualOutput.SourceID.Substring(0, 1)))))
+                        (pidSettings[currentIndex].ManualOutput.Prefix == FunctionElementPrefix.PID && mustBeCalculatedQueue.Contains(Convert.ToInt32(pidSettings[currentIndex].ManualOutput.SourceID.Substring(0, 1))))))
                     {
                         mustBeCalculatedQueue.Enqueue(currentIndex);
                         currentIndex = -1;
+                        waited++;
                     }
                     else
                     {
+                        waited = 0;
                         pidSettings[currentIndex].ProcessChannel.CurrentPercentageValue = getExternalSourceData(pidSettings[currentIndex].ProcessChannel);
                         pidSettings[currentIndex].SetPoint.CurrentPercentageValue = getExternalSourceData(pidSettings[currentIndex].SetPoint);
                         pidSettings[currentIndex].ManualOutput.CurrentPercentageValue = getExternalSourceData(pidSettings[currentIndex].ManualOutput);
@@ -1025,7 +1029,8 @@ namespace SyteTia
                 case FunctionElementPrefix.PID:
                     int pidID = Convert.ToInt32(externalSource.SourceID.Substring(0, 1));
                     PIDData.ElementIDEnum elementID = (PIDData.ElementIDEnum)Convert.ToInt32(externalSource.SourceID.Substring(1));
-                    data = pidDatas[pidID].getCurrentData(elementID);
+                    // A PID not yet calculated in this buffer (one of two that take an input from each other) gives the value last read.
+                    data = (pidDatas[pidID] != null && pidDatas[pidID].getDataList(elementID).Count > 0) ? pidDatas[pidID].getCurrentData(elementID) : externalSource.CurrentPercentageValue;
                     break;
 
                 case FunctionElementPrefix.FUNCTION:
