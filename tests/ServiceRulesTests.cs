@@ -267,6 +267,20 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDataAnsweredStaysAsItWasWhileTheAcquisitionGoesOn()
+        {
+            service.setAcqChannel(3, "%", 0, 100, 0);
+            service.getData();
+            Thread.Sleep(600);
+            Acquisition data = service.getData();
+            float[] answered = data.Datas[3].DataValue.ToArray();
+            // The next steps clear and fill the service's buffers, while the answer is still being sent.
+            Thread.Sleep(300);
+            Assert.Equal(answered, data.Datas[3].DataValue);
+            Assert.InRange(answered.Length, 4, 8);
+        }
+
+        [Fact]
         public void TotalizersSumTheGeneratorAndPidElements()
         {
             service.setAcqChannel(0, "%", 0, 100, 0);

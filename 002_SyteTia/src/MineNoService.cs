@@ -50,6 +50,7 @@ namespace SyteTia
         private bool requestHappened;
         private bool dataAreBuffered;
         private bool bufferNeedClearing;
+        private readonly object dataLock = new object();
 
         private AcqData[] acqDatas = new AcqData[4];
         private PIDData[] pidDatas = new PIDData[2];
@@ -263,10 +264,35 @@ namespace SyteTia
         /// </returns>
         public Acquisition getData()
         {
-            requestHappened = true;
-            dataAreBuffered = true;
-            bufferNeedClearing = true;
-            return (ioModule != null) ? new Acquisition(acqDatas, pidDatas, genFunctDatas, functDatas, totaDatas, digitDatas, ioModule.getFlags()) : null;
+            lock (dataLock)
+            {
+                requestHappened = true;
+                dataAreBuffered = true;
+                bufferNeedClearing = true;
+                // The answer is sent after this returns, while manageData clears and fills the buffers, so it holds copies of them.
+                return (ioModule != null) ? new Acquisition(
+                    acqDatas.Select(acqD => acqD == null ? null : new AcqData(acqD.Channel, acqD.Unit, acqD.MinValue, acqD.MaxValue, acqD.FilterInterval) { DataValue = acqD.DataValue.ToList() }).ToArray(),
+                    pidDatas.Select(pidD => copyOf(pidD)).ToArray(),
+                    genFunctDatas.ToList(),
+                    functDatas.Select(fD => fD.ToList()).ToList(),
+                    totaDatas.Select(tD => tD.ToList()).ToList(),
+                    digitDatas.Select(dD => dD.ToList()).ToList(),
+                    ioModule.getFlags()) : null;
+            }
+        }
+
+        private static PIDData copyOf(PIDData pidD)
+        {
+            if (pidD == null)
+            {
+                return null;
+            }
+            PIDData copy = new PIDData();
+            foreach (PIDData.ElementIDEnum elementID in (PIDData.ElementIDEnum[])Enum.GetValues(typeof(PIDData.ElementIDEnum)))
+            {
+                copy.getDataList(elementID).AddRange(pidD.getDataList(elementID));
+            }
+            return copy;
         }
 
         /// <summary>
@@ -713,44 +739,47 @@ namespace SyteTia
                 currentVoltDatas = ioModule.getInputs();
                 if (currentVoltDatas != null)
                 {
-                    if (!dataAreBuffered || bufferNeedClearing)
+                    lock (dataLock)
                     {
-                        clearAllBuffers();
-                    }
-                    foreach (AcqData acqD in acqDatas)
-                    {
-                        if (acqD != null)
+                        if (!dataAreBuffered || bufferNeedClearing)
                         {
-                            acqD.DataValue.Add(ConvertFromVoltageToData(
-                                filterData(
-                                    filteredDataBuffer[acqD.Channel],
-                                    currentVoltDatas[acqD.Channel],
-                                    acqD.FilterInterval),
-                                acqD.MinValue,
-                                acqD.MaxValue));
+                            clearAllBuffers();
                         }
-                    }
-                    getGeneratedFunction();
-                    calculateFunctions();
-                    doPID();
-                    sendOutputs();
-                    calculateTotalizer();
-                    if (ioModule.GetType() == typeof(BasicSimulatorIO))
-                    {
-                        calculateSimDisturbance();
-                    }
-                    bool[] dInputs = ioModule.getDigitalInputs();
-                    if (dInputs != null)
-                    {
-                        for (int n = 0; n < 6; n++)
+                        foreach (AcqData acqD in acqDatas)
                         {
-                            if (n == digitDatas.Count())
+                            if (acqD != null)
                             {
-                                digitDatas.Add(new List<bool>());
+                                acqD.DataValue.Add(ConvertFromVoltageToData(
+                                    filterData(
+                                        filteredDataBuffer[acqD.Channel],
+                                        currentVoltDatas[acqD.Channel],
+                                        acqD.FilterInterval),
+                                    acqD.MinValue,
+                                    acqD.MaxValue));
                             }
-                            digitDatas[n].Add(dInputs[n]);
                         }
-                        bufferNeedClearing = false;
+                        getGeneratedFunction();
+                        calculateFunctions();
+                        doPID();
+                        sendOutputs();
+                        calculateTotalizer();
+                        if (ioModule.GetType() == typeof(BasicSimulatorIO))
+                        {
+                            calculateSimDisturbance();
+                        }
+                        bool[] dInputs = ioModule.getDigitalInputs();
+                        if (dInputs != null)
+                        {
+                            for (int n = 0; n < 6; n++)
+                            {
+                                if (n == digitDatas.Count())
+                                {
+                                    digitDatas.Add(new List<bool>());
+                                }
+                                digitDatas[n].Add(dInputs[n]);
+                            }
+                            bufferNeedClearing = false;
+                        }
                     }
                 }
             }
