@@ -103,6 +103,29 @@ namespace Tests
             co.ClearTask();
         }
 
+        [Fact]
+        public void AFinitePulseTrainKeepsItsCountWhenItsFrequencyChangesWhileRunning()
+        {
+            CITask ci = new CITask();
+            double count;
+            Assert.Equal(0, ci.CreateChannels("Dev0/Ci0", CounterMeasurement.CountEdges));
+            Assert.Equal(0, ci.Start());
+
+            // 50 pulses, restarted at 1 kHz: at most 100 in all, not 1 kHz without end.
+            COTask co = new COTask();
+            uint written;
+            Assert.Equal(0, co.CreateChannels("Dev0/Co0", RateGenerationType.Frequency));
+            co.Channel.CO.Pulse.Count = 50;
+            Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 2000, 0.5 } }, out written));
+            Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 1000, 0.5 } }, out written));
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(0, ci.Read1Chan1SampF64(1, out count));
+            Stop(ci);
+            Stop(co);
+
+            Assert.InRange(count, 50, 100);
+        }
+
         [Theory]
         [InlineData(CounterMeasurement.Frequency)]
         [InlineData(CounterMeasurement.Period)]

@@ -1307,13 +1307,13 @@ namespace EvbeTix
                      double dutyCycle = this.dataBufferOutXfer[i, 2];
                      int idleState = (int)this.dataBufferOutXfer[i, 3];
                      double initialDelay = this.dataBufferOutXfer[i, 7];
-                     int pulseOptions = 0;
+                     int pulseOptions = (int)this.dataBufferOutXfer[i, 9];
 
                      this.ulSynchronizer.PulseOutStart(this.deviceID,
                                                           this.channelInfoList[i].Channel,
                                                           ref frequency,
                                                           ref dutyCycle,
-                                                          0, ref initialDelay,
+                                                          (uint)this.dataBufferOutXfer[i, 8], ref initialDelay,
                                                           idleState,
                                                           pulseOptions);
 
