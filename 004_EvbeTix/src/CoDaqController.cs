@@ -548,23 +548,25 @@ namespace EvbeTix
 
                   uint pulseCount = (uint)this.dataBufferOutXfer[i, 8];
 
-                  // A trigger is armed only for pulse outputs that have a trigger configured. Its
-                  // result is overwritten by PulseOutStart, so only the start call decides the
-                  // error code.
+                  // A trigger is armed only for pulse outputs that have a trigger configured. If
+                  // it cannot be armed, the output is not started and its error is kept.
                   if ((this.m_triggerMode == TriggerMode.Basic && this.m_basicTrigger.Type != BasicTriggerType.None) ||
                      (this.m_triggerMode == TriggerMode.Gated && this.m_gatedTrigger.Type != GatedTriggerType.None))
                   {
                      this.ErrorCode = this.SetTrigger();
                   }
 
-                  this.ErrorCode = this.ulSynchronizer.PulseOutStart(this.deviceID,
-                                                      this.channelInfoList[i].Channel,
-                                                      ref frequency,
-                                                      ref dutyCycle,
-                                                      pulseCount,
-                                                      ref initialDelay,
-                                                      idleState,
-                                                      pulseOptions);
+                  if (this.ErrorCode == 0)
+                  {
+                     this.ErrorCode = this.ulSynchronizer.PulseOutStart(this.deviceID,
+                                                         this.channelInfoList[i].Channel,
+                                                         ref frequency,
+                                                         ref dutyCycle,
+                                                         pulseCount,
+                                                         ref initialDelay,
+                                                         idleState,
+                                                         pulseOptions);
+                  }
                }
                if (this.ErrorCode != 0)
                {
