@@ -1399,10 +1399,10 @@ namespace EvbeTix
 
          int chipsetBaseAddress = 0;
 
-         if (this.singleScanData2 == null)
+         if (this.singleScanData2 == null || this.singleScanData2.GetLength(0) != this.channelCount)
          {
-            // The buffer is allocated once. If the channel count grows after this, indexing it
-            // will fail.
+            // The buffer is reallocated whenever the channel count changes, so row i always
+            // matches channel i.
             this.singleScanData2 = new float[this.channelCount, 7];
          }
 
