@@ -1421,9 +1421,12 @@ namespace EvbeTix
                // configure to divide by 4 control code first
                do
                {
-                  // Single updates always use the device base clock and ignore any external clock
-                  // rate.
-                  divideCode = (float)Math.Max(4, Math.Round(this.functionInfo.baseClock /
+                  // Single updates use the device base clock, or the external clock rate when one
+                  // is set, as the counter source below does. An external clock cannot be
+                  // divided, so it takes one pass.
+                  divideCode = (float)Math.Max(4, Math.Round(
+                     ((this.channelInfoList[i].ExtendedCoInfo.ExternalClockRate == 0) ? this.functionInfo.baseClock :
+                     this.channelInfoList[i].ExtendedCoInfo.ExternalClockRate) /
                      (Math.Pow(10, this.singleScanData2[i, 6]) * this.singleScanData2[i, 1])));
 
                   if (this.singleScanData2[i, 3] == 0)
@@ -1450,8 +1453,9 @@ namespace EvbeTix
                   }
                   this.singleScanData2[i, 6]++; // establish divide ratio
 
-               } while (this.singleScanData2[i, 4] > this.functionInfo.maxCount ||
-                        this.singleScanData2[i, 5] > this.functionInfo.maxCount);
+               } while (this.channelInfoList[i].ExtendedCoInfo.ExternalClockRate == 0 &&
+                        (this.singleScanData2[i, 4] > this.functionInfo.maxCount ||
+                        this.singleScanData2[i, 5] > this.functionInfo.maxCount));
             }
          }
 
