@@ -1475,7 +1475,9 @@ namespace EvbeTix
                if (this.channelInfoList[i].ExtendedCoInfo.ExternalClockRate == 0)
                {
                   // CONFIGURE COUNTER SOURCE AND MODE...
-                  int divideCode = 11;
+                  // As in Start, 10 plus column 6 selects the onboard source divided as the counts
+                  // above were computed.
+                  int divideCode = 10 + (int)this.singleScanData2[i, 6];
                   this.ErrorCode = this.ulSynchronizer.Config9513(this.deviceID,
                                                                   this.channelInfoList[i].Channel,
                                                                   divideCode,
