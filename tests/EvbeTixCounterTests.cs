@@ -126,6 +126,26 @@ namespace Tests
             Assert.InRange(count, 50, 100);
         }
 
+        [Fact]
+        public void APulseStartedOnTheControllerBeforeAnyWriteRuns()
+        {
+            CITask ci = new CITask();
+            double count;
+            Assert.Equal(0, ci.CreateChannels("Dev0/Ci0", CounterMeasurement.CountEdges));
+            Assert.Equal(0, ci.Start());
+            COTask co = new COTask();
+            Assert.Equal(0, co.CreateChannels("Dev0/Co0", RateGenerationType.Frequency));
+            co.Controller.PulseOutStart(0, 1000, 0.5);
+            Assert.Equal(0, co.Controller.ErrorCode);
+            System.Threading.Thread.Sleep(200);
+            Assert.Equal(0, ci.Read1Chan1SampF64(1, out count));
+            CbwApi.Instance.PulseOutStop(0, 0);
+            Stop(ci);
+            co.ClearTask();
+
+            Assert.InRange(count, 150, 300);
+        }
+
         [Theory]
         [InlineData(CounterMeasurement.Frequency)]
         [InlineData(CounterMeasurement.Period)]

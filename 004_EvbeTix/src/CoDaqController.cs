@@ -812,8 +812,9 @@ namespace EvbeTix
             return;
          }
 
-         // Only bit 0 of the stored state is used as the idle level.
-         int idleState = (int)this.dataBufferOutXfer[index, 3] & 1;
+         // Only bit 0 of the channel's idle state is used as the idle level. It is taken from
+         // the channel, as the scan's transfer buffer is null before any scan.
+         int idleState = (int)this.channelInfoList[index].ExtendedCoInfo.PulseIdleState & 1;
          double intialDelay = 0;
          int pulseOptions = 0;
          this.ErrorCode = this.ulSynchronizer.PulseOutStart(this.deviceID, channelNumber,
