@@ -237,6 +237,30 @@ namespace Tests
             Assert.Equal(-18, last);
         }
 
+        [Theory]
+        [InlineData("Dev0/Ci1", "Dev0/Ci1")]
+        public void CountersAddedInTwoCallsAreScannedInTheOrderFirstAdded(string first, string second)
+        {
+            CITask ci = new CITask();
+            double[] data;
+            int channels, samples;
+            WritePortB(0);
+            Assert.Equal(0, ci.CreateChannels(first, CounterMeasurement.CountEdges));
+            Assert.Equal(0, ci.CreateChannels(second, CounterMeasurement.CountEdges));
+            Assert.Equal(0, ci.SetTiming(SampleMode.FiniteSamples, 10, 10, ClockSource.OnboardClock));
+            Assert.Equal(0, ci.Start());
+            WritePortB(Enumerable.Repeat(new byte[] { 1, 0 }, 10).SelectMany(pulse => pulse).ToArray());
+            Assert.Equal(0, ci.ReadNChanNSamp1DF64(10, 20, out data, out channels, out samples));
+            Stop(ci);
+
+            // Ci1 counts the 10 pulses on line 0 of FirstPortB, Ci0 (no pulse output) none.
+            int expected = first == second ? 1 : 2;
+            Assert.Equal(expected, channels);
+            Assert.Equal(expected * 10, data.Length);
+            Assert.Equal(10, data[9] - data[0]);
+            Assert.All(data.Skip(10), count => Assert.Equal(data[10], count));
+        }
+
         [Fact]
         public void CounterMistakesAnswerTheCodesOwnErrors()
         {

@@ -168,10 +168,11 @@ namespace EvbeTix
                         // the timing mode of all of the channels.
                         
                         measurementTypeArray[relativeChannel] = CounterMeasurement;
-                        // Records the position in which the caller added each channel, counted
-                        // across all calls. Reads use it to place each channel's samples in the
-                        // output.
-                        channelOrderArray[relativeChannel] = channelOrder++;
+                        // Records the position in which the caller first added each channel,
+                        // counted across all calls. A channel added again keeps its position.
+                        // Reads use it to place each channel's samples in the output.
+                        if (channelOrderArray[relativeChannel] == -1)
+                            channelOrderArray[relativeChannel] = channelOrder++;
 					} // End of foreach
 
 					if (m_errorInfo.ErrorCode == EvbeTix.ErrorInfo.ErrorCode.NoErrors)
