@@ -238,6 +238,7 @@ namespace Tests
         }
 
         [Theory]
+        [InlineData("Dev0/Ci1", "Dev0/Ci0")]
         [InlineData("Dev0/Ci1", "Dev0/Ci1")]
         public void CountersAddedInTwoCallsAreScannedInTheOrderFirstAdded(string first, string second)
         {
@@ -253,11 +254,12 @@ namespace Tests
             Assert.Equal(0, ci.ReadNChanNSamp1DF64(10, 20, out data, out channels, out samples));
             Stop(ci);
 
-            // Ci1 counts the 10 pulses on line 0 of FirstPortB, Ci0 (no pulse output) none.
+            // Ci1 counts the 10 pulses on line 0 of FirstPortB, Ci0 (no pulse output) none; the
+            // 32-bit counts go on from earlier jobs.
             int expected = first == second ? 1 : 2;
             Assert.Equal(expected, channels);
             Assert.Equal(expected * 10, data.Length);
-            Assert.Equal(10, data[9] - data[0]);
+            Assert.Equal(10u, (uint)data[9] - (uint)data[0]);
             Assert.All(data.Skip(10), count => Assert.Equal(data[10], count));
         }
 

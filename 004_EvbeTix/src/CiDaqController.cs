@@ -1359,6 +1359,9 @@ namespace EvbeTix
                   // The measurement type is reloaded per channel here, so mixed types in one block
                   // are each decoded by their own type.
                   counterMeasurement = channelInfoList[i].ExtendedCiInfo.MeasurementType;
+                  // The buffer holds each scan's counters by number from firstChannel, while the
+                  // list keeps the order they were added, so each entry reads its own counter.
+                  int position = channelInfoList[i].Channel - firstChannel;
 
                   tickSize = GetTickSize(channelInfoList[i]);
 
@@ -1370,35 +1373,35 @@ namespace EvbeTix
                           double temp = 0;
                           if (channelInfoList[i].ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hz)
                           {
-                              temp = localMemBuffer[j * channelCount + i] * tickSize;
+                              temp = localMemBuffer[j * channelCount + position] * tickSize;
                               scanData[i, j] = 1 / temp;
                           }
                           else
-                              scanData[i, j] = localMemBuffer[j * channelCount + i];
+                              scanData[i, j] = localMemBuffer[j * channelCount + position];
                       }
                       else if (counterMeasurement == CounterMeasurement.Period)
                       {
                           if (channelInfoList[i].ExtendedCiInfo.PeriodUnits == PeriodUnits.Seconds)
                           {
-                              scanData[i, j] = localMemBuffer[j * channelCount + i] * tickSize;
+                              scanData[i, j] = localMemBuffer[j * channelCount + position] * tickSize;
                           }
                       }
                       else if (counterMeasurement == CounterMeasurement.PulseWidth)
                       {
                           if (channelInfoList[i].ExtendedCiInfo.PulseWidthUnits == PulseWidthUnits.Seconds)
                           {
-                              scanData[i, j] = localMemBuffer[j * channelCount + i] * tickSize;
+                              scanData[i, j] = localMemBuffer[j * channelCount + position] * tickSize;
                           }
                       }
                       else if (counterMeasurement == CounterMeasurement.Timing)
                       {
                           if (channelInfoList[i].ExtendedCiInfo.TimingModeUnits == TimingModeUnits.Ticks)
                           {
-                              scanData[i, j] = localMemBuffer[j * channelCount + i];
+                              scanData[i, j] = localMemBuffer[j * channelCount + position];
                           }
                           else if (channelInfoList[i].ExtendedCiInfo.TimingModeUnits == TimingModeUnits.Seconds)
                           {
-                              scanData[i, j] = localMemBuffer[j * channelCount + i] * tickSize;
+                              scanData[i, j] = localMemBuffer[j * channelCount + position] * tickSize;
                           }
                       }
                       else if (counterMeasurement == CounterMeasurement.Encoder)
@@ -1409,11 +1412,11 @@ namespace EvbeTix
                               // as a signed count, so positions below zero come out negative.
                               if (channelInfoList[i].ExtendedCiInfo.DataFormat == EncoderDataFormat.Unsigned)
                               {
-                                  scanData[i, j] = localMemBuffer[j * channelCount + i];
+                                  scanData[i, j] = localMemBuffer[j * channelCount + position];
                               }
                               else
                               {
-                                  scanData[i, j] = (Int32)localMemBuffer[j * channelCount + i];
+                                  scanData[i, j] = (Int32)localMemBuffer[j * channelCount + position];
                               }
                           }
                           else
@@ -1422,18 +1425,18 @@ namespace EvbeTix
                                 (channelInfoList[i].ExtendedCiInfo.EncoderUnits == EncoderUnits.Radians))
                               {
                                   scanData[i, j] =
-                                      GetEncoderAngle(channelInfoList[i], m_encoderAngleReference[i], (Int32)localMemBuffer[j * channelCount + i]);
+                                      GetEncoderAngle(channelInfoList[i], m_encoderAngleReference[i], (Int32)localMemBuffer[j * channelCount + position]);
 
                               }
                               else // must be linear
                               {
-                                  scanData[i, j] = GetEncoderLinearDistance(channelInfoList[i], (Int32)localMemBuffer[j * channelCount + i]);
+                                  scanData[i, j] = GetEncoderLinearDistance(channelInfoList[i], (Int32)localMemBuffer[j * channelCount + position]);
                               }
                           }                          
                       }
                       else
                       {
-                          m_currentULCount[i] = (Int32)localMemBuffer[j * channelCount + i];
+                          m_currentULCount[i] = (Int32)localMemBuffer[j * channelCount + position];
                           scanData[i, j] = GetVirtualCount(counterIndex, functionInfo, m_currentULCount[counterIndex], m_previousULCount[counterIndex]);
                           m_previousULCount[i] = m_currentULCount[i];
 
