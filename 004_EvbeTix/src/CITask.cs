@@ -626,7 +626,10 @@ namespace EvbeTix
 
 			if (Data != null)
 			{
-				NumberOfChannels = m_channel.ActiveChannelsArray.Length;
+				// The data holds the task's valid channels, from every CreateChannels call and
+				// without filler channels.
+				NumberOfChannels = m_taskController.ChannelInfoList.FindAll(
+					delegate(GalsarenDaq.ChannelInfo channelInfo) { return channelInfo.Valid; }).Count;
 
 				// This is integer division, so a partial sample set is not counted as an acquired
 				// sample per channel.
@@ -726,9 +729,9 @@ namespace EvbeTix
 					Data[i] = (UInt32) temporaryData[i];
 				} // end of for
 
-				// The channel count here includes filler channels, while the data holds only valid
-				// channels in the on-demand path.
-				NumberOfChannels = m_taskController.ChannelInfoList.Count;
+				// The data holds only valid channels, so filler channels are not counted.
+				NumberOfChannels = m_taskController.ChannelInfoList.FindAll(
+					delegate(GalsarenDaq.ChannelInfo channelInfo) { return channelInfo.Valid; }).Count;
 
 				SamplesPerChannelAcquired = Data.Length / NumberOfChannels;
 			} // end of if
@@ -943,7 +946,7 @@ namespace EvbeTix
 							numberOfSamplesToRead = m_taskController.NumberOfScans - m_taskController.CurrentReadPosition;
 						} // end of if
 
-						Data = new double[rawNumberOfChannels * numberOfSamplesToRead];
+						Data = new double[numberOfActiveChannels * numberOfSamplesToRead];
 					} // end of if (m_taskController.NumberOfScans != m_taskController.CurrentReadPosition)
 					else
 					{
@@ -990,7 +993,7 @@ namespace EvbeTix
 							tempData2 = new double[rawNumberOfChannels, localSamplesToRead];
 						} // end of if
 
-						Data = new double[rawNumberOfChannels * numberOfSamplesToRead];
+						Data = new double[numberOfActiveChannels * numberOfSamplesToRead];
 					} // end of if (SamplesPerChannel == -1 && (m_sampleMode == SampleMode.ContinuousSamples ||
 						// (m_sampleMode == SampleMode.Finite && Read.ReadAllAvailableData)))
 					else if (availableSamples > (numberOfSamplesToRead - samplesReadCounter))
@@ -1007,7 +1010,7 @@ namespace EvbeTix
 
 					if (Timeout == 0 && numberOfSamplesToRead != availableSamples)
 					{
-						Data = new double[rawNumberOfChannels * availableSamples];
+						Data = new double[numberOfActiveChannels * availableSamples];
 						timeout = true; // used here to indicate timeout error.
 
 					} // end of if (Timeout == 0 && numberOfSamplesToRead != availableSamples)
@@ -1090,7 +1093,7 @@ namespace EvbeTix
 
 							if (samplesReadCounter < numberOfSamplesToRead)
 							{
-								Data = ShiftData(Data, rawNumberOfChannels, samplesReadCounter);
+								Data = ShiftData(Data, numberOfActiveChannels, samplesReadCounter);
 							} // end of if (samples_read_counter < NumberOfSamplesToRead)
 
 							break;
@@ -1110,7 +1113,7 @@ namespace EvbeTix
 
 							if (samplesReadCounter < numberOfSamplesToRead)
 							{
-								Data = ShiftData(Data, rawNumberOfChannels, samplesReadCounter); // clean up any residual extra data that was collected
+								Data = ShiftData(Data, numberOfActiveChannels, samplesReadCounter); // clean up any residual extra data that was collected
 							} // end of if
 						} // end of if (time_lapsed >= Timeout * 1000)
 					} // end of if (Timeout > 0)
@@ -1120,7 +1123,7 @@ namespace EvbeTix
 					// scan cannot hang the read.
 					if (m_taskController.Status != GalsarenDaq.Status.Running && availableSamples == 0)
 					{
-						Data = ShiftData(Data, rawNumberOfChannels, samplesReadCounter); // clean up any residual extra data that was collected
+						Data = ShiftData(Data, numberOfActiveChannels, samplesReadCounter); // clean up any residual extra data that was collected
 						break;
 					} // end of if (m_taskController.Status != MccDaq.Status.Running &&
 						// availableSamples == 0)
