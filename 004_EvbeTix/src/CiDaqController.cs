@@ -1026,13 +1026,16 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  // The buffer holds each scan's counters by number from firstChannel, while the
+                  // list keeps the order they were added, so each entry reads its own counter.
+                  int position = channelInfoList[i].Channel - firstChannel;
                   // Frequency and period are differences between the same channel in successive
                   // scans, so the first scan yields no output.
                   if (scanIndex >= channelCount)
                   {
                      // The difference is taken before the cast, so a counter wrap between scans
                      // still gives the right positive difference.
-                     data = (Int32)(pMemHandle[scanIndex] - pMemHandle[scanIndex - channelCount]);
+                     data = (Int32)(pMemHandle[scanIndex - i + position] - pMemHandle[scanIndex - i + position - channelCount]);
                      if (channelInfoList[i].ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hz)
                         scanData[count] = (float)(daqScanRate * data);
                      else
@@ -1048,9 +1051,10 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  int position = channelInfoList[i].Channel - firstChannel;
                   if (scanIndex >= channelCount)
                   {
-                     data = (Int32)(pMemHandle[scanIndex] - pMemHandle[scanIndex - channelCount]);
+                     data = (Int32)(pMemHandle[scanIndex - i + position] - pMemHandle[scanIndex - i + position - channelCount]);
                      if (channelInfoList[i].ExtendedCiInfo.PeriodUnits == PeriodUnits.Seconds)
                         scanData[count] = 1f / (daqScanRate * data);
                      else
@@ -1065,14 +1069,15 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  int position = channelInfoList[i].Channel - firstChannel;
                   // Only channel 0, and channel 2 when there are four channels, produce encoder
                   // output. The other slots are skipped in the buffer but still advance the index.
-                  if (i == 0 || (channelCount == 4 && i == 2))
+                  if (position == 0 || (channelCount == 4 && position == 2))
                   {
                      if (channelInfoList[i].ExtendedCiInfo.EncoderUnits == EncoderUnits.Ticks)
-                        scanData[count] = (float)pMemHandle[scanIndex];
+                        scanData[count] = (float)pMemHandle[scanIndex - i + position];
                      else
-                        scanData[count] = (float)GetEncoderAngle(channelInfoList[i], m_encoderAngleReference[i], pMemHandle[scanIndex]);
+                        scanData[count] = (float)GetEncoderAngle(channelInfoList[i], m_encoderAngleReference[i], pMemHandle[scanIndex - i + position]);
                      count++;
                   }
                   if (++scanIndex >= totalCount)
@@ -1083,8 +1088,9 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  int position = channelInfoList[i].Channel - firstChannel;
                   channelInfo = channelInfoList[i];
-                  m_currentULCount[i] = pMemHandle[scanIndex];
+                  m_currentULCount[i] = pMemHandle[scanIndex - i + position];
                   scanData[channelInfo.DataIndex] = GetVirtualCount(i, functionInfo, m_currentULCount[i], m_previousULCount[i]);
                   m_previousULCount[i] = m_currentULCount[i];
                   if (++scanIndex >= totalCount)
@@ -1139,9 +1145,12 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  // The buffer holds each scan's counters by number from firstChannel, while the
+                  // list keeps the order they were added, so each entry reads its own counter.
+                  int position = channelInfoList[i].Channel - firstChannel;
                   if (scanIndex >= channelCount)
                   {
-                     data = (Int32)(pMemHandle[scanIndex] - pMemHandle[scanIndex - channelCount]);
+                     data = (Int32)(pMemHandle[scanIndex - i + position] - pMemHandle[scanIndex - i + position - channelCount]);
                      if (channelInfoList[i].ExtendedCiInfo.FrequencyUnits == FrequencyUnits.Hz)
                         scanData[count] = daqScanRate * data;
                      else
@@ -1156,9 +1165,10 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  int position = channelInfoList[i].Channel - firstChannel;
                   if (scanIndex >= channelCount)
                   {
-                     data = (Int32)(pMemHandle[scanIndex] - pMemHandle[scanIndex - channelCount]);
+                     data = (Int32)(pMemHandle[scanIndex - i + position] - pMemHandle[scanIndex - i + position - channelCount]);
                      if (channelInfoList[i].ExtendedCiInfo.PeriodUnits == PeriodUnits.Seconds)
                         scanData[count] = 1.0 / (daqScanRate * data);
                      else
@@ -1173,12 +1183,13 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
-                  if (i == 0 || (channelCount == 4 && i == 2))
+                  int position = channelInfoList[i].Channel - firstChannel;
+                  if (position == 0 || (channelCount == 4 && position == 2))
                   {
                      if (channelInfoList[i].ExtendedCiInfo.EncoderUnits == EncoderUnits.Ticks)
-                        scanData[count] = pMemHandle[scanIndex];
+                        scanData[count] = pMemHandle[scanIndex - i + position];
                      else
-                        scanData[count] = GetEncoderAngle(channelInfoList[i], m_encoderAngleReference[i], pMemHandle[scanIndex]);
+                        scanData[count] = GetEncoderAngle(channelInfoList[i], m_encoderAngleReference[i], pMemHandle[scanIndex - i + position]);
                      count++;
                   }
                   if (++scanIndex >= totalCount)
@@ -1189,12 +1200,13 @@ namespace EvbeTix
             {
                for (int i = 0; i < channelCount; i++)
                {
+                  int position = channelInfoList[i].Channel - firstChannel;
                   channelInfo = channelInfoList[i];
                   if (counterMeasurement == CounterMeasurement.Encoder)
                      scanData[channelInfo.DataIndex] = pMemHandle[scanIndex];
                   else
                   {
-                     addData = pMemHandle[scanIndex];
+                     addData = pMemHandle[scanIndex - i + position];
                      m_currentULCount[i] = addData;
                      scanData[channelInfo.DataIndex] = GetVirtualCount(i, functionInfo, m_currentULCount[i], m_previousULCount[i]);
                      m_previousULCount[i] = m_currentULCount[i];
@@ -1266,6 +1278,9 @@ namespace EvbeTix
                    // process only the selected counters
                    if (i == counterIndex)
                    {
+                        // The buffer holds each scan's counters by number from firstChannel, while the
+                        // list keeps the order they were added, so each entry reads its own counter.
+                        int position = channelInfoList[i].Channel - firstChannel;
                         tickSize = GetTickSize(channelInfoList[i]);
                       for (int j = 0; j < numberOfScans; j++)
                       {
@@ -1276,18 +1291,18 @@ namespace EvbeTix
                           {
                               // Frequency in Hz is the inverse of the measured time: ticks times
                               // the tick size. Tick units return the raw tick count.
-                              temp = (float)(localMemBuffer[j * channelCount + i] * tickSize);
+                              temp = (float)(localMemBuffer[j * channelCount + position] * tickSize);
                               scanData[i, j] = 1 / temp;
                           }
                           else
-                              scanData[i, j] = localMemBuffer[j * channelCount + i];
+                              scanData[i, j] = localMemBuffer[j * channelCount + position];
                        }
                        else if (counterMeasurement == CounterMeasurement.Period)
                        {
                            if (channelInfoList[i].ExtendedCiInfo.PeriodUnits == PeriodUnits.Seconds)
                            {
                                tickSize =  GetTickSize(channelInfoList[i]);
-                               scanData[i, j] = (float)(localMemBuffer[j * channelCount + i] * tickSize);
+                               scanData[i, j] = (float)(localMemBuffer[j * channelCount + position] * tickSize);
                            }         
                        }
                        else if (counterMeasurement == CounterMeasurement.PulseWidth)
@@ -1295,13 +1310,13 @@ namespace EvbeTix
                            if (channelInfoList[i].ExtendedCiInfo.PulseWidthUnits == PulseWidthUnits.Seconds)
                            {
                                tickSize = GetTickSize(channelInfoList[i]);
-                               scanData[i, j] = (float)(localMemBuffer[j * channelCount + i] * tickSize);
+                               scanData[i, j] = (float)(localMemBuffer[j * channelCount + position] * tickSize);
                            }
                        }
                        else
                        {
-                           m_currentULCount[i] = localMemBuffer[j * channelCount + i];
-                           scanData[i, j] = GetVirtualCount(processedIndex, functionInfo, m_currentULCount[processedIndex], m_previousULCount[processedIndex]);
+                           m_currentULCount[i] = localMemBuffer[j * channelCount + position];
+                           scanData[i, j] = GetVirtualCount(i, functionInfo, m_currentULCount[i], m_previousULCount[i]);
                            m_previousULCount[i] = m_currentULCount[i];
                        }
                       }
