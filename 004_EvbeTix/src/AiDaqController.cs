@@ -1928,7 +1928,7 @@ namespace EvbeTix
             return dataValue;
         }
         else if ( this.dataFormat == DataFormat.Scaled ) {
-            if ( channelInfo.ExtendedAioInfo.MeasurementType == AnalogMeasurementType.Current && channelInfo.Scale != (Int32)MccBoard.Usb2001gendef.BoardType ) {
+            if ( channelInfo.ExtendedAioInfo.MeasurementType == AnalogMeasurementType.Current && this.deviceType != (Int32)MccBoard.Usb2001gendef.BoardType ) {
                 // Current values are scaled and then divided by 1000.
                 return (Single)((channelInfo.UpperLimit - channelInfo.LowerLimit)*sampleData/functionInfo.maxCount + channelInfo.LowerLimit)/1000.0f;
             }
