@@ -1174,7 +1174,8 @@ namespace EvbeTix
                 {
                     ulSynchronizer.StopBackground(deviceID, functionType);
                     this.scanRate = scanRate;
-                    daqScanRate = (int)Math.Round(this.scanRate);
+                    // A scan started in hi-res mode keeps that option, so its rate goes in thousandths.
+                    daqScanRate = (options & GalsarenDaq.Options.HiResRate) != 0 ? (int)(1000 * this.scanRate) : (int)Math.Round(this.scanRate);
                     ErrorCode = ulSynchronizer.AoScan(deviceID, firstChannel, lastChannel, totalCount, ref daqScanRate, channelInfoList[0].Scale, memory.Handle, options);
                     // Error 22 from the restart is reported as 3134. Other errors are left in
                     // ErrorCode and the method carries on.
