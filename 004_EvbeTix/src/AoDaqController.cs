@@ -428,7 +428,7 @@ namespace EvbeTix
                     options = options | GalsarenDaq.Options.HiResRate;
                     // Hi-res mode passes the rate in thousandths. For example, 12.5 Hz is sent as
                     // 12500 and is divided back after AoScan returns.
-                    daqScanRate = (int)(1000 * scanRate);
+                    daqScanRate = (int)(1000 * this.scanRate);
                 }
 
                 ulSynchronizer.StopBackground(deviceID, functionType);
