@@ -425,7 +425,7 @@ namespace EvbeTix
                     options |= GalsarenDaq.Options.HiResRate;
                     // In high-resolution mode the rate is passed in thousandths, for example 12.5
                     // becomes 12500. It is converted back after the call.
-                    daqScanRate = (int)(1000 * scanRate);
+                    daqScanRate = (int)(1000 * this.scanRate);
                 }
                 //---------------------------------------------------------------------------------
 
