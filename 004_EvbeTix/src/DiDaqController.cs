@@ -306,7 +306,7 @@ namespace EvbeTix
                     if ((hiResRateAvailable == true))
                     {
                         options |= GalsarenDaq.Options.HiResRate;
-                        daqScanRate = (int)(scanRate * 1000);
+                        daqScanRate = (int)(this.scanRate * 1000);
                     }
 					//perform the scan
 					ErrorCode = ulSynchronizer.DiScan(deviceID, channelInfoList[0].Channel, totalCount, ref daqScanRate, memory.Handle, options);
@@ -334,7 +334,7 @@ namespace EvbeTix
                     if (hiResRateAvailable == false)
                         m_intervalTicks = 1.0 / (double)daqScanRate;
                     else
-                        m_intervalTicks = 1.0 / (double)scanRate;
+                        m_intervalTicks = 1.0 / (double)this.scanRate;
 					m_lastScanTime = m_sampleScanTime;
 					scanRate = this.scanRate;
 					ErrorCode = ulSynchronizer.GetStatus(deviceID, ref status, ref currentCount, ref currentIndex, this.functionType);
