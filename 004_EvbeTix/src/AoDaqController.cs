@@ -443,7 +443,7 @@ namespace EvbeTix
                 // A continuous scan fails with 3133 when the first block per channel is smaller
                 // than the minimum block the device needs for this rate. The mutex and the
                 // non-streamed setting are given back on this path.
-                this.m_minimumInitialWriteCount = DaqDevInfoApi.Instance.GetScanRateBlocksize((ushort)this.deviceType, channelInfoList.Count, scanCount, scanRate, er);
+                this.m_minimumInitialWriteCount = DaqDevInfoApi.Instance.GetScanRateBlocksize((ushort)this.deviceType, channelInfoList.Count, scanCount, this.scanRate, er);
                 if (!this.m_finiteScan && this.m_minimumInitialWriteCount > 0 && (this.m_firstWriteBlockSize / this.channelInfoList.Count) < this.m_minimumInitialWriteCount)
                 {
                     ErrorCode = 3133;

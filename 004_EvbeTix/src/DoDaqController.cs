@@ -430,7 +430,7 @@ namespace EvbeTix
                 //---------------------------------------------------------------------------------
 
                 double scanRateBlocksizeConstant = .01;
-                m_minimumInitialWriteCount = DaqDevInfoApi.Instance.GetScanRateBlocksize(deviceType, channelInfoList.Count, totalCount, scanRate, scanRateBlocksizeConstant);
+                m_minimumInitialWriteCount = DaqDevInfoApi.Instance.GetScanRateBlocksize(deviceType, channelInfoList.Count, totalCount, this.scanRate, scanRateBlocksizeConstant);
                 // A continuous scan whose first block is smaller than the minimum the device needs
                 // at this rate is refused before anything starts.
                 if (!m_finiteScan && m_minimumInitialWriteCount > 0 && m_firstWriteBlockSize < m_minimumInitialWriteCount)
