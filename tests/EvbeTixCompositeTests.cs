@@ -186,9 +186,38 @@ namespace Tests
             Assert.Equal(0, task.CreateCIChannels("Dev1/Ci0", CounterMeasurement.CountEdges));
             task.Channel.CI.CountEdges.InitialCount = 1000;
             Assert.Equal(0, task.CreateCIChannels("Dev1/Ci1", CounterMeasurement.CountEdges));
-            task.Controller.SingleIO(scan, 1, out timedOut);
+            task.Controller.SingleIO(scan, 1000, out timedOut);
             task.ClearTask();
             Assert.Equal(new float[] { 1000, 0 }, scan);
+        }
+
+        [Fact]
+        public void ASingleCompositeScanWhoseStartTriggerNeverComesEndsAtItsTimeout()
+        {
+            DOTask port = new DOTask();
+            uint written;
+            bool timedOut;
+            Assert.Equal(0, port.CreateChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines));
+            Assert.Equal(0, port.WriteNChanNSamp2DU8Port(10, true, new byte[,] { { 0 } }, out written));
+            CompITask task = new CompITask();
+            Assert.Equal(0, task.CreateDIChannels("Dev1/FirstPortA", LineGroupingType.OneChannelForAllLines));
+            Assert.Equal(0, task.SetTiming(SampleMode.FiniteSamples, 10, 1000, ClockSource.OnboardClock));
+            Assert.Equal(0, task.SetCompositeStartTriggerDigitalPattern("Dev1/FirstPortA", DigitalPatternTriggerSense.EqualPattern, 0xA5, 0, 0));
+
+            // The start pattern comes only if the call is still waiting after 3 s.
+            ManualResetEvent returned = new ManualResetEvent(false);
+            Thread late = new Thread(() => { if (!returned.WaitOne(3000)) port.WriteNChanNSamp2DU8Port(10, true, new byte[,] { { 0xA5 } }, out written); });
+            late.Start();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            task.Controller.SingleIO(new float[1], 200, out timedOut);
+            long elapsed = watch.ElapsedMilliseconds;
+            returned.Set();
+            late.Join();
+            task.ClearTask();
+            Assert.Equal(0, port.WriteNChanNSamp2DU8Port(10, true, new byte[,] { { 0 } }, out written));
+            port.ClearTask();
+            Assert.True(timedOut);
+            Assert.InRange(elapsed, 200, 2000);
         }
 
         [Fact]

@@ -2707,11 +2707,16 @@ namespace EvbeTix
             // Start takes the mutex again; SingleIO has already acquired it above.
             Start(ref scanrate, 10);
 
-            // spin while loop until scan is complete
-            while ((ScanCount < 10) && (ErrorCode == 0))
+            // spin while loop until scan is complete, or until timeOutValue milliseconds have
+            // passed (0 or less: no limit)
+            m_SingleIoStopWatch.Reset();
+            m_SingleIoStopWatch.Start();
+            while ((ScanCount < 10) && (ErrorCode == 0) && !timedOut)
             {
                 UpdateStatus();
+                timedOut = ScanCount < 10 && timeOutValue > 0 && m_SingleIoStopWatch.ElapsedMilliseconds > timeOutValue;
             }
+            m_SingleIoStopWatch.Stop();
 
             #region added for 4.0.4 to set sampleScanTime at proper place
             m_sampleScanTime = (decimal)System.DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
@@ -2723,7 +2728,7 @@ namespace EvbeTix
             {
                 this.Status = GalsarenDaq.Status.Error;
             }
-            else
+            else if (!timedOut)
             {
                 ScanCount = 0;
 
