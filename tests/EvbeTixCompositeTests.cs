@@ -31,13 +31,15 @@ namespace Tests
             task.ClearTask();
         }
 
-        /// <summary>Reads 5 scans of Dev1/Ai0:1 and the digital channels given.</summary>
-        private static void ReadBack(string digital, out double[] ai, out uint[] di, LineGroupingType grouping = LineGroupingType.OneChannelForAllLines)
+        /// <summary>Reads 5 scans of Dev1/Ai0:1 (Ai0 in the input mode given) and the digital channels given.</summary>
+        private static void ReadBack(string digital, out double[] ai, out uint[] di, LineGroupingType grouping = LineGroupingType.OneChannelForAllLines,
+            AiChannelMode ai0Mode = AiChannelMode.Default)
         {
             CompITask task = new CompITask();
             double[] ci;
             int aiCount, diCount, ciCount, read;
             Assert.Equal(0, task.CreateAIChannels("Dev1/Ai0:1", AnalogMeasurementType.Voltage, -10, 10));
+            task.Controller.ChannelInfoList[0].ExtendedAioInfo.AiChannelMode = ai0Mode;
             Assert.Equal(0, task.CreateDIChannels(digital, grouping));
             Assert.Equal(0, task.SetTiming(SampleMode.FiniteSamples, 5, 1000, ClockSource.OnboardClock));
             Assert.Equal(0, task.Start());
@@ -80,6 +82,19 @@ namespace Tests
             task.ClearTask();
             Assert.InRange(read, 100, 999);
             Assert.All(ai.Skip(read), v => Assert.Equal(-1.5, v, 3));
+        }
+
+        [Fact]
+        public void AnAnalogChannelSetToSingleEndedIsScannedAndReadWithTheOthers()
+        {
+            WriteOutputs(new double[,] { { 1.25, 1.25 }, { -2.0, -2.0 } }, "Dev1/FirstPortA", new uint[,] { { 0x3C, 0x3C } });
+
+            double[] ai;
+            uint[] di;
+            ReadBack("Dev1/FirstPortA", out ai, out di, ai0Mode: AiChannelMode.SingleEnded);
+            Assert.All(ai.Take(5), v => Assert.Equal(1.25, v, 3));
+            Assert.All(ai.Skip(5), v => Assert.Equal(-2.0, v, 3));
+            Assert.All(di, v => Assert.Equal(0x3Cu, v));
         }
 
         [Fact]

@@ -220,8 +220,8 @@ namespace EvbeTix
                         if (channelInfoList[i].Type == GalsarenDaq.ResourceType.AiChannel)
                         {
                             channelNumberWorkingList[channelIndex] = (short)channelInfoList[i].Channel;
-                            // An unset mode falls back to plain single-ended, which is the only
-                            // analog type the later ordering and read loops look for.
+                            // An unset mode falls back to plain single-ended; the later ordering
+                            // and read loops take all three analog types.
                             if (channelInfoList[i].ExtendedAioInfo.AiChannelMode == default(AiChannelMode))
                                 channelTypeWorkingList[channelIndex] = (short)AnalogInputMode.Single;
                             else if (channelInfoList[i].ExtendedAioInfo.AiChannelMode == AiChannelMode.SingleEnded)
@@ -303,7 +303,8 @@ namespace EvbeTix
                 // Add in the analog channels first
                 for (int i = 0; i < channelNumberWorkingList.Count; i++)
                 {
-                    if (channelTypeWorkingList[i] == (short)AnalogInputMode.Single)
+                    if (channelTypeWorkingList[i] == (short)AnalogInputMode.Single || channelTypeWorkingList[i] == (short)AnalogInputMode.SingleRTDEx ||
+                        channelTypeWorkingList[i] == (short)AnalogInputMode.Differential)
                     {
                         channelIndexes[counter] = i;
                         channelNumberArray[counter] = channelNumberWorkingList[i];
@@ -968,7 +969,8 @@ namespace EvbeTix
                 for (int j = 0; j < (int)channelCount; j++)
                 {
                     // for AI channels
-                    if (channelTypeArray[j] == (int)AnalogInputMode.Single)
+                    if (channelTypeArray[j] == (int)AnalogInputMode.Single || channelTypeArray[j] == (int)AnalogInputMode.SingleRTDEx ||
+                        channelTypeArray[j] == (int)AnalogInputMode.Differential)
                     {
                         channelInfo = channelInfos[channelIndexes[j]];
                         if (channelInfo.DataIndex >= 0)
@@ -1372,7 +1374,8 @@ namespace EvbeTix
                     for (int j = 0; j < (int)channelCount; j++)
                     {
                         // for AI channels
-                        if (channelTypeArray[j] == (int)AnalogInputMode.Single)
+                        if (channelTypeArray[j] == (int)AnalogInputMode.Single || channelTypeArray[j] == (int)AnalogInputMode.SingleRTDEx ||
+                            channelTypeArray[j] == (int)AnalogInputMode.Differential)
                         {
                             channelInfo = channelInfos[channelIndexes[j]];
                             if (channelInfo.DataIndex >= 0)
@@ -1573,7 +1576,8 @@ namespace EvbeTix
                     for (int j = 0; j < (int)channelCount; j++)
                     {
                         // for AI channels
-                        if (channelTypeArray[j] == (int)AnalogInputMode.Single)
+                        if (channelTypeArray[j] == (int)AnalogInputMode.Single || channelTypeArray[j] == (int)AnalogInputMode.SingleRTDEx ||
+                            channelTypeArray[j] == (int)AnalogInputMode.Differential)
                         {
                             channelInfo = channelInfos[channelIndexes[j]];
                             if (channelInfo.DataIndex >= 0)
