@@ -1834,14 +1834,14 @@ namespace EvbeTix
                 {
                     scanData[channelInfo.DataIndex, scanNumber] = numTicks;
                 }
-                else if (channelInfoList[channel].ExtendedCiInfo.EncoderUnits == EncoderUnits.Degrees ||
-                        channelInfoList[channel].ExtendedCiInfo.EncoderUnits == EncoderUnits.Radians)
+                else if (channelInfo.ExtendedCiInfo.EncoderUnits == EncoderUnits.Degrees ||
+                        channelInfo.ExtendedCiInfo.EncoderUnits == EncoderUnits.Radians)
                 {
                     scanData[channelInfo.DataIndex, scanNumber] = GetEncoderAngle(channelInfo, m_encoderAngleReference[c], numTicks);
                 }
                 else
                 {
-                    scanData[channelInfo.DataIndex, scanNumber] = GetEncoderLinearDistance(channelInfoList[channel], numTicks);
+                    scanData[channelInfo.DataIndex, scanNumber] = GetEncoderLinearDistance(channelInfo, numTicks);
                 }
             }
             else // countedges, one edge
@@ -1850,7 +1850,7 @@ namespace EvbeTix
                 // through GetVirtualCount.
                 m_currentULCount[c] = numTicks;
                 scanData[channelInfo.DataIndex, scanNumber] =
-                    GetVirtualCount(channel, functionInfo, m_currentULCount[c], m_previousULCount[c]);
+                    GetVirtualCount(c, functionInfo, m_currentULCount[c], m_previousULCount[c]);
 
                 m_previousULCount[c] = m_currentULCount[c];
             }
