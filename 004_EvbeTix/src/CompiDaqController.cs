@@ -1025,11 +1025,27 @@ namespace EvbeTix
                         }
                     }
                     // for low word of counter channels
-                    else if (channelTypeArray[j] == (int)ScanCounterInputMode.Counter || channelTypeArray[j] == (int)ScanCounterInputMode.Priority)
+                    else if (channelTypeArray[j] == (int)ScanCounterInputMode.Quad || channelTypeArray[j] == (int)ScanCounterInputMode.Counter ||
+                        channelTypeArray[j] == (int)ScanCounterInputMode.Priority)
                     {
+                        // The two 32-bit devices scan each counter as one 32-bit sample with no
+                        // high word, so the count is final here.
+                        if (deviceType == Usb3101DeviceType || deviceType == Usb3102DeviceType)
+                        {
+                            channelInfo = channelInfos[channelIndexes[j]];
+                            if (channelInfo.DataIndex >= 0)
+                            {
+                                m_currentULCount[cIndex] = ((int*)lpData16)[scanIndex];
+                                scanData[channelInfo.DataIndex] = (float)GetVirtualCount(cIndex, CompositeFunctionInfoList[3],
+                                    m_currentULCount[cIndex], m_previousULCount[cIndex]);
+                                m_previousULCount[cIndex] = m_currentULCount[cIndex];
+                            }
+                            cIndex++;
+                        }
                         // The low word is held until the high word that follows it in the scan, so
                         // the two entries must stay adjacent and in order.
-                        currentULCount = lpData16[scanIndex];
+                        else
+                            currentULCount = lpData16[scanIndex];
                     }
                     // for high word of counter channels
                     else if (channelTypeArray[j] == (int)ScanCounterInputMode.CounterHiWord || channelTypeArray[j] == (int)ScanCounterInputMode.PriorityCounterHiWord)
