@@ -989,7 +989,8 @@ namespace EvbeTix
                         }
                     }
                     // for DI channels
-                    else if ((channelTypeArray[j] == (int)ScanDigitalInputMode.Byte) || (channelTypeArray[j] == (int)ScanDigitalInputMode.Word))
+                    else if ((channelTypeArray[j] == (int)ScanDigitalInputMode.Nibble) || (channelTypeArray[j] == (int)ScanDigitalInputMode.Byte) ||
+                        (channelTypeArray[j] == (int)ScanDigitalInputMode.Word))
                     {
                         channelInfo = channelInfos[channelIndexes[j]];
 
