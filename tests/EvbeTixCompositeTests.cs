@@ -85,16 +85,25 @@ namespace Tests
         }
 
         [Fact]
-        public void AnAnalogChannelSetToSingleEndedIsScannedAndReadWithTheOthers()
+        public void AnAnalogChannelSetToSingleEndedOrAloneIsReadFromItsOwnInput()
         {
             WriteOutputs(new double[,] { { 1.25, 1.25 }, { -2.0, -2.0 } }, "Dev1/FirstPortA", new uint[,] { { 0x3C, 0x3C } });
 
-            double[] ai;
+            double[] ai, ci;
             uint[] di;
             ReadBack("Dev1/FirstPortA", out ai, out di, ai0Mode: AiChannelMode.SingleEnded);
             Assert.All(ai.Take(5), v => Assert.Equal(1.25, v, 3));
             Assert.All(ai.Skip(5), v => Assert.Equal(-2.0, v, 3));
             Assert.All(di, v => Assert.Equal(0x3Cu, v));
+
+            CompITask task = new CompITask();
+            int aiCount, diCount, ciCount, read;
+            Assert.Equal(0, task.CreateAIChannels("Dev1/Ai1", AnalogMeasurementType.Voltage, -10, 10));
+            Assert.Equal(0, task.SetTiming(SampleMode.FiniteSamples, 5, 1000, ClockSource.OnboardClock));
+            Assert.Equal(0, task.Start());
+            Assert.Equal(0, task.ReadNChanNSamp1D(5, 20, out ai, out aiCount, out di, out diCount, out ci, out ciCount, out read));
+            task.ClearTask();
+            Assert.All(ai, v => Assert.Equal(-2.0, v, 3));
         }
 
         [Fact]

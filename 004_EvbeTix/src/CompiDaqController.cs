@@ -107,8 +107,8 @@ namespace EvbeTix
             channelQueueRequired = true;
             scaleQueueRequired = true;
 
-            // A lone analog channel takes a short path: one single-ended slot at channel number 0,
-            // using the channel's gain.
+            // A lone analog channel takes a short path: one single-ended slot at its own channel
+            // number, using the channel's gain.
             if (channelInfoList.Count == 1 && channelInfoList[0].Type == GalsarenDaq.ResourceType.AiChannel)
             {
                 channelNumberArray = new short[1];
@@ -116,7 +116,7 @@ namespace EvbeTix
                 channelGainArray = new short[1];
                 channelIndexes = new int[1];
                 channelInfos.Clear();
-                channelNumberArray[0] = 0;
+                channelNumberArray[0] = (short)channelInfoList[0].Channel;
                 channelTypeArray[0] = (short)AnalogInputMode.Single;
                 channelGainArray[0] = (short)channelInfoList[0].Scale;
                 channelIndexes[0] = 0;
