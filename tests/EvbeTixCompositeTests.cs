@@ -211,8 +211,10 @@ namespace Tests
             task.Channel.CI.CountEdges.InitialCount = 1000;
             Assert.Equal(0, task.CreateCIChannels("Dev1/Ci1", CounterMeasurement.CountEdges));
             task.Controller.SingleIO(scan, 1000, out timedOut);
+            int error = task.Controller.ErrorCode;
             task.ClearTask();
             Assert.Equal(new float[] { 1000, 0 }, scan);
+            Assert.Equal(0, error);
         }
 
         [Fact]

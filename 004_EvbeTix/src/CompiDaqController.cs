@@ -2753,11 +2753,12 @@ namespace EvbeTix
             {
                 ScanCount = 0;
 
-                // grab the data 
+                // grab the data; each scan is counted before it is read, so the overrun check
+                // sees it acquired
                 for (int i = 0; i < 10; i++)
                 {
-                    GetNextScanData(scanData, ref overrunDummy);
                     ScanCount++;
+                    GetNextScanData(scanData, ref overrunDummy);
                 }
             }
 
