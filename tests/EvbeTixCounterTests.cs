@@ -103,24 +103,33 @@ namespace Tests
             co.ClearTask();
         }
 
-        [Fact]
-        public void AFinitePulseTrainKeepsItsCountWhenItsFrequencyChangesWhileRunning()
+        /// <summary>Counts the pulses on Dev0/Ci0 while the output given starts, and for the time given after it.</summary>
+        private static double PulsesCounted(System.Action output, int milliseconds)
         {
             CITask ci = new CITask();
             double count;
             Assert.Equal(0, ci.CreateChannels("Dev0/Ci0", CounterMeasurement.CountEdges));
             Assert.Equal(0, ci.Start());
+            output();
+            System.Threading.Thread.Sleep(milliseconds);
+            Assert.Equal(0, ci.Read1Chan1SampF64(1, out count));
+            Stop(ci);
+            return count;
+        }
 
+        [Fact]
+        public void AFinitePulseTrainKeepsItsCountWhenItsFrequencyChangesWhileRunning()
+        {
             // 50 pulses, restarted at 1 kHz: at most 100 in all, not 1 kHz without end.
             COTask co = new COTask();
             uint written;
             Assert.Equal(0, co.CreateChannels("Dev0/Co0", RateGenerationType.Frequency));
             co.Channel.CO.Pulse.Count = 50;
-            Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 2000, 0.5 } }, out written));
-            Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 1000, 0.5 } }, out written));
-            System.Threading.Thread.Sleep(500);
-            Assert.Equal(0, ci.Read1Chan1SampF64(1, out count));
-            Stop(ci);
+            double count = PulsesCounted(() =>
+            {
+                Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 2000, 0.5 } }, out written));
+                Assert.Equal(0, co.WriteNChan1SampCtrFrequency(10, true, new double[,] { { 1000, 0.5 } }, out written));
+            }, 500);
             Stop(co);
 
             Assert.InRange(count, 50, 100);
@@ -129,18 +138,14 @@ namespace Tests
         [Fact]
         public void APulseStartedOnTheControllerBeforeAnyWriteRuns()
         {
-            CITask ci = new CITask();
-            double count;
-            Assert.Equal(0, ci.CreateChannels("Dev0/Ci0", CounterMeasurement.CountEdges));
-            Assert.Equal(0, ci.Start());
             COTask co = new COTask();
             Assert.Equal(0, co.CreateChannels("Dev0/Co0", RateGenerationType.Frequency));
-            co.Controller.PulseOutStart(0, 1000, 0.5);
-            Assert.Equal(0, co.Controller.ErrorCode);
-            System.Threading.Thread.Sleep(200);
-            Assert.Equal(0, ci.Read1Chan1SampF64(1, out count));
+            double count = PulsesCounted(() =>
+            {
+                co.Controller.PulseOutStart(0, 1000, 0.5);
+                Assert.Equal(0, co.Controller.ErrorCode);
+            }, 200);
             CbwApi.Instance.PulseOutStop(0, 0);
-            Stop(ci);
             co.ClearTask();
 
             Assert.InRange(count, 150, 300);
